@@ -1,0 +1,40 @@
+using Microsoft.AspNetCore.DataProtection.Repositories;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Xml.Linq;
+
+namespace Elvevo.Cloud.Configure
+{
+    /// <summary>
+    /// Key store that always returns the single key file deployed under the app's "secure" folder;
+    /// new keys are never persisted.
+    /// </summary>
+    public class XmlRepository : IXmlRepository
+    {
+        private readonly string filename;
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public XmlRepository()
+        {
+            filename = "";
+            filename = Path.Combine(AppContext.BaseDirectory, "secure", "milk.config.key");
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public IReadOnlyCollection<XElement> GetAllElements()
+        {
+            // Loads the file on every call, so a missing or malformed file throws here.
+            List<XElement> config = new List<XElement> { XElement.Load(filename) };
+            return config;
+        }
+
+        /// <summary>
+        /// Intentionally empty: generated keys are discarded.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void StoreElement(XElement element, string friendlyName)
+        {
+        }
+    }
+}

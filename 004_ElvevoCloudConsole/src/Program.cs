@@ -1,0 +1,22 @@
+using System;
+using Microsoft.AspNetCore;
+using Microsoft.AspNetCore.Hosting;
+
+namespace Elvevo.Cloud.Console
+{
+    public class Program
+    {
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static void Main(string[] args)
+        {
+          // Main blocks on Run until the host shuts down, so nothing placed after this line runs
+          // while the console is serving.
+          Microsoft.AspNetCore.Hosting.WebHostExtensions.Run(CreateWebHostBuilder(args).Build());
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static IWebHostBuilder CreateWebHostBuilder(string[] args) =>
+          Microsoft.AspNetCore.WebHost.CreateDefaultBuilder(args)
+            .UseStartup<Startup>();
+    }
+}

@@ -1,0 +1,28 @@
+using System.Runtime.CompilerServices;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Filters;
+using Microsoft.Extensions.Logging;
+
+using Elvevo.Cloud.Comm;
+
+namespace Elvevo.Cloud.Provider
+{
+    public class ManageController : ConsoleController
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override void OnActionExecuting(ActionExecutingContext context)
+        {
+            // Anonymous users and users with role type zero, negative or exactly 4 are all sent to
+            // the login page.
+            if (this.HttpContext.User.Identity.IsAuthenticated)
+            {
+                // CurrentUser parses every claim, so a missing or malformed claim throws here
+                // instead of redirecting.
+                int roletype = this.CurrentUser.RoleType;
+                if (roletype <= 0 || roletype == 4)
+                    context.Result = new RedirectResult(Config.GetConfigString("WebUrl")+"LoginAuth");
+            }
+            else context.Result = new RedirectResult(Config.GetConfigString("WebUrl")+"LoginAuth");
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using System.Runtime.CompilerServices;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore;
+
+namespace Elvevo.Cloud.Manage
+{
+    public class Program
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void Main(string[] args)
+        {
+            CreateWebHostBuilder(args).Build().Run();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static IWebHostBuilder CreateWebHostBuilder(string[] args)
+        {
+            // The default builder also reads appsettings, environment variables and command-line
+            // arguments into the injected configuration, but Startup builds its own.
+            return WebHost.CreateDefaultBuilder(args)
+                .UseStartup<Startup>();
+        }
+    }
+}

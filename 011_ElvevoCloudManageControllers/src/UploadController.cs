@@ -1,0 +1,424 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc;
+using Elvevo.Cloud.Comm;
+using Elvevo.Cloud.Entity;
+using Elvevo.Cloud.Entity.Models;
+using Elvevo.Cloud.Provider;
+using Newtonsoft.Json;
+
+namespace Elvevo.Cloud.Manage.Controllers
+{
+    [ValidateAntiForgeryToken]
+    [Authorize]
+    public class UploadController : ManageController
+    {
+        private readonly IHttpClientFactory _clientFactory;
+        private static string bookPath = "";
+        private static string docPath = "";
+        private static string imagePath = "";
+        private static string filePath = "";
+        private static string wareaddress = "";
+        public UploadController(IHttpClientFactory __clientFactory)
+        {
+            _clientFactory = __clientFactory;
+            if (string.IsNullOrEmpty(bookPath))
+            {
+                LoadUploadconfig().Wait();
+            }
+        }
+        private async Task LoadUploadconfig()
+        {
+            var token = await Auths.GetAccessToken("", "", "", "", 0, 2);
+            var wareserver = Config.GetConfigString("wareserver") + "api/Config/getUploadconfig/";
+            var requestMessage = new HttpRequestMessage(HttpMethod.Get, wareserver);
+            requestMessage.Headers.Add("Authorization", "Bearer " + token);
+            var client = this._clientFactory.CreateClient();
+            var response = await client.SendAsync(requestMessage);
+            if (response.IsSuccessStatusCode)
+            {
+                var responseStrem = await response.Content.ReadAsStringAsync();
+                if (!string.IsNullOrEmpty(responseStrem))
+                {
+                    var defaultResult = JsonConvert.DeserializeObject<Result>(responseStrem);
+                    if (defaultResult.Code == (int)Code.Success)
+                    {
+                        var models = JsonConvert.DeserializeObject<List<MC_Config>>(defaultResult.JsonValue.ToString());
+                        if (models != null)
+                        {
+                            bookPath = models.Where(p => p.ConfigKey.Equals("BookImages")).FirstOrDefault().ConfigValue;
+                            docPath = models.Where(p => p.ConfigKey.Equals("VideoPath")).FirstOrDefault().ConfigValue;
+                            imagePath = models.Where(p => p.ConfigKey.Equals("WareImages")).FirstOrDefault().ConfigValue;
+                            filePath = models.Where(p => p.ConfigKey.Equals("FilePath")).FirstOrDefault().ConfigValue;
+                            wareaddress = models.Where(p => p.ConfigKey.Equals("WareServeraddress")).FirstOrDefault().ConfigValue;
+                        }
+                    }
+                }
+            }
+        }
+        [HttpPost]
+        public async Task<Result> UploadWare([FromServices]IHostingEnvironment environment)
+        {
+            var files = Request.Form.Files;
+            if (files.Count > 0)
+            {
+                DateTime now = DateTime.Now;
+                string fileDiy = now.ToString("yyyyMMdd");
+                var upload = imagePath + "/" + fileDiy;
+                if (!Directory.Exists(upload))
+                {
+                    Directory.CreateDirectory(upload);
+                }
+                var file = files.FirstOrDefault();
+                String fileExt = file.FileName.Substring(file.FileName.LastIndexOf(".")).ToLower();
+                string newFilename = Guid.NewGuid().ToString() + fileExt;
+                upload = upload + "/" + newFilename;
+                var ext = ".gif|.jpg|.jpeg|.png";
+                if (ext.IndexOf(fileExt) < 0)
+                {
+                    return new Result((int)Code.CommError);
+                }
+                using (var stream = new FileStream(upload, FileMode.CreateNew))
+                {
+                    await file.CopyToAsync(stream);
+                    stream.Flush();
+                }
+                var imageUrl = filePath + "/" + fileDiy + "/" + newFilename;
+                return new Result((int)Code.Success, null, null, imageUrl);
+            }
+            else
+            {
+                return new Result((int)Code.CommError);
+            }
+        }
+        [HttpPost]
+        public async Task<EditorUploadResult> UploadFileByEditor([FromServices]IHostingEnvironment environment)
+        {
+            var files = Request.Form.Files;
+            if (files.Count > 0)
+            {
+                DateTime now = DateTime.Now;
+                string fileDiy = now.ToString("yyyyMMdd");
+                var upload = bookPath + "/" + fileDiy;
+                if (!Directory.Exists(upload))
+                {
+                    Directory.CreateDirectory(upload);
+                }
+                var file = files.FirstOrDefault();
+                String fileExt = file.FileName.Substring(file.FileName.LastIndexOf(".")).ToLower();
+                string newFilename = Guid.NewGuid().ToString() + fileExt;
+                upload = upload + "/" + newFilename;
+                var ext = ".gif|.jpg|.jpeg|.png|.mp4|.avi|.wmv|.flv";
+                if (ext.IndexOf(fileExt) < 0)
+                {
+                    return new EditorUploadResult(1, null);
+                }
+                using (var stream = new FileStream(upload, FileMode.CreateNew))
+                {
+                    await file.CopyToAsync(stream);
+                    stream.Flush();
+                }
+                var filepath = docPath + "/" + fileDiy + "/" + newFilename;
+                return new EditorUploadResult(0, new string[] { filepath });
+            }
+            else
+            {
+                return new EditorUploadResult(1, null);
+            }
+        }
+        [HttpPost]
+        public async Task<Result> UploadFile([FromServices]IHostingEnvironment environment)
+        {
+            var files = Request.Form.Files;
+            if (files.Count > 0)
+            {
+                DateTime now = DateTime.Now;
+                string fileDiy = now.ToString("yyyyMMdd");
+                var upload = bookPath + "/" + fileDiy;
+                if (!Directory.Exists(upload))
+                {
+                    Directory.CreateDirectory(upload);
+                }
+                var file = files.FirstOrDefault();
+                String fileExt = file.FileName.Substring(file.FileName.LastIndexOf(".")).ToLower();
+                string newFilename = Guid.NewGuid().ToString() + fileExt;
+                upload = upload + "/" + newFilename;
+                var ext = ".gif|.jpg|.jpeg|.png|.mp4|.avi|.wmv|.flv";
+                if (ext.IndexOf(fileExt) < 0)
+                {
+                    return new Result((int)Code.CommError);
+                }
+                using (var stream = new FileStream(upload, FileMode.CreateNew))
+                {
+                    await file.CopyToAsync(stream);
+                    stream.Flush();
+                }
+                var imageUrl = docPath + "/" + fileDiy + "/" + newFilename;
+                return new Result((int)Code.Success, null, null, imageUrl);
+            }
+            else
+            {
+                return new Result((int)Code.CommError);
+            }
+        }
+        [HttpPost]
+        public async Task<Result> UploadExcelByWare([FromServices]IHostingEnvironment environment)
+        {
+            var files = Request.Form.Files;
+            if (files.Count <= 0)
+            {
+                return new Result((int)Code.CommError);
+            }
+            var file = files.FirstOrDefault();
+            String fileExt = file.FileName.Substring(file.FileName.LastIndexOf(".")).ToLower();
+            string wwordExt = ".xlsx|.xls";
+            if (wwordExt.IndexOf(fileExt) < 0)
+            {
+                return new Result((int)Code.CommError);
+            }
+            Stream streamFile = file.OpenReadStream();
+            var dt = await Task.Run(() => { return ExcelHelper.ExcelToDataTable(streamFile, ""); });
+            if (dt.Rows.Count <= 0)
+            {
+                return new Result((int)Code.CommError);
+            }
+            DataRow[] rows = dt.Select("ID >= 1");
+            if (rows.Length == 0)
+            {
+                return new Result((int)Code.CommError);
+            }
+            DateTime now = DateTime.Now;
+            string fileDiy = now.ToString("yyyyMMdd");
+            var upload = imagePath + "/" + fileDiy;
+            if (!Directory.Exists(upload))
+            {
+                Directory.CreateDirectory(upload);
+            }
+            wwordExt = ".gif|.jpg|.jpeg|.png";
+            List<BatchWareEntity> list = new List<BatchWareEntity>();
+            //循环DataTable
+            string type = "";
+            var dvalue = 0;
+            for (int i = 0; i < rows.Length; i++)
+            {
+                if (i > 100)
+                {
+                    break;
+                }
+                if (string.IsNullOrEmpty((rows[i])[0].ToString()) || string.IsNullOrEmpty((rows[i])[1].ToString()) || string.IsNullOrEmpty((rows[i])[2].ToString()) || string.IsNullOrEmpty((rows[i])[3].ToString()))
+                {
+                    continue;
+                }
+                var model = new BatchWareEntity();
+                model.Name = (rows[i])[0].ToString();
+                model.Duration = Utils.StrToInt((rows[i])[2].ToString(), 0);
+                model.Context = (rows[i])[3].ToString();
+                dvalue = 0;
+                type = (rows[i])[1].ToString();
+                if (type.Equals(TypeTool.BookPoint))
+                {
+                    model.Type = (int)DocType.BookPoint;
+                }
+                else if (type.Equals(TypeTool.BookPoint_PracticeTools))
+                {
+                    model.Type = (int)DocType.BookPoint_PracticeTools;
+                }
+                else if (type.Equals(TypeTool.BookPoint_application))
+                {
+                    model.Type = (int)DocType.BookPoint_application;
+                }
+                else if (type.Equals(TypeTool.BookPoint_video))
+                {
+                    model.Type = (int)DocType.BookPoint_video;
+                }
+                else if (type.Equals(TypeTool.BookPoint_PracticeTools_word))
+                {
+                    model.Type = (int)DocType.BookPoint_PracticeTools;
+                    dvalue = 2;
+                }
+                else if (type.Equals(TypeTool.BookPoint_PracticeTools_picture))
+                {
+                    model.Type = (int)DocType.BookPoint_application;
+                    dvalue = 3;
+                }
+                else if (type.Equals(TypeTool.BookPoint_PracticeTools_video))
+                {
+                    model.Type = (int)DocType.BookPoint_video;
+                    dvalue = 4;
+                }
+                if (model.Type > (int)DocType.BookPoint && dvalue == 0)
+                {
+                    //复制文件
+                    var sourcePath = wareaddress + "/" + model.Context;
+                    if (!IsInsideFolder(wareaddress, sourcePath))
+                    {
+                        continue;
+                    }
+                    if (!FileHelper.IsFileExists(sourcePath))
+                    {
+                        continue;
+                    }
+                    String vfileExt = model.Context.Substring(model.Context.LastIndexOf(".")).ToLower();
+                    if (wwordExt.IndexOf(vfileExt) < 0)
+                    {
+                        continue;
+                    }
+                    var newFileName = Guid.NewGuid().ToString() + vfileExt;
+                    var newPath = upload + "/" + newFileName;
+                    bool dbo = await Task.Run(() => { return FileHelper.CopyFile(sourcePath, newPath); });
+                    if (!dbo)
+                    {
+                        continue;
+                    }
+                    //转储文件
+                    model.Context = filePath + "/" + fileDiy + "/" + newFileName;
+                    newFileName = null;
+                }
+                list.Add(model);
+                model = null;
+            }
+            return new Result((int)Code.Success, null, list);
+        }
+        private static bool IsInsideFolder(string baseFolder, string path)
+        {
+            var root = Path.GetFullPath(baseFolder + "/");
+            var full = Path.GetFullPath(path);
+            return full.StartsWith(root, StringComparison.Ordinal);
+        }
+        [HttpPost]
+        public async Task<Result> UploadExcelByQuestion([FromServices]IHostingEnvironment environment)
+        {
+            var files = Request.Form.Files;
+            if (files.Count <= 0)
+            {
+                return new Result((int)Code.CommError);
+            }
+            var file = files.FirstOrDefault();
+            String fileExt = file.FileName.Substring(file.FileName.LastIndexOf(".")).ToLower();
+            string wwordExt = ".xlsx|.xls";
+            if (wwordExt.IndexOf(fileExt) < 0)
+            {
+                return new Result((int)Code.CommError);
+            }
+            Stream streamFile = file.OpenReadStream();
+            var dt = await Task.Run(() => { return ExcelHelper.ExcelToDataTable(streamFile, ""); });
+            if (dt.Rows.Count <= 0)
+            {
+                return new Result((int)Code.CommError);
+            }
+            DataRow[] rows = dt.Select("ID >= 1");
+            if (rows.Length == 0)
+            {
+                return new Result((int)Code.CommError);
+            }
+            List<MC_Question> list = new List<MC_Question>();
+            //循环DataTable
+            for (int i = 0; i < rows.Length; i++)
+            {
+                if (i > 100)
+                {
+                    break;
+                }
+                if (string.IsNullOrEmpty((rows[i])[0].ToString()) || string.IsNullOrEmpty((rows[i])[1].ToString()) || string.IsNullOrEmpty((rows[i])[4].ToString()) || string.IsNullOrEmpty((rows[i])[5].ToString()))
+                {
+                    continue;
+                }
+                var model = new MC_Question();
+                model.Type = Utils.ConvertQuestionType((rows[i])[0].ToString());
+                if (model.Type == (int)QuestionType.None)
+                {
+                    continue;
+                }
+                model.Context = (rows[i])[1].ToString();
+                model.Items = (rows[i])[2].ToString();
+                model.SolutNum = Utils.StrToInt((rows[i])[3].ToString(), 0);
+                model.Solution = (rows[i])[4].ToString();
+                model.Grade = Utils.ConvertQuestionGradee((rows[i])[5].ToString());
+                model.Point = (rows[i])[6].ToString();
+                if (string.IsNullOrEmpty(model.Context))
+                {
+                    continue;
+                }
+                if (model.Type == (int)QuestionType.Single || model.Type == (int)QuestionType.Multiple)
+                {
+                    if (model.SolutNum <= 0)
+                    {
+                        continue;
+                    }
+                    model.Items = model.Items.Replace(",", "||");
+                }
+                else if (model.Type == (int)QuestionType.UsedEssays)
+                {
+                    model.Items = "";
+                    model.SolutNum = 2;
+                    model.Solution = string.IsNullOrEmpty(model.Solution) ? "答案附件" : model.Solution;
+                }
+                else
+                {
+                    model.SolutNum = 0;
+                    model.Items = model.Solution;
+                    model.Solution = "";
+                }
+                list.Add(model);
+            }
+            if (list.Count <= 0)
+            {
+                return new Result((int)Code.CommError);
+            }
+            return new Result((int)Code.Success, null, list);
+        }
+        [HttpPost]
+        public async Task<Result> UploadExcelByUser([FromServices]IHostingEnvironment environment)
+        {
+            var files = Request.Form.Files;
+            if (files.Count <= 0)
+            {
+                return new Result((int)Code.CommError);
+            }
+            var file = files.FirstOrDefault();
+            String fileExt = file.FileName.Substring(file.FileName.LastIndexOf(".")).ToLower();
+            string wwordExt = ".xlsx|.xls";
+            if (wwordExt.IndexOf(fileExt) < 0)
+            {
+                return new Result((int)Code.CommError);
+            }
+            Stream streamFile = file.OpenReadStream();
+            var dt = await Task.Run(() => { return ExcelHelper.ExcelToDataTable(streamFile, ""); });
+            if (dt.Rows.Count <= 0)
+            {
+                return new Result((int)Code.CommError);
+            }
+            DataRow[] rows = dt.Select("ID >= 1");
+            if (rows.Length == 0)
+            {
+                return new Result((int)Code.CommError);
+            }
+            List<MC_User> list = new List<MC_User>();
+            //循环DataTable
+            for (int i = 0; i < rows.Length; i++)
+            {
+                if (i > 100)
+                {
+                    break;
+                }
+                if (string.IsNullOrEmpty((rows[i])[0].ToString()) || string.IsNullOrEmpty((rows[i])[1].ToString()) || string.IsNullOrEmpty((rows[i])[2].ToString()))
+                {
+                    continue;
+                }
+                MC_User model = new MC_User();
+                model.Email = (rows[i])[0].ToString();
+                model.FullName = (rows[i])[1].ToString();
+                model.Pwd = Utils.MD5(rows[i][2].ToString());
+                list.Add(model);
+            }
+            return new Result((int)Code.Success, null, list);
+        }
+    }
+}
