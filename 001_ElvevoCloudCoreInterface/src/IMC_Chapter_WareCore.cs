@@ -24,7 +24,7 @@ namespace Elvevo.Cloud.Core.Interface
         /// <param name="param">查询参数集合</param>
         /// <param name="pageSize">每页记录数</param>
         /// <param name="pageIndex">当前页索引</param>
-        Task<(System.Collections.Generic.List<MC_Chapter_Ware>, int)> GetDataListByPageAsync(Guid companyId, Guid chapterId, System.Collections.Generic.Dictionary<string, object> param, int pageSize, int pageIndex);
+        Task<(System.Collections.Generic.List<MC_Chapter_Ware> dataList, int count)> GetDataListByPageAsync(Guid companyId, Guid chapterId, System.Collections.Generic.Dictionary<string, object> param, int pageSize, int pageIndex);
 
         /// <summary>
         /// 根据章节获取所有的课件对象

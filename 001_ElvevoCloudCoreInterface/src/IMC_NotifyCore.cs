@@ -23,7 +23,7 @@ namespace Elvevo.Cloud.Core.Interface
         /// <param name="param">查询参数集合</param>
         /// <param name="pageSize">每页记录数</param>
         /// <param name="pageIndex">当前页索引</param>
-        Task<(System.Collections.Generic.List<MC_Notify>, int)> GetDataListByPageAsync(Guid companyId, System.Collections.Generic.Dictionary<string, object> param, int pageSize, int pageIndex);
+        Task<(System.Collections.Generic.List<MC_Notify> Result, int Total)> GetDataListByPageAsync(Guid companyId, System.Collections.Generic.Dictionary<string, object> param, int pageSize, int pageIndex);
 
         /// <summary>
         /// 获取通知管理详情

@@ -22,15 +22,15 @@ namespace Elvevo.Cloud.Comm
         /// <param name="currentRoleType">0.系统管理,1.个人</param>
         /// <param name="expiresMinutes"></param>
         /// <returns></returns>
-        public static async Task<string> GetAccessToken(string currentUserId, string currentCompanyId = null, string currentRoleId = null, string currentOrganizaId = null, int currentRoleType = 0, int expiresMinutes = 2)
+        public static async Task<string> GetAccessToken(string currentUserId = null, string currentCompanyId = null, string currentRoleId = null, string currentOrganizaId = null, int currentRoleType = 0, int expiresMinutes = 2)
         {
             // The work runs on a thread-pool thread; nothing inside awaits, so the wrapper only
             // moves the synchronous signing off the caller.
             return await Task.Run(() =>
             {
-                string authorizeSecret = Config.GetConfigString("Tokens:AuthorizeSecret");
-                string authorizeTokenIssuer = "Elvevo.Core";
-                string authorizeTokenAudience = "Elvevo.Core";
+                string authorizeSecret = Config.GetConfigString("Secret");
+                string authorizeTokenIssuer = "Elvevo";
+                string authorizeTokenAudience = "Elvevo";
                 // With no secret set, the caller gets an empty string rather than an exception, so
                 // callers must check for "" before using the token.
                 if (string.IsNullOrEmpty(authorizeSecret))
@@ -52,11 +52,11 @@ namespace Elvevo.Cloud.Comm
                 var datetimeNow = DateTime.UtcNow;//使用UTC的时间
                 var claims = new[]
                 {
-                       new Claim("currentUserId", currentUserId),
-                       new Claim("currentCompanyId", currentCompanyId),
-                       new Claim("currentRoleId", currentRoleId),
-                       new Claim("currentRoleType", currentRoleType.ToString()),
-                       new Claim("currentOrganizaId", currentOrganizaId),
+                       new Claim("UserId", currentUserId),
+                       new Claim("CompanyId", currentCompanyId),
+                       new Claim("RoleId", currentRoleId),
+                       new Claim("RoleType", currentRoleType.ToString()),
+                       new Claim("OrganizaId", currentOrganizaId),
                        new Claim("nbf", datetimeNow.ToUniversalTime().ToString(), ClaimValueTypes.Integer64),  //Token生效开始时间
                 };
 

@@ -44,5 +44,14 @@ namespace Elvevo.Cloud.Provider
                 else return null;
             }
         }
+
+        /// <summary>
+        /// 接口须已配置令牌密钥（Config 中的 Secret）
+        /// </summary>
+        protected void CheckInterApi()
+        {
+            if (string.IsNullOrEmpty(Comm.Config.GetConfigString("Secret")))
+                throw new InvalidOperationException("Secret is not configured.");
+        }
     }
 }

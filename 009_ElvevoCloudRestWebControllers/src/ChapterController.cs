@@ -72,7 +72,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             var _ChapterList = await _IChapterCore.GetDataListByAllAsync(CurrentUser.CompanyId, courseId);
             if (_ChapterList == null) return new Result(ResultCode.QueryDataFail, "");
 
-            return new Result(ResultCode.Success, _ChapterList);
+            return new Result(ResultCode.Success, null, _ChapterList);
         }
     }
 }

@@ -50,7 +50,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 return new Result(211);
             }
 
-            return new Result(code: 200, count: model.CourseId.ToString());
+            return new Result(code: 200, flag: model.CourseId.ToString());
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 return new Result(212);
             }
 
-            return new Result(code: 200, data: mv.dataList, count: mv.count.ToString());
+            return new Result(code: 200, model: mv.dataList, flag: mv.count.ToString());
         }
 
     }

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Elvevo.Cloud.Comm;
-using Elvevo.Cloud.Core.Extensions;
 using Elvevo.Cloud.Core.Interface;
 using Elvevo.Cloud.Entity;
 using Elvevo.Cloud.Entity.Models;

@@ -1,4 +1,3 @@
-using Elvevo.Cloud.Cached.Interface;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -71,7 +71,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
         {
             if (string.IsNullOrEmpty(strIds)) return new Result(209);
 
-            Guid[] arrList = strIds.Split(',').ConvertToGuids();
+            Guid[] arrList = Utils.ConvertToGuids(strIds.Split(','));
 
             if (arrList == null || arrList.Length == 0) return new Result(209);
 

@@ -7,7 +7,6 @@ using Elvevo.Cloud.Entity;
 using Elvevo.Cloud.Provider;
 using Elvevo.Cloud.Entity.Models;
 using Elvevo.Cloud.Comm;
-using Elvevo.Cloud.Entity.Respository;
 using System.Linq;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Authorization;
@@ -42,7 +41,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             }
             if ((await this._Exam_QuestionCore.SynchrDataAsync(new List<MC_Exam_Question> { model })) <= 0)
                 return new Result((int)HttpStatusCode.SynchrDataFailed, "", null, "", false);
-            return new Result((int)HttpStatusCode.Succeed, ErrDesc: null, DataList: null, TotalCount: model.ExamId.ToString(), false);
+            return new Result((int)HttpStatusCode.Succeed, msg: null, model: null, flag: model.ExamId.ToString(), false);
         }
         /// <summary>
         /// 批量同步实体对象列表
@@ -69,7 +68,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             }
             if ((await this._Exam_QuestionCore.SynchrDataAsync(_list)) <= 0)
                 return new Result((int)HttpStatusCode.SynchrDataFailed, "", null, "", false);
-            return new Result((int)HttpStatusCode.Succeed, ErrDesc: "", DataList: null, TotalCount: "", false);
+            return new Result((int)HttpStatusCode.Succeed, msg: "", model: null, flag: "", false);
         }
         /// <summary> 
         /// 根据ID删除数据
@@ -86,7 +85,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 return new Result((int)HttpStatusCode.ParamsError, "", null, "", false);
             if ((await this._Exam_QuestionCore.DeleteDataAsync(gIDS)) <= 0)
                 return new Result((int)HttpStatusCode.DeleteDataFailed, "", null, "", false);
-            return new Result((int)HttpStatusCode.Succeed, ErrDesc: "", DataList: null, TotalCount: "", false);
+            return new Result((int)HttpStatusCode.Succeed, msg: "", model: null, flag: "", false);
         }
         /// <summary>
         /// 分页获取数据列表。

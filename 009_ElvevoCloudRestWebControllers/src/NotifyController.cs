@@ -55,7 +55,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             }
             #endregion
 
-            return new Result(ResultCode.Success, null, Data: model);
+            return new Result(ResultCode.Success, null, model: model);
         }
         #endregion
 
@@ -99,7 +99,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             {
                 return new Result(ResultCode.NotExistData);
             }
-            return new Result(ResultCode.Success, null, Data: res.Result, Total: res.Total.ToString());
+            return new Result(ResultCode.Success, null, model: res.Result, flag: res.Total.ToString());
             #endregion
         }
         #endregion

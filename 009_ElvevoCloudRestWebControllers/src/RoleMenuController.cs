@@ -8,7 +8,6 @@ using Elvevo.Cloud.Core.Interface;
 using Elvevo.Cloud.Entity;
 using Elvevo.Cloud.Entity.Models.Pay;
 using Elvevo.Cloud.Provider;
-using MySql.Data.MySqlClient;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -62,7 +61,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             {
                 return new Result(ResEnmu.Failed_NotExist);
             }
-            return new Result(ResEnmu.Success, null, data: datas, sumrow: datas.Count.ToString());
+            return new Result(ResEnmu.Success, null, model: datas, flag: datas.Count.ToString());
         }
 
         /// <summary>
@@ -79,7 +78,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             {
                 return new Result(ResEnmu.Failed_NotExist);
             }
-            return new Result(ResEnmu.Success, null, data: datas, sumrow: "");
+            return new Result(ResEnmu.Success, null, model: datas, flag: "");
            
         }
         #endregion

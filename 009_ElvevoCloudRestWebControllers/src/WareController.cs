@@ -114,7 +114,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 conver.Duration = item.Duration;
                 conver.Name = item.Name;
                 conver.Type = item.Type;
-                if (item.Type > (int)EnumWareType.Image)
+                if (item.Type > (int)DocType.BookPoint_application)
                     conver.Url = item.Context;
                 else
                     conver.Context = item.Context;
@@ -171,7 +171,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             if (categoryId != Guid.Empty)
                 parms.Add("categoryId", categoryId);
 
-            if (CurrentUser.RoleType == (int)EnumRoleType.Manager)
+            if (CurrentUser.RoleType == (int)RoleType.Manager)
             {
                 //  获Organiza下的所有子节点
                 List<MC_Organiza> childs = await __OrganizaCore.GetChildDataListByAllAsync(CurrentUser.CompanyId, CurrentUser.OrganizaId);
@@ -187,7 +187,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 }
                 childs = null;
             }
-            else if (CurrentUser.RoleType == (int)EnumRoleType.General)
+            else if (CurrentUser.RoleType == (int)RoleType.General)
             {
                 parms.Add("UserId", CurrentUser.UserId);
             }

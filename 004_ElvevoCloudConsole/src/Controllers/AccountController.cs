@@ -9,7 +9,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Elvevo.Cloud.Comm;
 using Elvevo.Cloud.Entity;
-using Elvevo.Cloud.Entity.Enums;
 using Elvevo.Cloud.Entity.Models;
 using Elvevo.Cloud.Provider;
 using Newtonsoft.Json;

@@ -11,8 +11,6 @@ using Elvevo.Cloud.Entity;
 using Elvevo.Cloud.Comm;
 using Microsoft.Extensions.Configuration;
 using Elvevo.Cloud.Entity.Models;
-using Elvevo.Cloud.Entity.SiteModels;
-using Elvevo.Cloud.Entity.ControlModels;
 using Elvevo.Cloud.Provider;
 using Elvevo.Cloud.Configure;
 using Newtonsoft.Json;

@@ -2,8 +2,6 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Elvevo.Cloud.Provider;
 using Elvevo.Cloud.Comm;
-using Elvevo.Cloud.Entity.Services;
-using Elvevo.Cloud.Entity.SiteModels;
 
 namespace Elvevo.Cloud.Console.Controllers
 {

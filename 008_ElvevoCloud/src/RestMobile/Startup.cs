@@ -3,8 +3,6 @@ using Enyim.Caching.Configuration;
 using Elvevo.Cloud.Core;
 using Elvevo.Cloud.Core.Interface;
 using Elvevo.Cloud.Provider;
-using Elvevo.Cloud.Provider.DbContext;
-using Elvevo.Cloud.Provider.RepositoryCache;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;

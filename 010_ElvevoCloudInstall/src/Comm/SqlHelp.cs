@@ -37,6 +37,7 @@ namespace Elvevo.Cloud.Install.Comm
                     // The connect attempt gets remoteTimeout (10 ms) to complete. The socket is
                     // closed whether or not it did.
                     isConnSuccess = result.AsyncWaitHandle.WaitOne(remoteTimeout, true); //true值代表阻塞当前进程
+                    if (isConnSuccess) socketConnection.EndConnect(result);
                     socketConnection.Close();
                 }
                 return isConnSuccess;

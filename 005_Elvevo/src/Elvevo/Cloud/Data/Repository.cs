@@ -13,6 +13,50 @@ namespace Elvevo.Cloud.Data
 {
     public partial class Repository<T> : IDisposable, IRepository<T> where T : class
     {
+        public async Task<int> InsertAsync(params T[] entities)
+        {
+            using (var context = new Elvevo_Cloud_BaseContext())
+            {
+                context.Set<T>().AddRange(entities);
+                return await context.SaveChangesAsync();
+            }
+        }
+
+        public async Task<int> DeleteAsync(T entity)
+        {
+            using (var context = new Elvevo_Cloud_BaseContext())
+            {
+                context.Set<T>().Remove(entity);
+                return await context.SaveChangesAsync();
+            }
+        }
+
+        public async Task<int> DeleteAsync(Expression<Func<T, bool>> exprsssion)
+        {
+            using (var context = new Elvevo_Cloud_BaseContext())
+            {
+                return await context.Set<T>().Where(exprsssion).ExecuteDeleteAsync();
+            }
+        }
+
+        public async Task<int> UpdateAsync(T entity)
+        {
+            using (var context = new Elvevo_Cloud_BaseContext())
+            {
+                context.Set<T>().Update(entity);
+                return await context.SaveChangesAsync();
+            }
+        }
+
+        public Task<int> InsertBulkAsync(params T[] entities)
+        {
+            return InsertAsync(entities);
+        }
+
+        public void Dispose()
+        {
+        }
+
         public async Task<int> ExamSubmit(List<MC_Question> list)
         {
             try

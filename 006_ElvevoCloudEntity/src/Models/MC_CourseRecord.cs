@@ -1,0 +1,44 @@
+using System;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace Elvevo.Cloud.Entity.Models
+{
+    /// <summary>
+    /// 课程学习记录
+    /// </summary>
+    public class MC_CourseRecord
+    {
+        public Guid CourseRecordId { get; set; }
+        public Guid CompanyId { get; set; }
+        public Guid CourseId { get; set; }
+        public Guid UserId { get; set; }
+        public int Duration { get; set; }
+        public Guid? LastChapterWareId { get; set; }
+        public int State { get; set; }
+        public int Count { get; set; }
+        public bool IsDelete { get; set; }
+        public DateTime CreateTime { get; set; }
+        public DateTime UpdateTime { get; set; }
+
+        [NotMapped]
+        public string ExtenKey1 { get; set; }
+        [NotMapped]
+        public string ExtenKey2 { get; set; }
+        [NotMapped]
+        public string ExtenKey3 { get; set; }
+        [NotMapped]
+        public string ExtenKey4 { get; set; }
+        [NotMapped]
+        public string ExtenKey5 { get; set; }
+        [NotMapped]
+        public string ExtenKey6 { get; set; }
+        [NotMapped]
+        public string ExtenKey7 { get; set; }
+        [NotMapped]
+        public string ExtenKey8 { get; set; }
+        [NotMapped]
+        public string ExtenKey9 { get; set; }
+        [NotMapped]
+        public string ExtenKey10 { get; set; }
+    }
+}

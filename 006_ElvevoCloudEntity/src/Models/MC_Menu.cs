@@ -1,0 +1,42 @@
+using System;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace Elvevo.Cloud.Entity.Models
+{
+    /// <summary>
+    /// 菜单
+    /// </summary>
+    public class MC_Menu
+    {
+        public Guid MenuId { get; set; }
+        public Guid? FatherId { get; set; }
+        public string Name { get; set; }
+        public string Url { get; set; }
+        public string Icon { get; set; }
+        public int Sort { get; set; }
+        public bool IsDelete { get; set; }
+        public DateTime CreateTime { get; set; }
+        public DateTime UpdateTime { get; set; }
+
+        [NotMapped]
+        public string ExtenKey1 { get; set; }
+        [NotMapped]
+        public string ExtenKey2 { get; set; }
+        [NotMapped]
+        public string ExtenKey3 { get; set; }
+        [NotMapped]
+        public string ExtenKey4 { get; set; }
+        [NotMapped]
+        public string ExtenKey5 { get; set; }
+        [NotMapped]
+        public string ExtenKey6 { get; set; }
+        [NotMapped]
+        public string ExtenKey7 { get; set; }
+        [NotMapped]
+        public string ExtenKey8 { get; set; }
+        [NotMapped]
+        public string ExtenKey9 { get; set; }
+        [NotMapped]
+        public string ExtenKey10 { get; set; }
+    }
+}

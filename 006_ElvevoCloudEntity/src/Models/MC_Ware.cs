@@ -1,0 +1,46 @@
+using System;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace Elvevo.Cloud.Entity.Models
+{
+    /// <summary>
+    /// 课件
+    /// </summary>
+    public class MC_Ware
+    {
+        public Guid WareId { get; set; }
+        public Guid CompanyId { get; set; }
+        public Guid OrganizaId { get; set; }
+        public Guid CategoryId { get; set; }
+        public Guid CreateUserId { get; set; }
+        public string Name { get; set; }
+        public int Type { get; set; }
+        public string Context { get; set; }
+        public string Url { get; set; }
+        public int Duration { get; set; }
+        public bool IsDelete { get; set; }
+        public DateTime CreateTime { get; set; }
+        public DateTime UpdateTime { get; set; }
+
+        [NotMapped]
+        public string ExtenKey1 { get; set; }
+        [NotMapped]
+        public string ExtenKey2 { get; set; }
+        [NotMapped]
+        public string ExtenKey3 { get; set; }
+        [NotMapped]
+        public string ExtenKey4 { get; set; }
+        [NotMapped]
+        public string ExtenKey5 { get; set; }
+        [NotMapped]
+        public string ExtenKey6 { get; set; }
+        [NotMapped]
+        public string ExtenKey7 { get; set; }
+        [NotMapped]
+        public string ExtenKey8 { get; set; }
+        [NotMapped]
+        public string ExtenKey9 { get; set; }
+        [NotMapped]
+        public string ExtenKey10 { get; set; }
+    }
+}
