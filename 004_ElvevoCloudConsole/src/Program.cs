@@ -17,6 +17,7 @@ namespace Elvevo.Cloud.Console
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static IWebHostBuilder CreateWebHostBuilder(string[] args) =>
           Microsoft.AspNetCore.WebHost.CreateDefaultBuilder(args)
-            .UseStartup<Startup>();
+            .UseStartup<Startup>()
+            .UseUrls("http://127.0.0.1:5300");
     }
 }

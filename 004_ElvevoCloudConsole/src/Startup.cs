@@ -43,7 +43,7 @@ namespace Elvevo.Cloud.Console
                     // CookieDomain must be present in settings, because calling ToString on a null
                     // Value throws while the cookie options are built.
                     p.Cookie.Domain = Configuration.GetSection("CookieDomain").Value.ToString();
-                    p.LoginPath = new PathString("/Login");
+                    p.LoginPath = new PathString("/Account/Index");
                     p.LogoutPath = new PathString("/Logout");
                     // With Lax, the cookie goes along on top-level cross-site navigations but not
                     // on cross-site subrequests.
@@ -65,7 +65,7 @@ namespace Elvevo.Cloud.Console
             // Allowing all Unicode ranges stops encoders from escaping non-Latin text as numeric
             // entities in rendered pages.
             services.Configure<Microsoft.Extensions.WebEncoders.WebEncoderOptions>(options => options.TextEncoderSettings = new System.Text.Encodings.Web.TextEncoderSettings(System.Text.Unicode.UnicodeRanges.All, System.Text.Unicode.UnicodeRanges.All));
-            services.AddMvc().SetCompatibilityVersion(Microsoft.AspNetCore.Mvc.CompatibilityVersion.Version_2_2);
+            services.AddMvc(options => options.EnableEndpointRouting = false).SetCompatibilityVersion(Microsoft.AspNetCore.Mvc.CompatibilityVersion.Version_2_2);
             services.AddSingleton<Microsoft.AspNetCore.Http.IHttpContextAccessor, Microsoft.AspNetCore.Http.HttpContextAccessor>();
 
         }
@@ -105,6 +105,14 @@ namespace Elvevo.Cloud.Console
             Elvevo.Cloud.Comm.Config.SetConfigString("WebssoApi", Configuration.GetSection("WebssoApi").Value);
             Elvevo.Cloud.Comm.Config.SetConfigString("ClientId", Configuration.GetSection("ClientId").Value);
             Elvevo.Cloud.Comm.Config.SetConfigString("ProductUrl", Configuration.GetSection("ProductUrl").Value);
+            Elvevo.Cloud.Comm.Config.SetConfigString("WebApi", Configuration.GetSection("WebApi").Value);
+            Elvevo.Cloud.Comm.Config.SetConfigString("ApiAddress", Configuration.GetSection("ApiAddress").Value);
+            Elvevo.Cloud.Comm.Config.SetConfigString("WebHost", Configuration.GetSection("WebHost").Value);
+            Elvevo.Cloud.Comm.Config.SetConfigString("Notify:Index:FormId", Configuration.GetSection("Notify:Index:FormId").Value);
+            Elvevo.Cloud.Comm.Config.SetConfigString(Elvevo.Cloud.Comm.GlobalVars.ApiHardCode, Configuration.GetSection(Elvevo.Cloud.Comm.GlobalVars.ApiHardCode).Value);
+            Elvevo.Cloud.Comm.Config.SetConfigString(Elvevo.Cloud.Comm.ConfigDefine.LS_BaseAddree, Configuration.GetSection(Elvevo.Cloud.Comm.ConfigDefine.LS_BaseAddree).Value);
+            Elvevo.Cloud.Comm.Config.SetConfigString("ApiServerUrl", Configuration.GetSection("ApiServerUrl").Value);
+            Elvevo.Cloud.Comm.Config.SetConfigString("Secret", Configuration.GetSection("Users:Secret").Value);
              
         }
     }

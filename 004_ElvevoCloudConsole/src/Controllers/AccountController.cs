@@ -54,7 +54,7 @@ namespace Elvevo.Cloud.Console.Controllers
             if (HttpContext.User.Identity.IsAuthenticated)
             {
                 /// 跳转至控制台首页
-                return Redirect("/Comm/Index");
+                return Redirect("/Home/Index");
             }
             else
             {
@@ -72,7 +72,7 @@ namespace Elvevo.Cloud.Console.Controllers
             /// 从API接口获取TOKEN
             var token = await Auths.GetAccessToken();
             /// Httpclient 工具类
-            var apiurl = string.Concat(Config.GetConfigString(GlobalVars.ApiHardCode), $"/CompanyApi/GetConfigCodeList");
+            var apiurl = string.Concat(Config.GetConfigString(GlobalVars.ApiHardCode), $"/api/Config/GetDataListByType?type=2&isCached=false");
             var request = new HttpRequestMessage(HttpMethod.Get, apiurl);
             /// 传TOKEN
             request.Headers.Add(GlobalVars.TokenName,
@@ -168,7 +168,7 @@ namespace Elvevo.Cloud.Console.Controllers
             /// 从API接口获取TOKEN
             var token = await Auths.GetAccessToken();
             /// Httpclient 工具类
-            var apiurl = string.Concat(Config.GetConfigString(GlobalVars.ApiHardCode), $"/UserApi/Login?email={Uri.EscapeDataString(email)}&pwd={Uri.EscapeDataString(pwd)}");
+            var apiurl = string.Concat(Config.GetConfigString(GlobalVars.ApiHardCode), $"/api/User/GetUserByLogin?email={Uri.EscapeDataString(email)}&pwd={Uri.EscapeDataString(pwd)}");
             var request = new HttpRequestMessage(HttpMethod.Get, apiurl);
             /// 传TOKEN
             request.Headers.Add(GlobalVars.TokenName,
@@ -196,9 +196,9 @@ namespace Elvevo.Cloud.Console.Controllers
                 var claimsIdentity = new ClaimsIdentity(
                     new[]
                     {
-                        new Claim(ClaimTypes.Email,  user.Email),
-                        new Claim(ClaimTypes.UserData, user.UserId.ToString()),
-                        new Claim(ClaimTypes.Role, user.RoleId.ToString()),
+                        new Claim("Email",  user.Email),
+                        new Claim("UserId", user.UserId.ToString()),
+                        new Claim("RoleId", user.RoleId.ToString()),
                         new Claim("RoleType", user.RoleType.ToString()),
                         new Claim("CompanyId", user.CompanyId.ToString()),
                         new Claim("OrganizaId", user.OrganizaId.ToString()),
@@ -206,6 +206,7 @@ namespace Elvevo.Cloud.Console.Controllers
                         new Claim("Pic", user.Pic == null ? "" : user.Pic.ToString()),
                         new Claim("CreateTime", user.CreateTime.ToString()),
                         new Claim("xxx3", user.FullName),
+                        new Claim("FullName", user.FullName),
                         }, CookieAuthenticationDefaults.AuthenticationScheme);
 
                 var userPrincipal = new ClaimsPrincipal(claimsIdentity);
@@ -230,7 +231,7 @@ namespace Elvevo.Cloud.Console.Controllers
         public IActionResult SignOut()
         {
             ///注：控制器名称和方法名严格区分大小写
-            string redirectUrl = Url.Action(GlobalVars.ConsoleAccount, GlobalVars.ConsoleIndex);
+            string redirectUrl = Url.Action(GlobalVars.ConsoleIndex, GlobalVars.ConsoleAccount);
             return SignOut(new AuthenticationProperties
             {
                 RedirectUri = redirectUrl

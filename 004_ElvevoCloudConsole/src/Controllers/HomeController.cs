@@ -46,7 +46,7 @@ namespace Elvevo.Cloud.Console.Controllers
         {
             // The token is requested with the MALL auth type and is sent as a bearer token below.
             string code = await Auths.GetAccessToken("", "", "", "", 0, (int)Elvevo.Cloud.Entity.CloudEnum.AuthType.MALL);
-            string apiAddress = Config.GetConfigString("ApiAddress") + "/hearsay_platform_api/api/v1/config/get_list_by_authority";
+            string apiAddress = Config.GetConfigString("ApiAddress") + "/api/Config/GetDataListByType?type=2&isCached=false";
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, apiAddress);
             request.Headers.Add("Authorization", "Bearer " + code);
             HttpClient httpClient = _clientFactory.CreateClient();

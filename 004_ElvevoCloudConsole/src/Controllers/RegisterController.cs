@@ -35,14 +35,14 @@ namespace Elvevo.Cloud.Console.Controllers
             var UserRegIsOpen = Cache_MC_Configs.Where(p => p.ConfigKey.Equals("UserRegIsOpen")).FirstOrDefault().ConfigValue;
             if (!UserRegIsOpen.Equals("是"))
             {
-                return Redirect($"/AppUsers/Login");
+                return Redirect($"/Account/Index");
             }
             return View();
         }
         private async Task Ismzdm()
         {
             string token = await Auths.GetAccessToken();
-            string url = $"{Config.GetConfigString("ApiServerUrl")}api/ConfigApi";
+            string url = $"{Config.GetConfigString("ApiServerUrl")}api/Config/GetDataListByType?type=2&isCached=false";
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, url);
             request.Headers.Add("Authorization", $"bearer {token}");
             var httpClient = _clientFactory.CreateClient();
@@ -71,6 +71,9 @@ namespace Elvevo.Cloud.Console.Controllers
             var source = "console";
             var scheme = Cache_MC_Configs.Where(p => p.ConfigKey.Equals("mzdmServerScheme")).FirstOrDefault().ConfigValue;
             var kvuds = Cache_MC_Configs.Where(p => p.ConfigKey.Equals("kvudsKey")).FirstOrDefault().ConfigValue;
+            var companyId = Cache_MC_Configs.Where(p => p.ConfigKey.Equals("RegisterCompanyId")).FirstOrDefault().ConfigValue;
+            var roleId = Cache_MC_Configs.Where(p => p.ConfigKey.Equals("RegisterRoleId")).FirstOrDefault().ConfigValue;
+            var organizaId = Cache_MC_Configs.Where(p => p.ConfigKey.Equals("RegisterOrganizaId")).FirstOrDefault().ConfigValue;
             if (string.IsNullOrEmpty(email) || string.IsNullOrEmpty(fullName) || string.IsNullOrEmpty(pwd))
             {
                 return new Result(209, "参数错误");
@@ -100,7 +103,8 @@ namespace Elvevo.Cloud.Console.Controllers
                 return new Result(209, "网站出现问题，请刷新重试!");
             }
             string token = await Auths.GetAccessToken();
-            string _Url = Config.GetConfigString("ApiServerUrl") + "api/AppUsersApi?email=" + Uri.EscapeDataString(email) + "&pwd=" + Uri.EscapeDataString(pwd) + "&fullName=" + Uri.EscapeDataString(fullName) + "&source=" + source + "&scheme=" + scheme + "&domain=" + kvuds;
+            string _Url = Config.GetConfigString("ApiServerUrl") + "api/User/RegisterByUser?email=" + Uri.EscapeDataString(email) + "&pwd=" + Uri.EscapeDataString(pwd) + "&fullName=" + Uri.EscapeDataString(fullName) + "&source=" + source + "&scheme=" + scheme + "&domain=" + kvuds
+                + "&companyId=" + companyId + "&roleId=" + roleId + "&organizaId=" + organizaId;
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, _Url);
             request.Headers.Add("Authorization", $"bearer {token}");
             var httpClient = _clientFactory.CreateClient();

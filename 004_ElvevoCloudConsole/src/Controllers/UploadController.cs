@@ -52,7 +52,7 @@ namespace Elvevo.Cloud.Console.Controllers
             var rs = await Auths.GetAccessToken("", "", "", "", 0, 2);
             string token = rs;
 
-            var baseAddress = Config.GetConfigString(ConfigDefine.LS_BaseAddree) + "/api/Config/link";
+            var baseAddress = Config.GetConfigString(ConfigDefine.LS_BaseAddree) + "/api/Config/GetDataListByType?type=3&isCached=false";
             var request = new HttpRequestMessage(HttpMethod.Get, baseAddress);
             request.Headers.Add(Elvevo.Cloud.Comm.Request.Headers.HTTP_AUTHORIZATION,
                 Elvevo.Cloud.Comm.Request.Headers.BEARER_TOKEN + token);
@@ -103,7 +103,7 @@ namespace Elvevo.Cloud.Console.Controllers
 
             //处理日期文件夹
             string today = DateTime.Now.ToString("yyyy-MM-dd");
-            string saveUrlPath = baseUrlPath + @"\" + today;
+            string saveUrlPath = baseUrlPath + "/" + today;
             if (!Directory.Exists(saveUrlPath))
                 Directory.CreateDirectory(saveUrlPath);
 
@@ -117,7 +117,7 @@ namespace Elvevo.Cloud.Console.Controllers
             extension = extension.ToLower();
 
             string guid_fileName = Guid.NewGuid().ToString() + extension;
-            saveUrlPath = saveUrlPath + @"\" + guid_fileName;
+            saveUrlPath = saveUrlPath + "/" + guid_fileName;
 
             //文件格式
             string files_except = ".gif|.jpg|.jpeg|.png|.bmp|.swf|.flv|.exe";

@@ -50,13 +50,14 @@ namespace Elvevo.Cloud.Data.Context
             // 类型：1邮件，2站点，3上传
             string[,] configs = {
                 { "1", "OfficialMail", "noreply@elvevo.test" }, { "1", "TicketNo", "elvevo-mail" }, { "1", "POP3Config", "localhost" },
-                { "2", "Area", "Elvevo Cloud" }, { "2", "TermsFileName", "terms.html" }, { "2", "UserRegIsOpen", "1" },
+                { "2", "Area", "Elvevo Cloud" }, { "2", "TermsFileName", "terms.html" }, { "2", "UserRegIsOpen", "是" },
                 { "2", "ApiServerUrl_Dashboard", "http://127.0.0.1:5300/Home/Index" }, { "2", "mzdmServerScheme", "http" }, { "2", "kvudsKey", "127.0.0.1" },
                 { "2", "homeUploadUrl", "http://127.0.0.1:5300/Upload/UploadFile" },
-                { "3", "FileSave_ServerPath", "data/uploads/console" }, { "3", "FileSave_Url", "/uploads/console" },
+                { "3", "FileSave_ServerPath", "wwwroot/uploads/console" }, { "3", "FileSave_Url", "/uploads/console" },
                 { "3", "BookImages", "data/uploads/book" }, { "3", "VideoPath", "data/uploads/video" }, { "3", "WareImages", "data/uploads/ware" },
                 { "3", "FilePath", "/uploads" }, { "3", "WareServeraddress", "data/wares" },
-                { "3", "clientId", "elvevo-manage" }, { "3", "clientSecret", "elvevo-manage-secret" } };
+                { "3", "clientId", "elvevo-manage" }, { "3", "clientSecret", "elvevo-manage-secret" },
+                { "2", "RegisterCompanyId", SeedCompanyId.ToString() }, { "2", "RegisterRoleId", SeedLearnerRoleId.ToString() }, { "2", "RegisterOrganizaId", SeedOrganizaId.ToString() } };
             for (int i = 0; i < configs.GetLength(0); i++)
             {
                 modelBuilder.Entity<MC_Config>().HasData(new MC_Config { ConfigId = Guid.Parse("0d3e2a10-5c1f-4a8e-9b5d-0000000003" + (i + 10)), Type = int.Parse(configs[i, 0]), ConfigKey = configs[i, 1], ConfigValue = configs[i, 2], Remark = "", CreateTime = time, UpdateTime = time });
