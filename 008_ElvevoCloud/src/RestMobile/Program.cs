@@ -17,6 +17,7 @@ namespace Elvevo.Cloud.RestMobile
         /// </summary>
         public static IWebHostBuilder CreateWebHostBuilder(string[] args) =>
             WebHost.CreateDefaultBuilder(args)
-                .UseStartup<Startup>();
+                .UseStartup<Startup>()
+                .UseUrls("http://127.0.0.1:5200");
     }
 }

@@ -74,7 +74,8 @@ namespace Elvevo.Cloud.RestMobile
                         options.TokenValidationParameters = tokenValidationParameters;
                     });
 
-            services.AddMvc().SetCompatibilityVersion(CompatibilityVersion.Version_2_2);
+            services.AddMvc(options => options.EnableEndpointRouting = false).SetCompatibilityVersion(CompatibilityVersion.Version_2_2)
+                .AddJsonOptions(options => options.JsonSerializerOptions.PropertyNamingPolicy = null);
 
             services.AddSingleton<IHttpContextAccessor, HttpContextAccessor>();
 
@@ -104,6 +105,11 @@ namespace Elvevo.Cloud.RestMobile
             app.UseEnyimMemcached();
             app.UseAuthentication();
             app.UseMvc();
+
+            using (var context = new Data.Context.Elvevo_Cloud_BaseContext())
+            {
+                context.Database.EnsureCreated();
+            }
 
             var memcachedClient = app.ApplicationServices.GetService(typeof(Enyim.Caching.IMemcachedClient)) as Enyim.Caching.IMemcachedClient;
             // The memcached client is stored in the static Comm.Config for code that has no
