@@ -39,8 +39,10 @@ namespace Elvevo.Cloud.Comm
 
             // The subject is also used as the display name of both sender and receiver.
             System.Net.Mail.MailAddress from = new System.Net.Mail.MailAddress(userName, subject, System.Text.Encoding.UTF8);
-            System.Net.Mail.MailAddress to = new System.Net.Mail.MailAddress(receive, subject, System.Text.Encoding.UTF8);
-            System.Net.Mail.MailMessage mailMsg = new System.Net.Mail.MailMessage(from, to);
+            System.Net.Mail.MailMessage mailMsg = new System.Net.Mail.MailMessage();
+            mailMsg.From = from;
+            foreach (string to in receive.Split(';', StringSplitOptions.RemoveEmptyEntries))
+                mailMsg.To.Add(new System.Net.Mail.MailAddress(to, subject, System.Text.Encoding.UTF8));
             //设定邮件的正文和标题
             System.Net.Mail.MailMessage message = new System.Net.Mail.MailMessage();
             message.Subject = subject;
