@@ -20,9 +20,9 @@ namespace Elvevo.Cloud.Provider
                 // instead of redirecting.
                 int roletype = this.CurrentUser.RoleType;
                 if (roletype <= 0 || roletype == 4)
-                    context.Result = new RedirectResult(Config.GetConfigString("WebUrl")+"LoginAuth");
+                    context.Result = new RedirectResult(Config.GetConfigString("WebUrl")+"Account/Index");
             }
-            else context.Result = new RedirectResult(Config.GetConfigString("WebUrl")+"LoginAuth");
+            else context.Result = new RedirectResult(Config.GetConfigString("WebUrl")+"Account/Index");
         }
     }
 }

@@ -10,15 +10,15 @@ namespace Elvevo.Cloud.Manage.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IActionResult Index()
         {
-            // Signed-in users go to their password settings; everyone else goes to the login page
-            // on the account site.
+            // Signed-in users go to their password page and everyone else to the sign-in page, both
+            // on the account site (the Console).
             if (HttpContext.User.Identity.IsAuthenticated)
             {
-                return Redirect(@"/Setting/AccountPw");
+                return Redirect(Config.GetConfigString(@"AccountUrl") + @"/User/Pwd");
             }
             string login_url_full = Config.GetConfigString(@"AccountUrl");
-            // A missing AccountUrl setting yields the relative path "/Login".
-            return Redirect(login_url_full + @"/Login");
+            // A missing AccountUrl setting yields the relative path "/Account/Index".
+            return Redirect(login_url_full + @"/Account/Index");
         }
     }
 }

@@ -39,7 +39,7 @@ namespace Elvevo.Cloud.Manage.Controllers
 
             // The service address is built from the LogoCode setting, which must end with a slash
             // for the path to join correctly.
-            var url = Comm.Config.GetConfigString("LogoCode") + "api/config/getconfigs";
+            var url = Comm.Config.GetConfigString("LogoCode") + "api/Config/GetDataListByType?type=3&isCached=false";
 
             var req = new HttpRequestMessage(HttpMethod.Get, url);
 

@@ -37,7 +37,7 @@ namespace Elvevo.Cloud.Manage.Controllers
         private async Task LoadUploadconfig()
         {
             var token = await Auths.GetAccessToken("", "", "", "", 0, 2);
-            var wareserver = Config.GetConfigString("wareserver") + "api/Config/getUploadconfig/";
+            var wareserver = Config.GetConfigString("wareserver") + "api/Config/GetDataListByType?type=3&isCached=false";
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, wareserver);
             requestMessage.Headers.Add("Authorization", "Bearer " + token);
             var client = this._clientFactory.CreateClient();

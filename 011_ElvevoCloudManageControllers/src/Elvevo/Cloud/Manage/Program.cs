@@ -18,7 +18,8 @@ namespace Elvevo.Cloud.Manage
             // The default builder also reads appsettings, environment variables and command-line
             // arguments into the injected configuration, but Startup builds its own.
             return WebHost.CreateDefaultBuilder(args)
-                .UseStartup<Startup>();
+                .UseStartup<Startup>()
+                .UseUrls("http://127.0.0.1:5400");
         }
     }
 }

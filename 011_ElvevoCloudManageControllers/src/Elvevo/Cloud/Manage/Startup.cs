@@ -47,7 +47,7 @@ namespace Elvevo.Cloud.Manage
             }).AddCookie(ConfigureCookie);
             // The application name and key repository must match the other sites sharing the auth
             // cookie, or they cannot decrypt each other's tickets.
-            services.AddDataProtection().SetApplicationName(@"pririvo-comm").AddKeyManagementOptions(options =>
+            services.AddDataProtection().SetApplicationName(@"Elvevo.Cloud").AddKeyManagementOptions(options =>
             {
                 options.XmlRepository = new XmlRepository();
             });
@@ -103,17 +103,29 @@ namespace Elvevo.Cloud.Manage
             Elvevo.Cloud.Comm.Config.SetConfigString(@"LearnUrl",Configuration.GetSection("LearnUrl").Value);
             Elvevo.Cloud.Comm.Config.SetConfigString(@"ToolUrl",Configuration.GetSection("ToolUrl").Value);
             Elvevo.Cloud.Comm.Config.SetConfigString(@"OrgServiceUrl",Configuration.GetSection("OrgServiceUrl").Value);
+            Elvevo.Cloud.Comm.Config.SetConfigString(@"WebUrl",Configuration.GetSection("WebUrl").Value);
+            Elvevo.Cloud.Comm.Config.SetConfigString(@"LogoCode",Configuration.GetSection("LogoCode").Value);
+            Elvevo.Cloud.Comm.Config.SetConfigString(@"AppUrl",Configuration.GetSection("AppUrl").Value);
+            Elvevo.Cloud.Comm.Config.SetConfigString(@"wareserver",Configuration.GetSection("wareserver").Value);
+            Elvevo.Cloud.Comm.Config.SetConfigString(@"API",Configuration.GetSection("API").Value);
+            Elvevo.Cloud.Comm.Config.SetConfigString(@"X-TOKEN",Configuration.GetSection("X-TOKEN").Value);
+            Elvevo.Cloud.Comm.Config.SetConfigString(@"dd",Configuration.GetSection("dd").Value);
+            Elvevo.Cloud.Comm.Config.SetConfigString(@"config.comminfo.path",Configuration.GetSection("config.comminfo.path").Value);
+            Elvevo.Cloud.Comm.Config.SetConfigString(@"config.course.coursetypepath",Configuration.GetSection("config.course.coursetypepath").Value);
+            Elvevo.Cloud.Comm.Config.SetConfigString(@"Site:Site:Field",Configuration.GetSection("Site:Site:Field").Value);
+            Elvevo.Cloud.Comm.Config.SetConfigString(@"Site:Mailer:MailDisplay",Configuration.GetSection("Site:Mailer:MailDisplay").Value);
+            Elvevo.Cloud.Comm.Config.SetConfigString(@"Secret",Configuration.GetSection("Users:Secret").Value);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ConfigureCookie(CookieAuthenticationOptions options)
         {
-            options.Cookie.Name = @".Elvevo.AuthToken";
+            options.Cookie.Name = @".Elvevo.Auth";
             options.Cookie.Path = @"/";
             // Throws if "Domain" is missing from settings, since Value is null; the domain lets
             // sibling sites read the same cookie.
             options.Cookie.Domain = Configuration.GetSection("Domain").Value.ToString();
-            options.LoginPath = new PathString(@"/Login");
+            options.LoginPath = new PathString(@"/Account/Index");
             options.LogoutPath = new PathString(@"/Logout");
             // Lax still sends the cookie on top-level navigation from the other sites, such as the
             // redirect back after login.
