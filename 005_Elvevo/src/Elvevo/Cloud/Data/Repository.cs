@@ -134,7 +134,7 @@ namespace Elvevo.Cloud.Data
                         var countExam = await context.Set<MC_ExamRecord>()
                                .Where(i => i.ExamId == examRecord.ExamId && i.UserId == userId)
                                .CountAsync();
-                        if (countExam + 1 < exam.JoinCount) empower.State = 1;
+                        if (countExam < exam.JoinCount) empower.State = 1;
                     }
 
                     if (examRecord.IsPass)
