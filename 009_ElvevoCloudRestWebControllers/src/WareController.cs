@@ -171,7 +171,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             if (categoryId != Guid.Empty)
                 parms.Add("categoryId", categoryId);
 
-            if (CurrentUser.RoleType == (int)RoleType.Manager)
+            if (CurrentUser.RoleType == (int)RoleType.Master)
             {
                 //  获Organiza下的所有子节点
                 List<MC_Organiza> childs = await __OrganizaCore.GetChildDataListByAllAsync(CurrentUser.CompanyId, CurrentUser.OrganizaId);
@@ -187,7 +187,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 }
                 childs = null;
             }
-            else if (CurrentUser.RoleType == (int)RoleType.General)
+            else if (CurrentUser.RoleType == (int)RoleType.Sales)
             {
                 parms.Add("UserId", CurrentUser.UserId);
             }
