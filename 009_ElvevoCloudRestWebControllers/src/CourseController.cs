@@ -83,8 +83,8 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 // record later.
                 courseModel.ExtenKey1 = tempGuid.ToString();
                 // The course record was created just above, so this value is set here in the
-                // response model (as RestMobile's twin does) and is not read back from storage.
-                courseModel.ExtenKey5 = CommHelper.SecondToDate(900);
+                // response model and is not read back from storage.
+                courseModel.ExtenKey5 = "2012-05-20 00:00:00";
             }
             // The chapters go back as a JSON string in the flag field, next to the course model,
             // rather than as a second model.

@@ -53,9 +53,9 @@ namespace Elvevo.Cloud.Data.Context
                 { "2", "Area", "Elvevo Cloud" }, { "2", "TermsFileName", "terms.html" }, { "2", "UserRegIsOpen", "1" },
                 { "2", "ApiServerUrl_Dashboard", "http://127.0.0.1:5300/Home/Index" }, { "2", "mzdmServerScheme", "http" }, { "2", "kvudsKey", "127.0.0.1" },
                 { "2", "homeUploadUrl", "http://127.0.0.1:5300/Upload/UploadFile" },
-                { "3", "FileSave_ServerPath", "data/uploads/console" }, { "3", "FileSave_Url", "/uploads/console" },
-                { "3", "BookImages", "data/uploads/book" }, { "3", "VideoPath", "data/uploads/video" }, { "3", "WareImages", "data/uploads/ware" },
-                { "3", "FilePath", "/uploads" }, { "3", "WareServeraddress", "data/wares" },
+                { "3", "FileSave_ServerPath", "../data/uploads/console" }, { "3", "FileSave_Url", "/uploads/console" },
+                { "3", "BookImages", "../data/uploads/book" }, { "3", "VideoPath", "/uploads/book" }, { "3", "WareImages", "../data/uploads/ware" },
+                { "3", "FilePath", "/uploads/ware" }, { "3", "WareServeraddress", "../data/wares" },
                 { "3", "clientId", "elvevo-manage" }, { "3", "clientSecret", "elvevo-manage-secret" } };
             for (int i = 0; i < configs.GetLength(0); i++)
             {
