@@ -40,7 +40,7 @@ namespace Elvevo.Cloud.Tests
         }
 
         /// <summary>A course with two chapters (posted out of order), each holding one chapter-ware of one ware.</summary>
-        private static async Task<(string course, JArray chapters)> NewCourse(HttpClient admin, string name, int limitType = 1)
+        internal static async Task<(string course, JArray chapters)> NewCourse(HttpClient admin, string name, int limitType = 1)
         {
             var course = (string)(await Post(admin, "/api/Course/SynchrDataByModel", new { Name = name, Duration = 100, Password = 1234, LimitType = limitType, EndNum = 30 }))["Flag"];
             Assert.Equal(200, (int)(await Post(admin, "/api/Chapter/SynchrDataByModel", new { Name = "C2", Sort = 2, CourseId = course }))["Code"]);
