@@ -1,0 +1,57 @@
+using System;
+using System.Data;
+using Xunit;
+using Elvevo.Cloud.Comm;
+
+namespace Elvevo.Cloud.Tests
+{
+    /// <summary>
+    /// J22: Comm's helpers as their callers use them.
+    /// </summary>
+    public class CommTests
+    {
+        public class Row
+        {
+            public string CreateDate { get; set; }
+            public string Name { get; set; }
+            public int Count { get; set; }
+        }
+
+        [Fact]
+        public void ConvertToModel_DateColumnsBecomeStrings_DbNullIsSkipped_NullTableGivesNull()
+        {
+            Assert.Null(ModelConvertHelper<Row>.ConvertToModel(null));
+            var table = new DataTable();
+            table.Columns.Add("CreateDate", typeof(DateTime));
+            table.Columns.Add("Name", typeof(string));
+            table.Columns.Add("Count", typeof(int));
+            var date = new DateTime(2020, 5, 1, 8, 30, 0);
+            table.Rows.Add(date, "a", 3);
+            table.Rows.Add(DBNull.Value, DBNull.Value, 4);
+            var rows = ModelConvertHelper<Row>.ConvertToModel(table);
+            Assert.Equal(date.ToString(), rows[0].CreateDate);
+            Assert.Equal(("a", 3), (rows[0].Name, rows[0].Count));
+            Assert.Null(rows[1].CreateDate);
+            Assert.Null(rows[1].Name);
+        }
+
+        [Fact]
+        public void Log_AppendsToTheDaysErrorFile_FileHelper_CopiesAndChecks()
+        {
+            var marker = Guid.NewGuid().ToString("N");
+            Log.WriteLogByError(marker, new InvalidOperationException("boom"));
+            var folder = AppDomain.CurrentDomain.BaseDirectory + "Log/" + DateTime.Now.ToString("yyyyMMdd");
+            var file = folder + "/Error" + DateTime.Now.Year + DateTime.Now.Month + DateTime.Now.Day + ".txt";
+            Assert.Contains(marker, System.IO.File.ReadAllText(file));
+            Assert.Contains("boom", System.IO.File.ReadAllText(file));
+
+            var copy = file + ".copy";
+            Assert.True(FileHelper.CopyFile(file, copy));
+            Assert.True(FileHelper.IsFileExists(copy));
+            Assert.False(FileHelper.CopyFile(file + ".missing", copy));
+            Assert.False(FileHelper.IsFileExists(""));
+            Assert.True(FileHelper.IsDirectoryExists(folder));
+            System.IO.File.Delete(copy);
+        }
+    }
+}
