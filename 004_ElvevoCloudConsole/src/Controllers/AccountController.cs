@@ -174,7 +174,7 @@ namespace Elvevo.Cloud.Console.Controllers
             request.Headers.Add(GlobalVars.TokenName,
                 string.Concat(GlobalVars.TokenExtension, token)
                 );
-            request.Headers.Add("X-Real-IP", clientIP);
+            request.Headers.Add("X-Forwarded-For", clientIP);
             var client = _clientFactory.CreateClient();
             var response = await client.SendAsync(request);
             if (!response.IsSuccessStatusCode)
