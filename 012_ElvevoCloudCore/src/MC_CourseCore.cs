@@ -74,15 +74,23 @@ namespace Elvevo.Cloud.Core
         }
 
         /// <summary>
+        /// 授予学员本人或其组织的课程授权
+        /// </summary>
+        private static IQueryable<MC_CourseEmpower> Grants(Elvevo_Cloud_BaseContext context, Guid userId, Guid organizaId)
+        {
+            return context.MC_CourseEmpower.Where(e => !e.IsDelete && (e.ObjectId == userId || e.ObjectId == organizaId));
+        }
+
+        /// <summary>
         /// 学员课程：keyWord 名称；state/LearnState 记录状态；IsEnd 已过期（LimitType 2 截止日、3 开始学习后 EndNum 天）
         /// </summary>
         public async Task<(List<MC_Course>, int)> GetDataListByUserPageAsync(Guid companyId, Guid userId, Guid organizaId, Dictionary<string, object> param, int pageSize, int pageIndex)
         {
             using (var context = new Elvevo_Cloud_BaseContext())
             {
+                var grants = Grants(context, userId, organizaId);
                 var query = from c in context.MC_Course
-                            where c.CompanyId == companyId && !c.IsDelete
-                                && context.MC_CourseEmpower.Any(e => e.CourseId == c.CourseId && !e.IsDelete && (e.ObjectId == userId || e.ObjectId == organizaId))
+                            where c.CompanyId == companyId && !c.IsDelete && grants.Any(e => e.CourseId == c.CourseId)
                             join r in context.MC_CourseRecord.Where(r => r.UserId == userId && !r.IsDelete) on c.CourseId equals r.CourseId into rs
                             from r in rs.DefaultIfEmpty()
                             select new { c, r };
@@ -112,10 +120,10 @@ namespace Elvevo.Cloud.Core
 
         public async Task<MC_Course> GetDataByUserAsync(Guid courseId, Guid companyId, Guid userId, Guid organizaId, bool isPreview)
         {
+            var course = await GetDataAsync(companyId, courseId);
             using (var context = new Elvevo_Cloud_BaseContext())
             {
-                var course = await context.MC_Course.FirstOrDefaultAsync(c => c.CourseId == courseId && c.CompanyId == companyId && !c.IsDelete);
-                if (course == null || (!isPreview && !await context.MC_CourseEmpower.AnyAsync(e => e.CourseId == courseId && !e.IsDelete && (e.ObjectId == userId || e.ObjectId == organizaId))))
+                if (course == null || (!isPreview && !await Grants(context, userId, organizaId).AnyAsync(e => e.CourseId == courseId)))
                     return null;
                 var record = await context.MC_CourseRecord.Where(r => r.CourseId == courseId && r.UserId == userId && !r.IsDelete).OrderBy(r => r.CreateTime).FirstOrDefaultAsync();
                 if (record != null)

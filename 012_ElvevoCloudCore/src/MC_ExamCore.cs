@@ -99,10 +99,10 @@ namespace Elvevo.Cloud.Core
 
         public async Task<MC_Exam> GetDataByUserAsync(Guid examId, Guid companyId, Guid userId, Guid organizaId, bool isPreview)
         {
+            if (isPreview)
+                return await GetDataAsync(companyId, examId);
             using (var context = new Elvevo_Cloud_BaseContext())
             {
-                if (isPreview)
-                    return await context.MC_Exam.FirstOrDefaultAsync(e => e.ExamId == examId && e.CompanyId == companyId && !e.IsDelete);
                 var granted = await GrantedQuery(context, companyId, userId, organizaId).FirstOrDefaultAsync(x => x.Exam.ExamId == examId);
                 return granted != null && granted.State < 3 ? granted.Exam : null;
             }
