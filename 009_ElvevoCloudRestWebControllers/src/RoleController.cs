@@ -89,6 +89,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 if (item.RoleMenuId == Guid.Empty)
                 {
                     item.RoleMenuId = Guid.NewGuid();
+                    item.CreateUserId = CurrentUser.UserId;
                 }
                 else if (!existingIds.Contains(item.RoleMenuId))
                 {

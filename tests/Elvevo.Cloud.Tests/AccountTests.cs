@@ -128,10 +128,12 @@ namespace Elvevo.Cloud.Tests
             var menus = (await Get(admin, "/api/Menu/GetDataListByAll"))["JsonValue"];
             var roleId = Guid.NewGuid();
             var links = Newtonsoft.Json.JsonConvert.SerializeObject(new[] { new { MenuId = (string)menus[0]["MenuId"] }, new { MenuId = (string)menus[1]["MenuId"] } });
-            Assert.Equal(200, (int)(await Post(admin, "/api/Role/SynchrDataByModel", new { RoleId = Guid.Empty, Name = "Editors", Type = 3, ExtenKey1 = links }))["Code"]);
+            var sales = await fx.ClientAs(Guid.NewGuid(), 3);
+            Assert.Equal(200, (int)(await Post(sales, "/api/Role/SynchrDataByModel", new { RoleId = Guid.Empty, Name = "Editors", Type = 3, ExtenKey1 = links }))["Code"]);
             var role = (await Get(admin, "/api/Role/GetDataListByAll?keyWord=Editors"))["JsonValue"].Single();
             Assert.DoesNotContain((await Get(admin, "/api/Role/GetDataListByTypeAll"))["JsonValue"], r => (int)r["Type"] == 4);
             Assert.Equal("2", (string)(await Get(admin, "/api/RoleMenu/GetDataListByAll?roleId=" + role["RoleId"]))["Flag"]);
+            Assert.Equal("2", (string)(await Get(sales, "/api/RoleMenu/GetDataListByAll?roleId=" + role["RoleId"]))["Flag"]);
             var editor = await fx.ClientAs(Guid.NewGuid(), 3, null, Guid.Parse((string)role["RoleId"]));
             Assert.Equal(2, (await Get(editor, "/api/RoleMenu/GetMenuByRole"))["JsonValue"].Count());
             Assert.Equal(16, (await Get(admin, "/api/RoleMenu/GetMenuByRole"))["JsonValue"].Count());
