@@ -136,7 +136,7 @@ namespace Elvevo.Cloud.Console.Tests
             }
             var url = (string)(await Upload("photo.PNG"))["flag"];
             Assert.StartsWith("/uploads/console/", url);
-            Assert.Equal(png, File.ReadAllBytes("../data" + url));
+            Assert.Equal(png, File.ReadAllBytes("wwwroot" + url));
             Assert.Equal(211, (int)(await Upload("notes.txt"))["code"]);
         }
     }
