@@ -40,14 +40,15 @@ namespace Elvevo.Cloud.Comm
                 {
                     sheet = workbook.GetSheetAt(0);
                 }
-                // Row 0 is taken as the header row; every header cell must hold text, or
-                // StringCellValue throws and the whole read returns null.
+                // Row 0 is taken as the header row; every header cell present must hold text, or
+                // StringCellValue throws and the whole read returns null. A missing header cell
+                // gets a default column name.
                 IRow firstRow = sheet.GetRow(0);
                 int cellCount = firstRow.LastCellNum; //一行最后一个cell的编号 即总的列数
 
                 for (int j = firstRow.FirstCellNum; j < cellCount; j++)
                 {
-                    data.Columns.Add(firstRow.Cells[j].StringCellValue);
+                    data.Columns.Add(firstRow.GetCell(j)?.StringCellValue);
                 }
                 // Data starts one row after the first row; rows that do not exist in the sheet are
                 // skipped, not added as blanks.
@@ -58,9 +59,9 @@ namespace Elvevo.Cloud.Comm
                         continue;
                     DataRow dataRow = data.NewRow();
                     int icolIndex = 0;
-                    // icolIndex starts at 0 whatever FirstCellNum is, so a row starting at column
-                    // 2 fills table columns 0, 1, ... shifted left.
-                    for (int j = row.FirstCellNum, colsSize = row.LastCellNum; j < colsSize; j++, icolIndex++)
+                    // Cells are read over the header's columns, so each value lands under its own
+                    // header; cells outside them are not read.
+                    for (int j = firstRow.FirstCellNum, colsSize = cellCount; j < colsSize; j++, icolIndex++)
                     {
                         ICell cell = row.GetCell(j);
                         if (cell != null)

@@ -28,7 +28,7 @@ namespace Elvevo.Cloud.Comm
 
             Random ran = new Random(DateTime.Now.Millisecond);
             //实例化一个Smtp客户端
-            System.Net.Mail.SmtpClient smtp = new System.Net.Mail.SmtpClient(server);
+            using System.Net.Mail.SmtpClient smtp = new System.Net.Mail.SmtpClient(server);
             //使用Ssl安全验证
             smtp.EnableSsl = true;
 
@@ -39,12 +39,12 @@ namespace Elvevo.Cloud.Comm
 
             // The subject is also used as the display name of both sender and receiver.
             System.Net.Mail.MailAddress from = new System.Net.Mail.MailAddress(userName, subject, System.Text.Encoding.UTF8);
-            System.Net.Mail.MailMessage mailMsg = new System.Net.Mail.MailMessage();
+            using System.Net.Mail.MailMessage mailMsg = new System.Net.Mail.MailMessage();
             mailMsg.From = from;
             foreach (string to in receive.Split(';', StringSplitOptions.RemoveEmptyEntries))
                 mailMsg.To.Add(new System.Net.Mail.MailAddress(to, subject, System.Text.Encoding.UTF8));
             //设定邮件的正文和标题
-            System.Net.Mail.MailMessage message = new System.Net.Mail.MailMessage();
+            using System.Net.Mail.MailMessage message = new System.Net.Mail.MailMessage();
             message.Subject = subject;
             message.Body = body;
 

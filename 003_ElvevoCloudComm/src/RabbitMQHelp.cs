@@ -20,9 +20,9 @@ namespace Elvevo.Cloud.Comm
 		/// </summary>
 		private static IBusControl Bus(Action<IRabbitMqBusFactoryConfigurator, IRabbitMqHost> action = null)
 		{
-			// The bus is created only once, so only the first call's action configures endpoints;
-			// actions passed on later calls are ignored.
-			if (BusControl == null)
+			// The bus is created on first use; a call with an action (a receive) creates a bus of
+			// its own, so its endpoint is configured even when a bus already exists.
+			if (BusControl == null || action != null)
 			{
 				BusControl = MassTransit.Bus.Factory.CreateUsingRabbitMq(sbc =>
 				{

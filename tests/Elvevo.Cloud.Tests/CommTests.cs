@@ -36,6 +36,29 @@ namespace Elvevo.Cloud.Tests
         }
 
         [Fact]
+        public void ExcelToDataTable_ValuesLandUnderTheirHeaders()
+        {
+            // Headers in B and D with C empty; the first row also fills E, the second starts at D.
+            var book = new NPOI.XSSF.UserModel.XSSFWorkbook();
+            var sheet = book.CreateSheet("s");
+            var head = sheet.CreateRow(0);
+            head.CreateCell(1).SetCellValue("ID");
+            head.CreateCell(3).SetCellValue("Name");
+            var first = sheet.CreateRow(1);
+            first.CreateCell(1).SetCellValue(1);
+            first.CreateCell(3).SetCellValue("a");
+            first.CreateCell(4).SetCellValue("extra");
+            sheet.CreateRow(2).CreateCell(3).SetCellValue("b");
+            var file = new System.IO.MemoryStream();
+            book.Write(file, true);
+            file.Position = 0;
+            var table = ExcelHelper.ExcelToDataTable(file, null);
+            Assert.Equal(3, table.Columns.Count);
+            Assert.Equal(("1", "a"), (table.Rows[0]["ID"].ToString(), table.Rows[0]["Name"].ToString()));
+            Assert.Equal("b", table.Rows[1]["Name"]);
+        }
+
+        [Fact]
         public void Log_AppendsToTheDaysErrorFile_FileHelper_CopiesAndChecks()
         {
             var marker = Guid.NewGuid().ToString("N");
