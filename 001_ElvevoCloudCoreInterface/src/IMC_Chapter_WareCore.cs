@@ -6,7 +6,7 @@ namespace Elvevo.Cloud.Core.Interface
 {
     /// <summary>
     /// Links chapters to courseware. Paging and full listing are both scoped to one chapter inside
-    /// one company. Deletion takes only the link ids, not the chapter or the courseware ids.
+    /// one company. Deletion takes the company and the link ids, not the chapter or the courseware ids.
     /// </summary>
     public interface IMC_Chapter_WareCore
     {
@@ -36,7 +36,8 @@ namespace Elvevo.Cloud.Core.Interface
         /// <summary>
         /// 根据ID数组删除章节课件关系数据
         /// </summary>
+        /// <param name="companyId">公司Id，只删除该公司的数据</param>
         /// <param name="ids">Id集合</param>
-        Task<int> DeleteDataAsync(Guid[] ids);
+        Task<int> DeleteDataAsync(Guid companyId, Guid[] ids);
     }
 }

@@ -7,7 +7,7 @@ namespace Elvevo.Cloud.Core.Interface
 {
     public interface IMC_CourseCommentCore
     {
-        Task<int> DeleteDataAsync(Guid[] ids);
+        Task<int> DeleteDataAsync(Guid userId, Guid[] ids);
 
         /// <summary>
         /// Returns one page of the company's comments on the course, plus the total across all

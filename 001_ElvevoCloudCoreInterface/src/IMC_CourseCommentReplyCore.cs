@@ -7,7 +7,7 @@ namespace Elvevo.Cloud.Core.Interface
 {
     public interface IMC_CourseCommentReplyCore
     {
-        Task<int> DeleteDataAsync(Guid[] ids);
+        Task<int> DeleteDataAsync(Guid userId, Guid[] ids);
 
         /// <summary>
         /// Replies are scoped by comment id alone, with no company id; total counts all matching

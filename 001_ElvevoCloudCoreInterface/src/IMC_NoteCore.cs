@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 namespace Elvevo.Cloud.Core.Interface
 {
     /// <summary>
-    /// Notes are listed only per user within a company. Deletion takes only note ids.
+    /// Notes are listed only per user within a company. Deletion takes the user and removes only that user's notes.
     /// </summary>
     public interface IMC_NoteCore
     {
@@ -22,6 +22,6 @@ namespace Elvevo.Cloud.Core.Interface
         /// <summary>
         /// 根据ID数组删除备注数据
         /// </summary>
-        Task<int> DeleteDataAsync(Guid[] ids);
+        Task<int> DeleteDataAsync(Guid userId, Guid[] ids);
     }
 }

@@ -34,7 +34,8 @@ namespace Elvevo.Cloud.Core.Interface
         /// <summary>
         /// 根据ID数组删除通知管理数据
         /// </summary>
+        /// <param name="companyId">公司Id，只删除该公司的数据</param>
         /// <param name="ids">Id集合</param>
-        Task<int> DeleteDataAsync(Guid[] ids);
+        Task<int> DeleteDataAsync(Guid companyId, Guid[] ids);
     }
 }

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 namespace Elvevo.Cloud.Core.Interface
 {
     /// <summary>
-    /// Exam strategies are paged per exam inside one company. Deletion goes by strategy id only.
+    /// Exam strategies are paged per exam inside one company. Deletion goes by strategy id within the company.
     /// </summary>
     public interface IMC_StrategyCore
     {
@@ -28,7 +28,8 @@ namespace Elvevo.Cloud.Core.Interface
         /// <summary>
         /// 根据ID数组删除考试策略数据
         /// </summary>
+        /// <param name="companyId">公司Id，只删除该公司的数据</param>
         /// <param name="ids">Id集合</param>
-        Task<int> DeleteDataAsync(Guid[] ids);
+        Task<int> DeleteDataAsync(Guid companyId, Guid[] ids);
     }
 }

@@ -39,7 +39,7 @@ namespace Elvevo.Cloud.Core.Interface
         /// <summary>
         /// 根据ID数组删除用户数据
         /// </summary>
-        Task<int> DeleteDataAsync(Guid[] ids);
+        Task<int> DeleteDataAsync(Guid companyId, Guid[] ids);
 
         /// <summary>
         /// 根据邮箱和密码获取用户

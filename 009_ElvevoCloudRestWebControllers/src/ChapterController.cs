@@ -36,8 +36,8 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             if (model.ChapterId == Guid.Empty)
             {
                 model.ChapterId = Guid.NewGuid();
-                model.CompanyId =CurrentUser.CompanyId;
             }
+            model.CompanyId =CurrentUser.CompanyId;
             int rdm = await _IChapterCore.SynchrDataAsync(new List<MC_Chapter> { model });
             if (rdm <= 0) return new Result(ResultCode.OperateDataFailHave, "");
 
@@ -55,7 +55,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             Guid[] ids = Utils.ConvertToGuids(strIds.Split(','));
             if (ids == null || ids.Length == 0) return new Result(ResultCode.Frequently, "");
 
-            int rdm = await _IChapterCore.DeleteDataAsync(ids);
+            int rdm = await _IChapterCore.DeleteDataAsync(CurrentUser.CompanyId, ids);
             if (rdm <= 0) return new Result(ResultCode.OperateDataFailHave, "");
             return new Result(ResultCode.Success, "");
         }

@@ -32,6 +32,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
         /// <returns></returns>
         [HttpPost]
         [Route("SynchrDataByModel")]
+        [ManageVerify]
         public async Task<Result> SynchrDataByModel(MC_Chapter_Ware model)
         {
             if (model == null || string.IsNullOrEmpty(model.Name) || model.CourseId == Guid.Empty || model.ChapterId == Guid.Empty || model.WareId == Guid.Empty)
@@ -41,8 +42,8 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             if (model.ChapterWareId == Guid.Empty)
             {
                 model.ChapterWareId = Guid.NewGuid();
-                model.CompanyId = this.CurrentUser.CompanyId;
             }
+            model.CompanyId = this.CurrentUser.CompanyId;
 
             var num = await _Chapter_WareCore.SynchrDataAsync(new List<MC_Chapter_Ware>() { model });
             if (num <= 0)
@@ -60,6 +61,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
         /// <returns></returns>
         [HttpPost]
         [Route("SynchrDataByList")]
+        [ManageVerify]
         public async Task<Result> SynchrDataByList(List<MC_Chapter_Ware> list)
         {
             if (list == null || list.Count <= 0)
@@ -76,8 +78,8 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 if (model.ChapterWareId == Guid.Empty)
                 {
                     model.ChapterWareId = Guid.NewGuid();
-                    model.CompanyId = this.CurrentUser.CompanyId;
                 }
+                model.CompanyId = this.CurrentUser.CompanyId;
                 sList.Add(model);
             }
             var num = await _Chapter_WareCore.SynchrDataAsync(sList);
@@ -95,6 +97,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
         /// <param name="strIds"></param>
         /// <returns></returns>
         [Route("DeleteDataById")]
+        [ManageVerify]
         public async Task<Result> DeleteDataById(string strIds)
         {
             if (string.IsNullOrEmpty(strIds))
@@ -108,7 +111,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 return new Result(209);
             }
 
-            var num = await _Chapter_WareCore.DeleteDataAsync(ids);
+            var num = await _Chapter_WareCore.DeleteDataAsync(this.CurrentUser.CompanyId, ids);
             if (num <= 0)
             {
                 return new Result(211);

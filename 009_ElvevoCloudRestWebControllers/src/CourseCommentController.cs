@@ -36,9 +36,9 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             if (model.CourseCommentId == Guid.Empty)
             {
                 model.CourseCommentId = Guid.NewGuid();
-                model.CompanyId = CurrentUser.CompanyId;
-                model.UserId = CurrentUser.UserId;
             }
+            model.CompanyId = CurrentUser.CompanyId;
+            model.UserId = CurrentUser.UserId;
 
             int count = await _CourseCommentCore.SynchrDataAsync(new List<MC_CourseComment>() { model });
 
@@ -59,7 +59,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             if (ids == null || ids.Length == 0)
                 return new Result(ResultCode.InvalidParameter, "", null, "", false);
 
-            int count =await _CourseCommentCore.DeleteDataAsync(ids);
+            int count =await _CourseCommentCore.DeleteDataAsync(CurrentUser.UserId, ids);
 
             if (count <= 0)
                 return new Result(ResultCode.UnknownError, "", null, "", false);

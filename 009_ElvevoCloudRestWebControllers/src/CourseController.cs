@@ -84,7 +84,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 courseModel.ExtenKey1 = tempGuid.ToString();
                 // The course record was created just above, so this value is set here in the
                 // response model and is not read back from storage.
-                courseModel.ExtenKey5 = "2012-05-20 00:00:00";
+                courseModel.ExtenKey5 = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             }
             // The chapters go back as a JSON string in the flag field, next to the course model,
             // rather than as a second model.

@@ -71,9 +71,8 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 {
                     // Only a paper whose ExtenKey3 reads "sj" (any case) keeps its solutions for
                     // the candidate. Every other paper has answers blanked below before
-                    // serialization. A null ExtenKey3 throws here rather than counting as a
-                    // non-"sj" paper.
-                    var xo = k.ExtenKey3.ToLower().Equals("sj");
+                    // serialization. A null ExtenKey3 counts as a non-"sj" paper.
+                    var xo = string.Equals(k.ExtenKey3, "sj", StringComparison.OrdinalIgnoreCase);
                     foreach (var mC_Question in ad)
                     {
                         if (!xo)
@@ -93,11 +92,11 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                         }
                         else
                         {
-                            if (mC_Question.Type > 3)
+                            if (mC_Question.Type > 3 && mC_Question.Type != (int)QuestionType.UsedEssays)
                             {
-                                // On "sj" papers, questions of type above 3 get their Solution
-                                // filled from the cleaned Items. So for these types Items is the
-                                // field that holds the answer text.
+                                // On "sj" papers, fill-in questions (type 4) get their Solution
+                                // filled from the cleaned Items. So for them Items is the field
+                                // that holds the answer text; essays keep their own Solution.
                                 mC_Question.Solution = Utils.ClearPP(mC_Question.Items);
                             }
                         }
@@ -225,12 +224,12 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             {
                 if (ad.Count > 0)
                 {
-                    var xo = k.ExtenKey3.ToLower().Equals("sj");
+                    var xo = string.Equals(k.ExtenKey3, "sj", StringComparison.OrdinalIgnoreCase);
                     foreach (var mC_Question in ad)
                     {
                         // Managers always see solutions. Unlike the candidate path, nothing is
                         // blanked here, whatever the paper type.
-                        if (mC_Question.Type > 3)
+                        if (mC_Question.Type > 3 && mC_Question.Type != (int)QuestionType.UsedEssays)
                         {
                             mC_Question.Solution = Utils.ClearPP(mC_Question.Items);
                         }

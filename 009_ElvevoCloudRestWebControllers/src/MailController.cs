@@ -47,11 +47,11 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                         // still passed to the sender.
                         if (conf.Count > 0)
                         {
-                            // A missing key makes FirstOrDefault return null, so reading
-                            // ConfigValue throws here instead of returning a result code.
-                            MailSet[0] = conf.Where(p => p.ConfigKey.Equals("OfficialMail")).FirstOrDefault().ConfigValue;
-                            MailSet[1] = conf.Where(p => p.ConfigKey.Equals("TicketNo")).FirstOrDefault().ConfigValue;
-                            MailSet[2] = conf.Where(p => p.ConfigKey.Equals("POP3Config")).FirstOrDefault().ConfigValue;
+                            // A missing key leaves its setting null, so the sender refuses and
+                            // the action answers 211.
+                            MailSet[0] = conf.Where(p => p.ConfigKey.Equals("OfficialMail")).FirstOrDefault()?.ConfigValue;
+                            MailSet[1] = conf.Where(p => p.ConfigKey.Equals("TicketNo")).FirstOrDefault()?.ConfigValue;
+                            MailSet[2] = conf.Where(p => p.ConfigKey.Equals("POP3Config")).FirstOrDefault()?.ConfigValue;
                         }
                         // The array order (OfficialMail, TicketNo, POP3Config) is positional and
                         // must match what MailHelp.SendAsync expects.

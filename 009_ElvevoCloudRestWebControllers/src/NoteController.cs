@@ -48,9 +48,9 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             if (model.NoteId == Guid.Empty)
             {
                 model.NoteId = Guid.NewGuid();
-                model.CompanyId = CurrentUser.CompanyId;
-                model.UserId = CurrentUser.UserId;
             }
+            model.CompanyId = CurrentUser.CompanyId;
+            model.UserId = CurrentUser.UserId;
             var num = await _NoteCore.SynchrDataAsync(new List<MC_Note> {
                 model
             });
@@ -74,7 +74,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             Guid[] ids = Utils.ConvertToGuids(strIds.Split(','));
             if (ids == null || ids.Length == 0)
                 return new Result(209, "", null, "", false);
-            var num = await _NoteCore.DeleteDataAsync(ids);
+            var num = await _NoteCore.DeleteDataAsync(CurrentUser.UserId, ids);
             if (num <= 0)
                 return new Result(211, "", null, "", false);
 

@@ -49,7 +49,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
 
             #region 逻辑处理
             var model = await _NotefyCore.GetDataAsync(notifyId);
-            if (model == null)
+            if (model == null || model.CompanyId != CurrentUser.CompanyId)
             {
                 return new Result(ResultCode.Failure);
             }
@@ -124,10 +124,10 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             if (model.NotifyId == Guid.Empty)
             {
                 model.NotifyId = System.Guid.NewGuid();
-                model.CompanyId = CurrentUser.CompanyId;
                 model.CreateUserId = CurrentUser.UserId;
                 model.OrganizaId = CurrentUser.OrganizaId;
             }
+            model.CompanyId = CurrentUser.CompanyId;
             #endregion
 
             #region 逻辑处理
@@ -160,7 +160,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 return new Result(ResultCode.ParameterException);
             }
 
-            var res = await _NotefyCore.DeleteDataAsync(guids);
+            var res = await _NotefyCore.DeleteDataAsync(CurrentUser.CompanyId, guids);
             if (res <= 0)
             {
                 return new Result(ResultCode.Failure);

@@ -126,6 +126,8 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             {
                 return new Result(ResEnmu.Param_Err);
             }
+            var roles = await _RoleCore.GetDataListByAllAsync(CurrentUser.CompanyId, new Dictionary<string, object>());
+            ids = ids.Where(id => roles != null && roles.Any(r => r.RoleId == id)).ToArray();
             var iret = await _RoleCore.DeleteDataAsync(ids);
             if (iret <= 0)
             {

@@ -46,8 +46,8 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 if (model.StrategyId == Guid.Empty)
                 {
                     model.StrategyId = Guid.NewGuid();
-                    model.CompanyId = this.CurrentUser.CompanyId;
                 }
+                model.CompanyId = this.CurrentUser.CompanyId;
                 var intResult = await this.StrategyCore.SynchrDataAsync(new List<MC_Strategy>() { model });
                 if (intResult > 0)
                     return new Result(SetUserCode.SYS_CODE_SUCCESS, null, null, model.ExamId.ToString());
@@ -80,8 +80,8 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                         if (model.StrategyId == Guid.Empty)
                         {
                             model.StrategyId = Guid.NewGuid();
-                            model.CompanyId = this.CurrentUser.CompanyId;
                         }
+                        model.CompanyId = this.CurrentUser.CompanyId;
                         listData.Add(model);
                     }
                 }
@@ -135,7 +135,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             var idArray = Utils.ConvertToGuids(strIds.Split(','));
             if (idArray == null || idArray.Length == 0)
                 return new Result(SetUserCode.SYS_CODE_INCOMPLETE);
-            var result = await this.StrategyCore.DeleteDataAsync(idArray);
+            var result = await this.StrategyCore.DeleteDataAsync(this.CurrentUser.CompanyId, idArray);
             if (result > 0)
                 return new Result(SetUserCode.SYS_CODE_SUCCESS);
             return new Result(SetUserCode.SYS_CODE_FAILED);

@@ -117,8 +117,9 @@ namespace Elvevo.Cloud.RestWeb.Controllers
         /// <param name="email">账号</param>
         /// <param name="pwd">密码</param>
         /// <returns></returns>
+        [HttpPost]
         [Route("GetUserByLogin")]
-        public async Task<Result> GetUserByLogin(string email, string pwd)
+        public async Task<Result> GetUserByLogin([FromForm] string email, [FromForm] string pwd)
         {
             if (string.IsNullOrEmpty(email) || string.IsNullOrEmpty(pwd))
             {
@@ -139,7 +140,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
         }
 
         /// <summary>
-        /// 添加用户
+        /// 添加用户（注册），只接受站点的服务令牌（RoleType 0）
         /// </summary>
         /// <param name="email"></param>
         /// <param name="pwd"></param>
@@ -148,9 +149,14 @@ namespace Elvevo.Cloud.RestWeb.Controllers
         /// <param name="roleId"></param>
         /// <param name="organizaId"></param>
         /// <returns></returns>
+        [HttpPost]
         [Route("RegisterByUser")]
-        public async Task<Result> RegisterByUser(string email, string pwd, string fullName, Guid companyId, Guid roleId, Guid organizaId)
+        public async Task<Result> RegisterByUser([FromForm] string email, [FromForm] string pwd, string fullName, Guid companyId, Guid roleId, Guid organizaId)
         {
+            if (CurrentUser.RoleType != 0)
+            {
+                return new Result(214, "");
+            }
             if (string.IsNullOrEmpty(email) || string.IsNullOrEmpty(pwd) 
                 || string.IsNullOrEmpty(fullName) || companyId == Guid.Empty 
                 || roleId == Guid.Empty || organizaId == Guid.Empty)
@@ -253,9 +259,9 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             if (model.UserId == Guid.Empty)
             {
                 model.UserId = Guid.NewGuid();
-                model.CompanyId = CurrentUser.CompanyId;
                 model.CreateUserId = CurrentUser.UserId;
             }
+            model.CompanyId = CurrentUser.CompanyId;
 
             var result = await _userCore.SynchrDataAsync(new List<MC_User>() { model });
 
@@ -263,7 +269,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             {
                 return new Result((int)ResultCode.InvalidParameters, "");
             }
-            if (result <= 0 && result == -999999)
+            if (result <= 0)
             {
                 return new Result((int)ResultCode.SynchrDataFailed, "");
             }
@@ -319,7 +325,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             {
                 return new Result((int)ResultCode.InvalidParameters, "");
             }
-            if (result <= 0 && result == -999999)
+            if (result <= 0)
             {
                 return new Result((int)ResultCode.SynchrDataFailed, "");
             }
@@ -381,7 +387,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 return new Result((int)ResultCode.SussessExeAction, "");
             }
 
-            var result = await _userCore.DeleteDataAsync(model.ToArray());
+            var result = await _userCore.DeleteDataAsync(CurrentUser.CompanyId, model.ToArray());
             if (result <= 0)
             {
                 return new Result((int)ResultCode.SynchrDataFailed, "");

@@ -72,10 +72,10 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             if (model.WareId == Guid.Empty)
             {
                 model.WareId = Guid.NewGuid();
-                model.CompanyId = CurrentUser.CompanyId;
                 model.CreateUserId = CurrentUser.UserId;
                 model.OrganizaId = CurrentUser.OrganizaId;
             }
+            model.CompanyId = CurrentUser.CompanyId;
 
             int count = await __WareCore.SynchrDataAsync(new List<MC_Ware>() { model });
             if (count <= 0)
@@ -97,7 +97,9 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             if (model == null || string.IsNullOrEmpty(model.ExtenKey1) || model.CategoryId == Guid.Empty)
                 return new Result((int)EnumCodeResult.EnterEmpty, "", null, "");
 
-            List<BatchWareEntity> _list = JsonConvert.DeserializeObject<List<BatchWareEntity>>(model.ExtenKey1);
+            List<BatchWareEntity> _list;
+            try { _list = JsonConvert.DeserializeObject<List<BatchWareEntity>>(model.ExtenKey1); }
+            catch (JsonException) { return new Result((int)EnumCodeResult.EnterEmpty, "", null, ""); }
             if (_list == null || _list.Count <= 0)
                 return new Result((int)EnumCodeResult.EnterEmpty, "", null, "");
 
@@ -145,7 +147,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             if (ids == null || ids.Length == 0)
                 return new Result((int)EnumCodeResult.EnterEmpty, "", null, "");
 
-            int count = await __WareCore.DeleteDataAsync(ids);
+            int count = await __WareCore.DeleteDataAsync(CurrentUser.CompanyId, ids);
             if (count <= 0)
                 return new Result((int)EnumCodeResult.SynchrDataWrong, "", null, "");
 

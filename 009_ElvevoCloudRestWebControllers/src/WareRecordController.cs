@@ -66,9 +66,9 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             if (model.WareRecordId == Guid.Empty)
             {
                 model.WareRecordId = Guid.NewGuid();
-                model.CompanyId = CurrentUser.CompanyId;
-                model.UserId = CurrentUser.UserId;
             }
+            model.CompanyId = CurrentUser.CompanyId;
+            model.UserId = CurrentUser.UserId;
             //更新结果
             var update = await _waRecordCore.UpdateDurationAsync(model);
             if (update <= 0) return new Result(211);

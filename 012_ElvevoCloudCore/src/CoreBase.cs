@@ -14,9 +14,10 @@ namespace Elvevo.Cloud.Core
     public abstract class CoreBase
     {
         /// <summary>
-        /// 同步：主键为新的行插入，其余更新（保留创建时间）；返回写入行数
+        /// 同步：主键为新的行插入，其余更新（保留创建时间）；返回写入行数。
+        /// 给出 owner 列时，已有的行只在该列与传入行相同时更新，不同的跳过
         /// </summary>
-        protected static async Task<int> SynchrAsync<T>(IEnumerable<T> list) where T : class
+        protected static async Task<int> SynchrAsync<T>(IEnumerable<T> list, string owner = null) where T : class
         {
             using (var context = new Elvevo_Cloud_BaseContext())
             {
@@ -25,6 +26,8 @@ namespace Elvevo.Cloud.Core
                 foreach (var item in list)
                 {
                     var exist = await context.Set<T>().FindAsync(key.GetValue(item));
+                    if (exist != null && owner != null && !Equals(typeof(T).GetProperty(owner).GetValue(exist), typeof(T).GetProperty(owner).GetValue(item)))
+                        continue;
                     var entry = context.Entry(exist ?? item);
                     if (exist == null)
                     {
@@ -47,14 +50,17 @@ namespace Elvevo.Cloud.Core
         }
 
         /// <summary>
-        /// 软删除：按主键把 IsDelete 置为 true
+        /// 软删除：按主键把 IsDelete 置为 true；给出 owner 列时只删该列等于 ownerId 的行
         /// </summary>
-        protected static async Task<int> SoftDeleteAsync<T>(Guid[] ids) where T : class
+        protected static async Task<int> SoftDeleteAsync<T>(Guid[] ids, string owner = null, Guid ownerId = default(Guid)) where T : class
         {
             using (var context = new Elvevo_Cloud_BaseContext())
             {
                 var key = context.Model.FindEntityType(typeof(T)).FindPrimaryKey().Properties[0].Name;
-                return await context.Set<T>().Where(e => ids.Contains(EF.Property<Guid>(e, key)))
+                var query = context.Set<T>().Where(e => ids.Contains(EF.Property<Guid>(e, key)));
+                if (owner != null)
+                    query = query.Where(e => EF.Property<Guid>(e, owner) == ownerId);
+                return await query
                     .ExecuteUpdateAsync(s => s.SetProperty(e => EF.Property<bool>(e, "IsDelete"), true)
                         .SetProperty(e => EF.Property<DateTime>(e, "UpdateTime"), DateTime.Now));
             }

@@ -16,9 +16,9 @@ namespace Elvevo.Cloud.Core
     /// </summary>
     public class MC_ChapterCore : CoreBase, IMC_ChapterCore
     {
-        public Task<int> SynchrDataAsync(List<MC_Chapter> list) => SynchrAsync(list);
+        public Task<int> SynchrDataAsync(List<MC_Chapter> list) => SynchrAsync(list, "CompanyId");
 
-        public Task<int> DeleteDataAsync(Guid[] ids) => SoftDeleteAsync<MC_Chapter>(ids);
+        public Task<int> DeleteDataAsync(Guid companyId, Guid[] ids) => SoftDeleteAsync<MC_Chapter>(ids, "CompanyId", companyId);
 
         public async Task<List<MC_Chapter>> GetDataListByAllAsync(Guid companyId, Guid courseId)
         {

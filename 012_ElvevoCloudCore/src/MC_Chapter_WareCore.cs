@@ -14,9 +14,9 @@ namespace Elvevo.Cloud.Core
     /// </summary>
     public class MC_Chapter_WareCore : CoreBase, IMC_Chapter_WareCore
     {
-        public Task<int> SynchrDataAsync(List<MC_Chapter_Ware> list) => SynchrAsync(list);
+        public Task<int> SynchrDataAsync(List<MC_Chapter_Ware> list) => SynchrAsync(list, "CompanyId");
 
-        public Task<int> DeleteDataAsync(Guid[] ids) => SoftDeleteAsync<MC_Chapter_Ware>(ids);
+        public Task<int> DeleteDataAsync(Guid companyId, Guid[] ids) => SoftDeleteAsync<MC_Chapter_Ware>(ids, "CompanyId", companyId);
 
         private static IQueryable<MC_Chapter_Ware> Query(Elvevo_Cloud_BaseContext context, Guid companyId, Guid chapterId)
         {

@@ -13,9 +13,9 @@ namespace Elvevo.Cloud.Core
     /// </summary>
     public class MC_CourseCommentCore : CoreBase, IMC_CourseCommentCore
     {
-        public Task<int> SynchrDataAsync(List<MC_CourseComment> list) => SynchrAsync(list);
+        public Task<int> SynchrDataAsync(List<MC_CourseComment> list) => SynchrAsync(list, "UserId");
 
-        public Task<int> DeleteDataAsync(Guid[] ids) => SoftDeleteAsync<MC_CourseComment>(ids);
+        public Task<int> DeleteDataAsync(Guid userId, Guid[] ids) => SoftDeleteAsync<MC_CourseComment>(ids, "UserId", userId);
 
         public async Task<(List<MC_CourseComment> data, int total)> GetDataListByUserPageAsync(Guid companyId, Guid courseId, Dictionary<string, object> param, int pageSize, int pageIndex)
         {

@@ -13,9 +13,9 @@ namespace Elvevo.Cloud.Core
     /// </summary>
     public class MC_CourseCommentReplyCore : CoreBase, IMC_CourseCommentReplyCore
     {
-        public Task<int> SynchrDataAsync(List<MC_CourseCommentReply> list) => SynchrAsync(list);
+        public Task<int> SynchrDataAsync(List<MC_CourseCommentReply> list) => SynchrAsync(list, "UserId");
 
-        public Task<int> DeleteDataAsync(Guid[] ids) => SoftDeleteAsync<MC_CourseCommentReply>(ids);
+        public Task<int> DeleteDataAsync(Guid userId, Guid[] ids) => SoftDeleteAsync<MC_CourseCommentReply>(ids, "UserId", userId);
 
         public async Task<(List<MC_CourseCommentReply> data, int total)> GetDataListByUserPageAsync(Guid courseCommentId, Dictionary<string, object> param, int pageSize, int pageIndex)
         {

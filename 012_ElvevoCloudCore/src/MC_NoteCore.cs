@@ -13,9 +13,9 @@ namespace Elvevo.Cloud.Core
     /// </summary>
     public class MC_NoteCore : CoreBase, IMC_NoteCore
     {
-        public Task<int> SynchrDataAsync(List<MC_Note> list) => SynchrAsync(list);
+        public Task<int> SynchrDataAsync(List<MC_Note> list) => SynchrAsync(list, "UserId");
 
-        public Task<int> DeleteDataAsync(Guid[] ids) => SoftDeleteAsync<MC_Note>(ids);
+        public Task<int> DeleteDataAsync(Guid userId, Guid[] ids) => SoftDeleteAsync<MC_Note>(ids, "UserId", userId);
 
         public async Task<(List<MC_Note>, int)> GetDataListByUserPageAsync(Guid companyId, Guid userId, Dictionary<string, object> param, int pageSize, int pageIndex)
         {

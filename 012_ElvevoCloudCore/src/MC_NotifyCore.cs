@@ -14,9 +14,9 @@ namespace Elvevo.Cloud.Core
     /// </summary>
     public class MC_NotifyCore : CoreBase, IMC_NotifyCore
     {
-        public Task<int> SynchrDataAsync(List<MC_Notify> list) => SynchrAsync(list);
+        public Task<int> SynchrDataAsync(List<MC_Notify> list) => SynchrAsync(list, "CompanyId");
 
-        public Task<int> DeleteDataAsync(Guid[] ids) => SoftDeleteAsync<MC_Notify>(ids);
+        public Task<int> DeleteDataAsync(Guid companyId, Guid[] ids) => SoftDeleteAsync<MC_Notify>(ids, "CompanyId", companyId);
 
         public async Task<MC_Notify> GetDataAsync(Guid notifyId)
         {

@@ -13,9 +13,9 @@ namespace Elvevo.Cloud.Core
     /// </summary>
     public class MC_StrategyCore : CoreBase, IMC_StrategyCore
     {
-        public Task<int> SynchrDataAsync(List<MC_Strategy> list) => SynchrAsync(list);
+        public Task<int> SynchrDataAsync(List<MC_Strategy> list) => SynchrAsync(list, "CompanyId");
 
-        public Task<int> DeleteDataAsync(Guid[] ids) => SoftDeleteAsync<MC_Strategy>(ids);
+        public Task<int> DeleteDataAsync(Guid companyId, Guid[] ids) => SoftDeleteAsync<MC_Strategy>(ids, "CompanyId", companyId);
 
         public async Task<(List<MC_Strategy>, int)> GetDataListByPageAsync(Guid companyId, Guid examId, Dictionary<string, object> param, int pageSize, int pageIndex)
         {

@@ -28,7 +28,7 @@ namespace Elvevo.Cloud.Core
                             return -1;
                     }
                 }
-                return await SynchrAsync(list);
+                return await SynchrAsync(list, "CompanyId");
             }
             catch (Exception ex)
             {
@@ -99,9 +99,9 @@ namespace Elvevo.Cloud.Core
             }
         }
 
-        public Task<int> DeleteDataAsync(Guid[] ids)
+        public Task<int> DeleteDataAsync(Guid companyId, Guid[] ids)
         {
-            return SoftDeleteAsync<MC_User>(ids);
+            return SoftDeleteAsync<MC_User>(ids, "CompanyId", companyId);
         }
 
         public async Task<MC_User> GetUserByMailAsync(string email, string pwd)

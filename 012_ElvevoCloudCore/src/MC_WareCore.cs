@@ -14,9 +14,9 @@ namespace Elvevo.Cloud.Core
     /// </summary>
     public class MC_WareCore : CoreBase, IMC_WareCore
     {
-        public Task<int> SynchrDataAsync(List<MC_Ware> list) => SynchrAsync(list);
+        public Task<int> SynchrDataAsync(List<MC_Ware> list) => SynchrAsync(list, "CompanyId");
 
-        public Task<int> DeleteDataAsync(Guid[] ids) => SoftDeleteAsync<MC_Ware>(ids);
+        public Task<int> DeleteDataAsync(Guid companyId, Guid[] ids) => SoftDeleteAsync<MC_Ware>(ids, "CompanyId", companyId);
 
         public async Task<MC_Ware> GetDataAsync(Guid wareId)
         {

@@ -10,7 +10,7 @@ using Elvevo.Cloud.Entity.Models;
 namespace Elvevo.Cloud.Core
 {
     /// <summary>
-    /// 课件学习记录：每个课程记录的每个章节课件一行。上报的 Duration 为本次学习时长，累加到课件记录和课程记录，
+    /// 课件学习记录：每个课程记录的每个章节课件一行，只更新 model.UserId 自己的课程记录和课件记录。上报的 Duration 为本次学习时长，累加到课件记录和课程记录，
     /// 课程记录记下最后学习的章节课件；累计时长达到课程时长（大于0）时课程记录 State 置 2（已完成）。
     /// 明细列表的 ExtenKey1 为章节课件名称，keyWord/key 按它筛选。
     /// </summary>
@@ -20,12 +20,14 @@ namespace Elvevo.Cloud.Core
         {
             using (var context = new Elvevo_Cloud_BaseContext())
             {
-                var courseRecord = await context.MC_CourseRecord.FirstOrDefaultAsync(r => r.CourseRecordId == model.CourseRecordId && !r.IsDelete);
+                var courseRecord = await context.MC_CourseRecord.FirstOrDefaultAsync(r => r.CourseRecordId == model.CourseRecordId && r.UserId == model.UserId && !r.IsDelete);
                 if (courseRecord == null)
                     return 0;
                 var now = DateTime.Now;
                 var record = await context.MC_WareRecord.FirstOrDefaultAsync(r => r.WareRecordId == model.WareRecordId
                     || (r.CourseRecordId == model.CourseRecordId && r.ChapterWareId == model.ChapterWareId && !r.IsDelete));
+                if (record != null && record.UserId != model.UserId)
+                    return 0;
                 if (record == null)
                 {
                     model.CourseId = courseRecord.CourseId;

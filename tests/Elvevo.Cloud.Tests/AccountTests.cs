@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
@@ -21,13 +22,19 @@ namespace Elvevo.Cloud.Tests
             fx = fixture;
         }
 
+        /// <summary>
+        /// RestWeb's sign-in takes the credentials in a form post, not in the URL.
+        /// </summary>
+        private static Task<Newtonsoft.Json.Linq.JObject> Login(System.Net.Http.HttpClient client, string email, string pwd) =>
+            PostForm(client, "/api/User/GetUserByLogin", new Dictionary<string, string> { ["email"] = email, ["pwd"] = pwd });
+
         private async Task<Guid> CreateUser(string email, int roleType, Guid organizaId, Guid createUserId)
         {
             var admin = await fx.ClientAs(createUserId, 1);
             var roleId = Guid.Parse("0d3e2a10-5c1f-4a8e-9b5d-00000000001" + roleType);
             var res = await Post(admin, "/api/User/SynchrDataByModel", new { Email = email, FullName = "U " + roleType, Pwd = Utils.MD5("pw"), RoleId = roleId, OrganizaId = organizaId });
             Assert.Equal(200, (int)res["Code"]);
-            var login = await Get(admin, $"/api/User/GetUserByLogin?email={email}&pwd={Utils.MD5("pw")}");
+            var login = await Login(admin, email, Utils.MD5("pw"));
             return Guid.Parse((string)login["JsonValue"]["UserId"]);
         }
 
@@ -35,20 +42,25 @@ namespace Elvevo.Cloud.Tests
         public async Task Account_SignIn_Info_UpdateInfo_UpdatePwd_Register()
         {
             var service = await fx.ClientAs(Guid.NewGuid(), 0);
-            Assert.Equal(212, (int)(await Get(service, "/api/User/GetUserByLogin?email=admin@elvevo.test&pwd=wrong"))["Code"]);
-            Assert.Equal(209, (int)(await Get(service, "/api/User/GetUserByLogin?email=&pwd="))["Code"]);
-            var login = await Get(service, "/api/User/GetUserByLogin?email=admin@elvevo.test&pwd=" + Utils.MD5("123456"));
+            Assert.Equal(212, (int)(await Login(service, "admin@elvevo.test", "wrong"))["Code"]);
+            Assert.Equal(209, (int)(await Login(service, "", ""))["Code"]);
+            var login = await Login(service, "admin@elvevo.test", Utils.MD5("123456"));
             Assert.Equal(200, (int)login["Code"]);
             Assert.Equal(1, (int)login["JsonValue"]["RoleType"]);
+            // The credentials are not taken from the URL.
+            Assert.Equal(System.Net.HttpStatusCode.NotFound, (await service.GetAsync("/api/User/GetUserByLogin?email=admin@elvevo.test&pwd=" + Utils.MD5("123456"))).StatusCode);
             using (var context = new Elvevo_Cloud_BaseContext())
                 Assert.NotNull(context.MC_User.Single(u => u.UserId == AdminId).LoginTime);
 
             var email = "reg-" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@x.test";
-            string register = $"/api/User/RegisterByUser?email={email}&pwd={Utils.MD5("a")}&fullName=Reg&companyId={CompanyId}&roleId={Elvevo_Cloud_BaseContext.SeedLearnerRoleId}&organizaId={OrganizaId}";
-            Assert.Equal(200, (int)(await Get(service, register))["Code"]);
-            Assert.Equal(201, (int)(await Get(service, register))["Code"]);
+            string register = $"/api/User/RegisterByUser?fullName=Reg&companyId={CompanyId}&roleId={Elvevo_Cloud_BaseContext.SeedLearnerRoleId}&organizaId={OrganizaId}";
+            var credentials = new Dictionary<string, string> { ["email"] = email, ["pwd"] = Utils.MD5("a") };
+            Assert.Equal(200, (int)(await PostForm(service, register, credentials))["Code"]);
+            Assert.Equal(201, (int)(await PostForm(service, register, credentials))["Code"]);
+            // Only the sites' service token registers: a signed-in user's token is refused.
+            Assert.Equal(214, (int)(await PostForm(await fx.ClientAs(Guid.NewGuid(), 4), register, new Dictionary<string, string> { ["email"] = "x" + email, ["pwd"] = "p" }))["Code"]);
 
-            var userId = Guid.Parse((string)(await Get(service, $"/api/User/GetUserByLogin?email={email}&pwd={Utils.MD5("a")}"))["JsonValue"]["UserId"]);
+            var userId = Guid.Parse((string)(await Login(service, email, Utils.MD5("a")))["JsonValue"]["UserId"]);
             var me = await fx.ClientAs(userId, 4);
             var info = await Get(me, "/api/User/GetUserInfo");
             Assert.Equal("", (string)info["JsonValue"]["Pwd"]);
@@ -56,12 +68,12 @@ namespace Elvevo.Cloud.Tests
             Assert.Equal("Renamed", (string)(await Get(me, "/api/User/GetUserInfo"))["JsonValue"]["FullName"]);
             Assert.Equal(201, (int)(await Get(me, $"/api/User/UpdatePwd?oldPwd=bad&newPwd={Utils.MD5("b")}"))["Code"]);
             Assert.Equal(200, (int)(await Get(me, $"/api/User/UpdatePwd?oldPwd={Utils.MD5("a")}&newPwd={Utils.MD5("b")}"))["Code"]);
-            Assert.Equal(200, (int)(await Get(service, $"/api/User/GetUserByLogin?email={email}&pwd={Utils.MD5("b")}"))["Code"]);
+            Assert.Equal(200, (int)(await Login(service, email, Utils.MD5("b")))["Code"]);
 
             // The built-in administrator is answered "success" without a change.
             var admin = await fx.Admin();
             Assert.Equal(200, (int)(await Get(admin, $"/api/User/UpdatePwd?oldPwd=x&newPwd={Utils.MD5("c")}"))["Code"]);
-            Assert.Equal(200, (int)(await Get(service, "/api/User/GetUserByLogin?email=admin@elvevo.test&pwd=" + Utils.MD5("123456")))["Code"]);
+            Assert.Equal(200, (int)(await Login(service, "admin@elvevo.test", Utils.MD5("123456")))["Code"]);
         }
 
         [Fact]
@@ -82,6 +94,9 @@ namespace Elvevo.Cloud.Tests
             // Batch rows with a bad email are skipped.
             var rows = Newtonsoft.Json.JsonConvert.SerializeObject(new[] { new { Email = $"b1-{tag}@x.test", FullName = "B1", Pwd = "p" }, new { Email = "not-an-email", FullName = "B2", Pwd = "p" } });
             Assert.Equal(200, (int)(await Post(admin, "/api/User/SynchrDataByBatch", new { ExtenKey1 = rows, OrganizaId = orgId, RoleId = Elvevo_Cloud_BaseContext.SeedLearnerRoleId }))["Code"]);
+            // A batch that saves nothing is a failure.
+            var noRows = Newtonsoft.Json.JsonConvert.SerializeObject(new[] { new { Email = "not-an-email", FullName = "B3", Pwd = "p" } });
+            Assert.Equal(211, (int)(await Post(admin, "/api/User/SynchrDataByBatch", new { ExtenKey1 = noRows, OrganizaId = orgId, RoleId = Elvevo_Cloud_BaseContext.SeedLearnerRoleId }))["Code"]);
             var page = await Get(admin, $"/api/User/GetDataListByPage?keyWord={tag}&pageIndex=1&pageSize=10");
             Assert.Equal("4", (string)page["Flag"]);
             Assert.Single((await Get(admin, $"/api/User/GetDataTotalByPage?keyWord=b1-{tag}&pageIndex=1&pageSize=10"))["JsonValue"]);
@@ -97,12 +112,18 @@ namespace Elvevo.Cloud.Tests
 
             // A reset password signs in once hashed.
             var reset = await Get(admin, $"/api/User/ResetPwdByUser?userId={salesId}");
-            Assert.Equal(200, (int)(await Get(admin, $"/api/User/GetUserByLogin?email=s-{tag}@x.test&pwd={Utils.MD5((string)reset["Flag"])}"))["Code"]);
+            Assert.Equal(200, (int)(await Login(admin, $"s-{tag}@x.test", Utils.MD5((string)reset["Flag"])))["Code"]);
+
+            // Another company's administrator neither changes nor deletes this company's users.
+            var other = await fx.ClientAs(Guid.NewGuid(), 1, companyId: Guid.NewGuid());
+            Assert.Equal(211, (int)(await Post(other, "/api/User/SynchrDataByModel", new { UserId = salesId, Email = $"s-{tag}@x.test", FullName = "Moved", Pwd = "p", RoleId = Elvevo_Cloud_BaseContext.SeedLearnerRoleId, OrganizaId }))["Code"]);
+            Assert.Equal(211, (int)(await Get(other, $"/api/User/DeleteDataById?strIds={salesId}"))["Code"]);
+            Assert.Equal("4", (string)(await Get(admin, $"/api/User/GetDataListByPage?keyWord={tag}&pageIndex=1&pageSize=10"))["Flag"]);
 
             // The built-in users are never deleted.
             Assert.Equal(200, (int)(await Get(admin, $"/api/User/DeleteDataById?strIds={AdminId},{ManagerId},{salesId}"))["Code"]);
             Assert.Equal("3", (string)(await Get(admin, $"/api/User/GetDataListByPage?keyWord={tag}&pageIndex=1&pageSize=10"))["Flag"]);
-            Assert.Equal(200, (int)(await Get(admin, "/api/User/GetUserByLogin?email=admin@elvevo.test&pwd=" + Utils.MD5("123456")))["Code"]);
+            Assert.Equal(200, (int)(await Login(admin, "admin@elvevo.test", Utils.MD5("123456")))["Code"]);
         }
 
         [Fact]
@@ -139,6 +160,9 @@ namespace Elvevo.Cloud.Tests
             Assert.Equal(16, (await Get(admin, "/api/RoleMenu/GetMenuByRole"))["JsonValue"].Count());
             Assert.True((int)(await Get(admin, "/api/Menu/GetTotalDataByHome"))["JsonValue"]["ExtenKey1"] >= 2);
             var form = new System.Net.Http.FormUrlEncodedContent(new System.Collections.Generic.Dictionary<string, string> { { "strIds", (string)role["RoleId"] } });
+            var other = await fx.ClientAs(Guid.NewGuid(), 1, companyId: Guid.NewGuid());
+            Assert.Contains("\"Code\":211", await (await other.PostAsync("/api/Role/DeleteDataById", form)).Content.ReadAsStringAsync());
+            Assert.Single((await Get(admin, "/api/Role/GetDataListByAll?keyWord=Editors"))["JsonValue"]);
             Assert.Contains("\"Code\":200", await (await admin.PostAsync("/api/Role/DeleteDataById", form)).Content.ReadAsStringAsync());
             Assert.Equal(212, (int)(await Get(admin, "/api/Role/GetDataListByAll?keyWord=Editors"))["Code"]);
         }

@@ -104,11 +104,15 @@ namespace Elvevo.Cloud.Tests
             var chapters = JArray.Parse((string)first["Flag"]);
             var chapterWare = JArray.Parse((string)chapters[0]["ExtenKey1"])[0];
             Assert.Equal("C1-cw", (string)chapterWare["Name"]);
+            Assert.StartsWith(DateTime.Now.ToString("yyyy-MM-dd"), (string)first["JsonValue"]["ExtenKey5"]);
             var second = await Get(learner, "/api/Course/GetDataByUser?courseId=" + course);
             Assert.Equal(recordId, (string)second["JsonValue"]["ExtenKey2"]);
 
             for (int i = 0; i < 2; i++)
                 Assert.Equal(200, (int)(await Post(learner, "/api/WareRecord/UpdateDuration", new { CourseRecordId = recordId, ChapterId = chapters[0]["ChapterId"], ChapterWareId = chapterWare["ChapterWareId"], Duration = 60 }))["Code"]);
+            // Another learner's report does not reach this learner's record.
+            var (_, other) = await Learner(OrganizaId, name + "o");
+            Assert.Equal(211, (int)(await Post(other, "/api/WareRecord/UpdateDuration", new { CourseRecordId = recordId, ChapterId = chapters[0]["ChapterId"], ChapterWareId = chapterWare["ChapterWareId"], Duration = 60 }))["Code"]);
             var wareRecords = await Get(learner, $"/api/WareRecord/GetDataByUser?courseRecordId={recordId}&keyWord=C1&pageIndex=1&pageSize=10");
             Assert.Equal("1", (string)wareRecords["Flag"]);
             Assert.Equal(120, (int)wareRecords["JsonValue"][0]["Duration"]);
@@ -150,6 +154,55 @@ namespace Elvevo.Cloud.Tests
             Assert.Equal("1", (string)notes["Flag"]);
             Assert.Equal(200, (int)(await Get(learner, "/api/Note/DeleteDataById?strIds=" + notes["JsonValue"][0]["NoteId"]))["Code"]);
             Assert.Equal(212, (int)(await Get(learner, "/api/Note/GetDataListByUserPage?pageIndex=1&pageSize=10"))["Code"]);
+        }
+
+        [Fact]
+        public async Task OtherUsersAndCompanies_RowsAreNotChangedDeletedOrRead()
+        {
+            var admin = await fx.Admin();
+            var name = "OT" + Tag();
+            var (course, chapters) = await NewCourse(admin, name);
+            var (_, author) = await Learner(OrganizaId, name + "a");
+            var (_, stranger) = await Learner(OrganizaId, name + "b");
+
+            // Comments, replies and notes are changed and deleted by their author only.
+            await Post(author, "/api/CourseComment/SynchrDataByModel", new { CourseId = course, Context = "mine" });
+            var comment = (string)(await Get(author, $"/api/CourseComment/GetDataListByUserStudyPage?courseId={course}&pageIndex=1&pageSize=10"))["JsonValue"][0]["CourseCommentId"];
+            await Post(author, "/api/CourseCommentReply/SynchrDataByModel", new { CourseId = course, CourseCommentId = comment, Context = "mine" });
+            var reply = (string)(await Get(author, $"/api/CourseCommentReply/GetDataListByUserStudyPage?courseCommentId={comment}&pageIndex=1&pageSize=10"))["JsonValue"][0]["CourseCommentReplyId"];
+            var chapter = chapters[0]["ChapterId"];
+            var cws = (await Get(admin, $"/api/ChapterWare/GetDataListByPage?chapterId={chapter}&pageIndex=1&pageSize=10"))["JsonValue"][0];
+            await Post(author, "/api/Note/SynchrDataByModel", new { CourseId = course, ChapterId = chapter, ChapterWareId = cws["ChapterWareId"], Context = "mine" });
+            var note = (string)(await Get(author, "/api/Note/GetDataListByUserPage?pageIndex=1&pageSize=10"))["JsonValue"][0]["NoteId"];
+            Assert.Equal(211, (int)(await Post(stranger, "/api/CourseComment/SynchrDataByModel", new { CourseCommentId = comment, CourseId = course, Context = "changed" }))["Code"]);
+            Assert.Equal(211, (int)(await Post(stranger, "/api/CourseCommentReply/SynchrDataByModel", new { CourseCommentReplyId = reply, CourseCommentId = comment, CourseId = course, Context = "changed" }))["Code"]);
+            Assert.Equal(211, (int)(await Post(stranger, "/api/Note/SynchrDataByModel", new { NoteId = note, CourseId = course, ChapterId = chapter, ChapterWareId = cws["ChapterWareId"], Context = "changed" }))["Code"]);
+            Assert.Equal(211, (int)(await Get(stranger, "/api/CourseComment/DeleteDataById?strIds=" + comment))["Code"]);
+            Assert.Equal(211, (int)(await Get(stranger, "/api/CourseCommentReply/DeleteDataById?strIds=" + reply))["Code"]);
+            Assert.Equal(211, (int)(await Get(stranger, "/api/Note/DeleteDataById?strIds=" + note))["Code"]);
+            Assert.Equal("mine", (string)(await Get(author, $"/api/CourseComment/GetDataListByUserStudyPage?courseId={course}&pageIndex=1&pageSize=10"))["JsonValue"][0]["Context"]);
+            Assert.Equal("mine", (string)(await Get(author, $"/api/CourseCommentReply/GetDataListByUserStudyPage?courseCommentId={comment}&pageIndex=1&pageSize=10"))["JsonValue"][0]["Context"]);
+            Assert.Equal("mine", (string)(await Get(author, "/api/Note/GetDataListByUserPage?pageIndex=1&pageSize=10"))["JsonValue"][0]["Context"]);
+
+            // Chapters, chapter-wares, wares and notices of one company are out of another's reach;
+            // chapter-wares are changed by managers only.
+            Assert.Equal(214, (int)(await Get(author, "/api/ChapterWare/DeleteDataById?strIds=" + cws["ChapterWareId"]))["Code"]);
+            Assert.Equal(200, (int)(await Post(admin, "/api/Notify/SynchrDataByModel", new { Title = name, Context = "body" }))["Code"]);
+            var notify = (string)(await Get(admin, $"/api/Notify/GetDataListByPage?keyWord={name}&pageIndex=1&pageSize=2"))["JsonValue"][0]["NotifyId"];
+            var other = await fx.ClientAs(Guid.NewGuid(), 1, companyId: Guid.NewGuid());
+            Assert.Equal(211, (int)(await Post(other, "/api/Chapter/SynchrDataByModel", new { ChapterId = chapter, CourseId = course, Name = "changed" }))["Code"]);
+            Assert.Equal(211, (int)(await Post(other, "/api/ChapterWare/SynchrDataByModel", new { ChapterWareId = cws["ChapterWareId"], CourseId = course, ChapterId = chapter, WareId = cws["WareId"], Name = "changed" }))["Code"]);
+            Assert.Equal(211, (int)(await Post(other, "/api/Ware/SynchrDataByModel", new { WareId = cws["WareId"], Name = "changed" }))["Code"]);
+            Assert.Equal(211, (int)(await Post(other, "/api/Notify/SynchrDataByModel", new { NotifyId = notify, Title = "changed", Context = "body" }))["Code"]);
+            Assert.Equal(211, (int)(await Get(other, "/api/Notify/GetDataById?notifyId=" + notify))["Code"]);
+            Assert.Equal(211, (int)(await Get(other, "/api/Chapter/DeleteDataById?strIds=" + chapter))["Code"]);
+            Assert.Equal(211, (int)(await Get(other, "/api/ChapterWare/DeleteDataById?strIds=" + cws["ChapterWareId"]))["Code"]);
+            Assert.Equal(211, (int)(await Get(other, "/api/Ware/DeleteDataById?strIds=" + cws["WareId"]))["Code"]);
+            Assert.Equal(211, (int)(await Get(other, "/api/Notify/DeleteDataById?strIds=" + notify))["Code"]);
+            Assert.Equal(name, (string)(await Get(admin, "/api/Notify/GetDataById?notifyId=" + notify))["JsonValue"]["Title"]);
+            Assert.Equal(new[] { "C1", "C2" }, ((JArray)(await Get(admin, "/api/Chapter/GetDataListByCourseId?courseId=" + course))["JsonValue"]).Select(c => (string)c["Name"]));
+            Assert.Equal(name + "-w", (string)(await Get(admin, "/api/Ware/GetDataById?wareId=" + cws["WareId"]))["JsonValue"]["Name"]);
+            Assert.Equal("C1-cw", (string)(await Get(admin, $"/api/ChapterWare/GetDataListByPage?chapterId={chapter}&pageIndex=1&pageSize=10"))["JsonValue"][0]["Name"]);
         }
 
         [Fact]

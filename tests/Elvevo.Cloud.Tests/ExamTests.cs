@@ -38,7 +38,7 @@ namespace Elvevo.Cloud.Tests
         private static async Task<(Guid category, Dictionary<int, Guid> ids)> Bank(HttpClient admin, string tag)
         {
             var category = Guid.NewGuid();
-            var list = new[] { (1, "A||B", "A"), (2, "A||B||C", "A,B"), (5, "reference", "") }
+            var list = new[] { (1, "A||B", "A"), (2, "A||B||C", "A,B"), (5, "", "reference") }
                 .Select(q => new { CategoryId = category, Type = q.Item1, Context = "<p>" + tag + " type " + q.Item1 + "</p>", Items = q.Item2, Solution = q.Item3 });
             Assert.Equal(200, (int)(await RestWebFixture.Post(admin, "/api/Question/SynchrDataByBatch", list))["Code"]);
             var page = await RestWebFixture.Get(admin, "/api/Question/GetDataListByPage?categoryId=" + category + "&pageIndex=1&pageSize=10");
@@ -88,6 +88,7 @@ namespace Elvevo.Cloud.Tests
             Assert.Equal(200, (int)(await RestWebFixture.Post(learner, "/api/QuestionCollect/SynchrDataByModel", new { QuestionId = ids[5] }))["Code"]);
             var collected = await RestWebFixture.Get(learner, "/api/QuestionCollect/GetDataListByUserPage?keyWord=" + tag + "&pageIndex=1&pageSize=10");
             Assert.Equal(tag + " type 5", (string)collected["JsonValue"][0]["Context"]);
+            Assert.Equal("reference", (string)collected["JsonValue"][0]["Solution"]);
             Assert.Equal(200, (int)(await RestWebFixture.Get(learner, "/api/QuestionCollect/DeleteDataById?strIds=" + collected["JsonValue"][0]["ExtenKey1"]))["Code"]);
             Assert.Equal(212, (int)(await RestWebFixture.Get(learner, "/api/QuestionCollect/GetDataListByUserPage?pageIndex=1&pageSize=10"))["Code"]);
         }
@@ -108,6 +109,14 @@ namespace Elvevo.Cloud.Tests
             Assert.Equal("0", (string)(await RestWebFixture.Get(admin, "/api/Exam/GetDataTotalByPage?keyWord=exam " + tag + "&pageIndex=1&pageSize=10"))["JsonValue"][0]["ExtenKey1"]);
             var fixedList = await RestWebFixture.Get(admin, "/api/ExamQuestion/GetDataListByPage?examId=" + examId + "&keyWord=" + tag + "&pageIndex=1&pageSize=10");
             Assert.Equal(ids[1], (Guid)fixedList["JsonValue"][0]["QuestionId"]);
+            var strategy = (await RestWebFixture.Get(admin, "/api/Strategy/GetDataListByPage?examId=" + examId + "&keyWord=" + category + "&pageIndex=1&pageSize=10"))["JsonValue"][0];
+            Assert.Equal("2", (string)strategy["Type"]);
+            // Another company's administrator neither changes nor deletes the strategy.
+            var other = await fx.ClientAs(Guid.NewGuid(), 1, companyId: Guid.NewGuid());
+            var changed = new { StrategyId = strategy["StrategyId"], ExamId = examId, CategoryId = category, Type = 1, Count = 9, Score = 1 };
+            Assert.Equal(211, (int)(await RestWebFixture.Post(other, "/api/Strategy/SynchrDataByModel", changed))["Code"]);
+            Assert.Equal(211, (int)(await RestWebFixture.Post(other, "/api/Strategy/SynchrDataByList", new[] { changed }))["Code"]);
+            Assert.Equal(211, (int)(await RestWebFixture.Get(other, "/api/Strategy/DeleteDataById?strIds=" + strategy["StrategyId"]))["Code"]);
             Assert.Equal("2", (string)(await RestWebFixture.Get(admin, "/api/Strategy/GetDataListByPage?examId=" + examId + "&keyWord=" + category + "&pageIndex=1&pageSize=10"))["JsonValue"][0]["Type"]);
             var grants = await RestWebFixture.Get(admin, "/api/ExamEmpower/GetDataListByPage?examId=" + examId + "&keyWord=" + learnerName + "&pageIndex=1&pageSize=10");
             Assert.Equal(learnerName, (string)grants["JsonValue"][0]["ExtenKey1"]);
@@ -173,7 +182,7 @@ namespace Elvevo.Cloud.Tests
             var shown = await RestWebFixture.Get(learner, "/api/ExamRecord/GetDataByUser?examRecordId=" + recordId);
             Assert.Equal((100, true, 2, "5"), ((int)shown["JsonValue"]["Score"], (bool)shown["JsonValue"]["IsPass"], (int)shown["JsonValue"]["State"], (string)shown["JsonValue"]["ExtenKey4"]));
             Assert.Equal("A", (string)JArray.Parse((string)shown["Flag"])[0]["Solution"]);
-            Assert.Equal("good", (string)JArray.Parse((string)shown["Flag"])[1]["ExtenKey5"]);
+            Assert.Equal(("good", "reference"), ((string)JArray.Parse((string)shown["Flag"])[1]["ExtenKey5"], (string)JArray.Parse((string)shown["Flag"])[1]["Solution"]));
             using (var context = new Elvevo_Cloud_BaseContext())
                 Assert.Equal(5, context.MC_User.Single(u => u.UserId == userId).Credit);
             var total = await new MC_ExamRecordCore().GetExamRecordTotalByUserAsync(RestWebFixture.CompanyId, userId);

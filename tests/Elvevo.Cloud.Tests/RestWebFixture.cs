@@ -37,10 +37,10 @@ namespace Elvevo.Cloud.Tests
         /// <summary>
         /// A client whose bearer token carries the given user's claims.
         /// </summary>
-        public async Task<HttpClient> ClientAs(Guid userId, int roleType, Guid? organizaId = null, Guid? roleId = null)
+        public async Task<HttpClient> ClientAs(Guid userId, int roleType, Guid? organizaId = null, Guid? roleId = null, Guid? companyId = null)
         {
             var client = Factory.CreateClient();
-            var token = await Auths.GetAccessToken(userId.ToString(), CompanyId.ToString(), (roleId ?? Elvevo_Cloud_BaseContext.SeedAdminRoleId).ToString(), (organizaId ?? OrganizaId).ToString(), roleType, 60);
+            var token = await Auths.GetAccessToken(userId.ToString(), (companyId ?? CompanyId).ToString(), (roleId ?? Elvevo_Cloud_BaseContext.SeedAdminRoleId).ToString(), (organizaId ?? OrganizaId).ToString(), roleType, 60);
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
             return client;
         }
@@ -57,6 +57,12 @@ namespace Elvevo.Cloud.Tests
         {
             var content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
             var response = await client.PostAsync(url, content);
+            return JObject.Parse(await response.Content.ReadAsStringAsync());
+        }
+
+        public static async Task<JObject> PostForm(HttpClient client, string url, Dictionary<string, string> fields)
+        {
+            var response = await client.PostAsync(url, new FormUrlEncodedContent(fields));
             return JObject.Parse(await response.Content.ReadAsStringAsync());
         }
 

@@ -168,8 +168,9 @@ namespace Elvevo.Cloud.Console.Controllers
             /// 从API接口获取TOKEN
             var token = await Auths.GetAccessToken();
             /// Httpclient 工具类
-            var apiurl = string.Concat(Config.GetConfigString(GlobalVars.ApiHardCode), $"/api/User/GetUserByLogin?email={Uri.EscapeDataString(email)}&pwd={Uri.EscapeDataString(pwd)}");
-            var request = new HttpRequestMessage(HttpMethod.Get, apiurl);
+            var apiurl = string.Concat(Config.GetConfigString(GlobalVars.ApiHardCode), "/api/User/GetUserByLogin");
+            var request = new HttpRequestMessage(HttpMethod.Post, apiurl);
+            request.Content = new FormUrlEncodedContent(new Dictionary<string, string> { ["email"] = email, ["pwd"] = pwd });
             /// 传TOKEN
             request.Headers.Add(GlobalVars.TokenName,
                 string.Concat(GlobalVars.TokenExtension, token)

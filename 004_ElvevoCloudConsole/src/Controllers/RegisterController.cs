@@ -103,9 +103,10 @@ namespace Elvevo.Cloud.Console.Controllers
                 return new Result(209, "网站出现问题，请刷新重试!");
             }
             string token = await Auths.GetAccessToken();
-            string _Url = Config.GetConfigString("ApiServerUrl") + "api/User/RegisterByUser?email=" + Uri.EscapeDataString(email) + "&pwd=" + Uri.EscapeDataString(pwd) + "&fullName=" + Uri.EscapeDataString(fullName) + "&source=" + source + "&scheme=" + scheme + "&domain=" + kvuds
+            string _Url = Config.GetConfigString("ApiServerUrl") + "api/User/RegisterByUser?fullName=" + Uri.EscapeDataString(fullName) + "&source=" + source + "&scheme=" + scheme + "&domain=" + kvuds
                 + "&companyId=" + companyId + "&roleId=" + roleId + "&organizaId=" + organizaId;
-            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, _Url);
+            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, _Url);
+            request.Content = new FormUrlEncodedContent(new Dictionary<string, string> { ["email"] = email, ["pwd"] = pwd });
             request.Headers.Add("Authorization", $"bearer {token}");
             var httpClient = _clientFactory.CreateClient();
             HttpResponseMessage _response = await httpClient.SendAsync(request);

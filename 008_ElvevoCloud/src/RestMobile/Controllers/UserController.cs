@@ -71,7 +71,7 @@ namespace Elvevo.Cloud.RestMobile.Controllers
 
             res.LoginIp = loginip;
             res.LoginTime = DateTime.Now;
-            _UserCore.UpdateLoginIPAsync(new List<MC_User>() { res });
+            await _UserCore.UpdateLoginIPAsync(new List<MC_User>() { res });
 
             return new Result(200, null, user, token);
         }

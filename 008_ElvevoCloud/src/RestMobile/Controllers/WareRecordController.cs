@@ -44,9 +44,9 @@ namespace Elvevo.Cloud.RestMobile.Controllers
             if (model.WareRecordId == Guid.Empty)
             {
                 model.WareRecordId = Guid.NewGuid();
-                model.CompanyId = CurrentUser.CompanyId;
-                model.UserId = CurrentUser.UserId;
             }
+            model.CompanyId = CurrentUser.CompanyId;
+            model.UserId = CurrentUser.UserId;
             var res = await _WareRecordCore.UpdateDurationAsync(model);
             if (res <= 0) return new Result(211, "", null);
             return new Result(200, "", null);
