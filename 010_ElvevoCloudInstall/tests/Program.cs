@@ -1,8 +1,11 @@
 using System;
+using System.Data.Common;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
+using System.Xml;
 using Elvevo.Cloud.Install.Comm;
 
 // Checks the installer helpers that run off Windows (see README "Installer helpers").
@@ -26,6 +29,21 @@ static class Program
         return ok ? result : null;
     }
 
+    // The value that the rewritten config line holds for key in its connection string.
+    static string ConnValue(string line, string attribute, string key)
+    {
+        try
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(line);
+            return (string)new DbConnectionStringBuilder { ConnectionString = doc.DocumentElement.GetAttribute(attribute) }[key];
+        }
+        catch (Exception)
+        {
+            return null;
+        }
+    }
+
     static int Main()
     {
         string[] sql = Rewrite(p => Utils.UpdateSqlConnStringByAppsettings(p, "10.0.0.5", " sa ", " pw "),
@@ -38,6 +56,19 @@ static class Program
             && sql[1] == "<add name=\"OrgMysql\" connectionString=\"server=10.0.0.5;port=3306;sslmode=none;persistsecurityinfo=True;database=elvevo_org;uid=sa;password=pw;pooling=true;charset=utf8;allowuservariables=True\" providerName=\"MySql.Data.MySqlClient\" />"
             && sql[2] == "<add key=\"FileDbConnString\" value=\"Data Source=10.0.0.5;Initial Catalog=txyc_fileset; UID=sa; PWD=pw;pooling=true;Connect Timeout=8\" />"
             && sql[3] == "  <add key=\"other\" value=\"kept\" />");
+
+        string[] pwd = Rewrite(p => Utils.UpdateSqlConnStringByAppsettings(p, "10.0.0.5", "sa", "Tom&Jerry;2024"),
+            "<add name=\"EsbMysql\" connectionString=\"old\" />",
+            "<add key=\"FileDbConnString\" value=\"old\" />");
+        Check("UpdateSqlConnStringByAppsettings writes a password with & and ; so that both config lines read it back", pwd != null
+            && ConnValue(pwd[0], "connectionString", "password") == "Tom&Jerry;2024"
+            && ConnValue(pwd[1], "value", "PWD") == "Tom&Jerry;2024");
+
+        // A stand-in for cmd.exe: sh also runs "a&exit" as a and then exit.
+        typeof(Utils).GetField("CmdPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "/bin/sh");
+        Thread run = new Thread(() => Utils.RunDotnetExcute("echo done")) { IsBackground = true };
+        run.Start();
+        Check("RunDotnetExcute returns once its command has run", run.Join(10000));
 
         string[] url = Rewrite(p => Utils.UpdateSiteUrlByAppsettings(p, "cloud.example:8080"),
             "<add key=\"device_api_domain\" value=\"old\" />",
@@ -53,9 +84,6 @@ static class Program
 
         Check("a missing config file gives false", !Utils.UpdateSiteMobileByConfig(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")), "x"));
 
-        // The given 10 ms wait can miss an open port on a busy machine, and a closed port could then
-        // pass on the timeout alone; 2 s lets every attempt finish, so the result comes from the connect.
-        typeof(SqlHelp).GetField("remoteTimeout", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 2000);
         TcpListener open = new TcpListener(IPAddress.Loopback, 0);
         open.Start();
         TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
@@ -65,6 +93,18 @@ static class Program
         Check("ConnectionForServer is true for an open port", SqlHelp.ConnectionForServer("127.0.0.1", ((IPEndPoint)open.LocalEndpoint).Port));
         Check("ConnectionForServer is false for a closed port", !SqlHelp.ConnectionForServer("127.0.0.1", closedPort));
         open.Stop();
+
+        // Backlog 0 holds one waiting connection; the next connect's first SYN is dropped and resent
+        // after about 1 s, by when the first one has been accepted: an open port that answers slowly.
+        TcpListener slow = new TcpListener(IPAddress.Loopback, 0);
+        slow.Start(0);
+        int slowPort = ((IPEndPoint)slow.LocalEndpoint).Port;
+        TcpClient waiting = new TcpClient();
+        waiting.Connect(IPAddress.Loopback, slowPort);
+        new Thread(() => { Thread.Sleep(200); slow.AcceptTcpClient().Close(); }) { IsBackground = true }.Start();
+        Check("ConnectionForServer is true for an open port that answers after about 1 s", SqlHelp.ConnectionForServer("127.0.0.1", slowPort));
+        waiting.Close();
+        slow.Stop();
 
         Console.WriteLine(passed + " passed, " + failed + " failed");
         return failed == 0 ? 0 : 1;

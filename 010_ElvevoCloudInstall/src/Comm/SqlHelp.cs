@@ -15,7 +15,7 @@ namespace Elvevo.Cloud.Install.Comm
         /// <summary>
         /// 连接超时时间的长短(单位：毫秒)
         /// </summary>
-        static int remoteTimeout = 10;
+        static int remoteTimeout = 2000;
 
         /// <summary>
         /// 检测服务器端口是否可以连接
@@ -34,7 +34,7 @@ namespace Elvevo.Cloud.Install.Comm
                 using (Socket socketConnection = new Socket(addressFamily: AddressFamily.InterNetwork, socketType: SocketType.Stream, protocolType: ProtocolType.Tcp))
                 {
                     IAsyncResult result = socketConnection.BeginConnect(address, port, null, null); //result为里面有socket的信息
-                    // The connect attempt gets remoteTimeout (10 ms) to complete. The socket is
+                    // The connect attempt gets remoteTimeout (2 s) to complete. The socket is
                     // closed whether or not it did.
                     isConnSuccess = result.AsyncWaitHandle.WaitOne(remoteTimeout, true); //true值代表阻塞当前进程
                     if (isConnSuccess) socketConnection.EndConnect(result);

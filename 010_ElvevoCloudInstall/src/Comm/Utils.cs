@@ -6,7 +6,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Configuration;
 using System.Windows.Forms;
+using System.Security;
 using System.Security.AccessControl;
+using System.Data.Common;
 using System.Runtime.CompilerServices;
 
 namespace Elvevo.Cloud.Install.Comm
@@ -54,6 +56,8 @@ namespace Elvevo.Cloud.Install.Comm
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void RunDotnetExcute(string cmdStr)
         {
+            cmdStr = cmdStr.Trim().TrimEnd('&') + "&exit";
+
             using (Process p = new Process())
             {
                 p.StartInfo.FileName = CmdPath;
@@ -67,6 +71,9 @@ namespace Elvevo.Cloud.Install.Comm
                 //向cmd窗口写入命令
                 p.StandardInput.WriteLine(cmdStr);
                 p.StandardInput.AutoFlush = true;
+
+                // The output is read to its end (and dropped) so that a full pipe cannot block cmd.
+                p.StandardOutput.ReadToEnd();
 
                 p.WaitForExit();//等待程序执行完退出进程
                 p.Close();
@@ -142,18 +149,18 @@ namespace Elvevo.Cloud.Install.Comm
                     if (line.IndexOf("<add name=\"EsbMysql\"") >= 0)
                     {
                         arr[i] = "<add name=\"EsbMysql\" connectionString=\"" +
-                            "server=" + sqlserverIp + ";port=3306;sslmode=none;persistsecurityinfo=True;database=elvevo_io;uid=" + userId.Trim() + ";password=" + password.Trim() + ";pooling=true;charset=utf8;allowuservariables=True" + "\" providerName=\"MySql.Data.MySqlClient\" />";
+                            SecurityElement.Escape("server=" + sqlserverIp + ";port=3306;sslmode=none;persistsecurityinfo=True;database=elvevo_io;" + ConnPair("uid", userId.Trim()) + ";" + ConnPair("password", password.Trim()) + ";pooling=true;charset=utf8;allowuservariables=True") + "\" providerName=\"MySql.Data.MySqlClient\" />";
                     }
                     else if (line.IndexOf("<add name=\"OrgMysql\"") >= 0)
                     {
                         arr[i] = "<add name=\"OrgMysql\" connectionString=\"" +
-                            "server=" + sqlserverIp + ";port=3306;sslmode=none;persistsecurityinfo=True;database=elvevo_org;uid=" + userId.Trim() + ";password=" + password.Trim() + ";pooling=true;charset=utf8;allowuservariables=True" + "\" providerName=\"MySql.Data.MySqlClient\" />";
+                            SecurityElement.Escape("server=" + sqlserverIp + ";port=3306;sslmode=none;persistsecurityinfo=True;database=elvevo_org;" + ConnPair("uid", userId.Trim()) + ";" + ConnPair("password", password.Trim()) + ";pooling=true;charset=utf8;allowuservariables=True") + "\" providerName=\"MySql.Data.MySqlClient\" />";
                     }
                     //内容SQl服务器
                     else if (line.IndexOf("key=\"FileDbConnString\"") >= 0)
                     {
                         arr[i] = "<add key=\"FileDbConnString\" value=\"" +
-                             "Data Source=" + sqlserverIp + ";Initial Catalog=txyc_fileset; UID=" + userId.Trim() + "; PWD=" + password.Trim() + ";pooling=true;Connect Timeout=8" + "\" />";
+                             SecurityElement.Escape("Data Source=" + sqlserverIp + ";Initial Catalog=txyc_fileset; " + ConnPair("UID", userId.Trim()) + "; " + ConnPair("PWD", password.Trim()) + ";pooling=true;Connect Timeout=8") + "\" />";
                     }
                 }
                 File.WriteAllLines(filePath, arr, System.Text.Encoding.UTF8);
@@ -161,6 +168,17 @@ namespace Elvevo.Cloud.Install.Comm
             }
             else
                 return false;
+        }
+
+        /// <summary>
+        /// One key=value pair of a connection string. The value is quoted as the format requires, so
+        /// pw stays pw and a;b becomes "a;b". The caller escapes the whole string for the XML attribute.
+        /// </summary>
+        private static string ConnPair(string key, string value)
+        {
+            StringBuilder builder = new StringBuilder();
+            DbConnectionStringBuilder.AppendKeyValuePair(builder, key, value);
+            return builder.ToString();
         }
 
         /// <summary>
