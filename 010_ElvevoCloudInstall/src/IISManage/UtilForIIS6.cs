@@ -90,9 +90,9 @@ namespace Elvevo.Cloud.Install.IISManage
                         var site = root.Children.Add(curId.ToString(), "IIsWebServer");
                         // The binding format is ":port:" with no IP and no host header. For
                         // example, 8080 gives ":8080:", which GetPort reads back as 8080.
-                        site.Properties["ServerBindings"].Value = string.Format(":{0}:", httpPort);
+                        if (httpPort > 0) site.Properties["ServerBindings"].Value = string.Format(":{0}:", httpPort);
                         site.Properties["ServerComment"].Value = siteName;
-                        site.Properties["AccessWrite"][0] = true;
+                        site.Properties["AccessWrite"][0] = false;
                         site.Properties["AccessRead"][0] = true;
                         site.Properties["ServerAutoStart"].Value = "true";
                         if (httpsPort > 0)
@@ -107,12 +107,12 @@ namespace Elvevo.Cloud.Install.IISManage
                                 property[i] = sslHash.Substring(i * 2, 2);
                             // Clear runs before Add so the property holds only the hash pieces and
                             // no earlier values.
-                            site.Properties["SecureBindings"].Clear();
-                            site.Properties["SecureBindings"].Add(property);
+                            site.Properties["SSLCertHash"].Clear();
+                            site.Properties["SSLCertHash"].Add(property);
                         }
 
-                        //网站的根应用程序虚拟目录名称不设为“ROOT”，不然IIS会认为网站没有默认文档
-                        var siteRootDir = site.Children.Add("WebRoot", "IIsWebVirtualDir");
+                        //网站的根虚拟目录须名为“ROOT”，IIS从该节点提供网站的内容
+                        var siteRootDir = site.Children.Add("ROOT", "IIsWebVirtualDir");
                         siteRootDir.Properties["Path"].Value = physicalPath;
                         // The root virtual directory is committed before the site itself.
                         siteRootDir.CommitChanges();
@@ -281,7 +281,7 @@ namespace Elvevo.Cloud.Install.IISManage
             try
             {
                 // The site is located by ServerComment first. Its numeric id is then used to open
-                // the site node directly.
+                // the site's ROOT node, under which its directories are served.
                 var iisLogRoot = new DirectoryEntry("IIS://localhost/W3SVC");
                 DirectoryEntry siteEntry = null;
                 foreach (DirectoryEntry entry in iisLogRoot.Children)
@@ -296,7 +296,7 @@ namespace Elvevo.Cloud.Install.IISManage
                 }
                 if (siteEntry != null)
                 {
-                    var siteRoot = new DirectoryEntry(String.Format("IIS://localhost/W3SVC/{0}", siteEntry.Name));
+                    var siteRoot = new DirectoryEntry(String.Format("IIS://localhost/W3SVC/{0}/ROOT", siteEntry.Name));
                     var isExist = false;
                     foreach (DirectoryEntry entry in siteRoot.Children)
                     {
@@ -403,7 +403,7 @@ namespace Elvevo.Cloud.Install.IISManage
                 }
                 if (siteEntry != null)
                 {
-                    var siteRoot = new DirectoryEntry(String.Format("IIS://localhost/W3SVC/{0}", siteEntry.Name));
+                    var siteRoot = new DirectoryEntry(String.Format("IIS://localhost/W3SVC/{0}/ROOT", siteEntry.Name));
                     var isExist = false;
                     foreach (DirectoryEntry entry in siteRoot.Children)
                     {
@@ -423,20 +423,21 @@ namespace Elvevo.Cloud.Install.IISManage
                         customDir.Properties["Path"][0] = physicalPath;
                         customDir.Properties["AppFriendlyName"][0] = virtualPath.Substring(1);
                         customDir.Properties["AccessRead"][0] = true;
-                        customDir.Properties["AccessWrite"][0] = true;
+                        customDir.Properties["AccessWrite"][0] = false;
                         customDir.Properties["AccessScript"][0] = true;
                         // When poolName is null or empty, AppPoolId is not set on the new
                         // directory.
                         if (!poolName.IsNullOrEmpty())
                             customDir.Properties["AppPoolId"].Value = poolName;
                         if (useSsl)
-                            customDir.Properties["AccessSSLFlags"][0] = true;
+                            customDir.Properties["AccessSSLFlags"][0] = 8;
                         var ReferenceDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Windows);
 
-                        // The script map path is built from the Windows folder. For example,
+                        // A wildcard script map ("extension,path,flags") hands every request to
+                        // ASP.NET 4. The path is built from the Windows folder. For example,
                         // C:\Windows gives
-                        // C:\Windows\Microsoft.NET\Framework\v4.0.30319\aspnet_isapi.dll.
-                        string StrPath =string.Format(@"{0}\Microsoft.NET\Framework\v4.0.30319\aspnet_isapi.dll",ReferenceDirectory);
+                        // *,C:\Windows\Microsoft.NET\Framework\v4.0.30319\aspnet_isapi.dll,0.
+                        string StrPath =string.Format(@"*,{0}\Microsoft.NET\Framework\v4.0.30319\aspnet_isapi.dll,0",ReferenceDirectory);
                         customDir.Properties["ScriptMaps"].Add(StrPath);
                         // AppCreate2 turns the virtual directory into an application. It is
                         // invoked before CommitChanges, and the commit then persists the
@@ -488,7 +489,7 @@ namespace Elvevo.Cloud.Install.IISManage
                 }
                 if (siteEntry != null)
                 {
-                    var siteRoot = new DirectoryEntry(String.Format("IIS://localhost/W3SVC/{0}", siteEntry.Name));
+                    var siteRoot = new DirectoryEntry(String.Format("IIS://localhost/W3SVC/{0}/ROOT", siteEntry.Name));
                     DirectoryEntry appEntry = null;
                     foreach (DirectoryEntry entry in siteRoot.Children)
                     {
@@ -588,8 +589,8 @@ namespace Elvevo.Cloud.Install.IISManage
                     object[] property = new object[sslHash.Length / 2];
                     for (int i = 0; i < sslHash.Length / 2; i++)
                         property[i] = sslHash.Substring(i * 2, 2);
-                    siteEntry.Properties["SecureBindings"].Clear();
-                    siteEntry.Properties["SecureBindings"].Add(property);
+                    siteEntry.Properties["SSLCertHash"].Clear();
+                    siteEntry.Properties["SSLCertHash"].Add(property);
                     siteEntry.CommitChanges();
                 }
                 else
@@ -679,7 +680,7 @@ namespace Elvevo.Cloud.Install.IISManage
             {
                 // Errors are ignored so that callers continue even when this call fails on this
                 // server.
-                siteEntry.Invoke("EnableWildcardScriptMap", new object[] { "ASP.NET_v4.0.30319" });
+                siteEntry.Invoke("EnableWebServiceExtension", new object[] { "ASP.NET v4.0.30319" });
             }
             catch { }
         }

@@ -428,13 +428,14 @@ namespace Elvevo.Cloud.Install.IISManage
                         if (useSsl)
                         {
                             Configuration config = sm.GetApplicationHostConfiguration();
-                            // The location path "site/appPath" scopes the access section to this
+                            // The location path "site" + appPath (appPath starts with "/", so
+                            // "Default/app") scopes the access section to this
                             // application only, leaving the rest of the site unchanged. It has to
                             // be set before CommitChanges so that the application and its flags
                             // are saved together.
                             ConfigurationSection sslSection = config.GetSection(
                                 "system.webServer/security/access",
-                                string.Format("{0}/{1}",
+                                string.Format("{0}{1}",
                                     siteMaster.Name,
                                     appNew.Path));
                             sslSection["sslFlags"] = 8;// sslNegotiateCert    
