@@ -89,10 +89,10 @@ namespace Elvevo.Cloud.Console
             app.UseCookiePolicy();
             app.UseMvc(routes =>
             {
-                // Controller and action have no defaults, so a bare "/" request matches no route.
+                // A bare "/" request goes to Home/Index, which sends anonymous visitors to sign in.
                 routes.MapRoute(
                    name: "default", 
-                   template: "{controller}/{action}/{id?}");
+                   template: "{controller=Home}/{action=Index}/{id?}");
             });
 
             

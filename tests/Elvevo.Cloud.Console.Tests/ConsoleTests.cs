@@ -5,7 +5,9 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.DataProtection;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -49,6 +51,17 @@ namespace Elvevo.Cloud.Console.Tests
             return client;
         }
 
+        /// <summary>
+        /// Answers every call with an empty settings list.
+        /// </summary>
+        private class NoSettings : HttpMessageHandler
+        {
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken) =>
+                Task.FromResult(new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent("{\"Code\":200,\"JsonValue\":[]}", Encoding.UTF8, "application/json") });
+        }
+
+        private Dictionary<string, string> posted;
+
         private static string FormToken(string page) =>
             Regex.Match(page, "__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)").Groups[1].Value;
 
@@ -64,7 +77,7 @@ namespace Elvevo.Cloud.Console.Tests
             var hash = console.Services.GetDataProtector(purpose).Unprotect(cookie);
             const string chars = "23456789abcdefghjklmnpqrstuvwxyz";
             form["code"] = code ?? (from a in chars from b in chars from c in chars from d in chars select $"{a}{b}{c}{d}").First(s => Utils.MD5(s) == hash);
-            var response = await client.PostAsync($"/{controller}/{action}", new FormUrlEncodedContent(form));
+            var response = await client.PostAsync($"/{controller}/{action}", new FormUrlEncodedContent(posted = form));
             return JObject.Parse(await response.Content.ReadAsStringAsync());
         }
 
@@ -81,8 +94,11 @@ namespace Elvevo.Cloud.Console.Tests
             Assert.Equal(200, (int)(await Submit(client, "Account", "Verification", Admin))["code"]);
             Assert.Contains("UserName: 管理员", await client.GetStringAsync("/Home/Info"));
 
-            Assert.Equal("/Account/Index", (await client.GetAsync("/Account/SignOut")).RequestMessage.RequestUri.AbsolutePath);
+            Assert.Equal("/Account", (await client.GetAsync("/Account/SignOut")).RequestMessage.RequestUri.AbsolutePath);
             Assert.Equal("/Account/Index", (await client.GetAsync("/Home/Info")).RequestMessage.RequestUri.AbsolutePath);
+
+            using var bare = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.ConfigureTestServices(s => s.AddHttpClient(Options.DefaultName).ConfigurePrimaryHttpMessageHandler(() => new NoSettings())));
+            Assert.Equal(HttpStatusCode.OK, (await bare.CreateClient().GetAsync("/Account/Index")).StatusCode);
         }
 
         [Fact]
@@ -92,6 +108,8 @@ namespace Elvevo.Cloud.Console.Tests
             var form = new Dictionary<string, string> { ["email"] = $"reg-{Guid.NewGuid():N}@elvevo.test", ["fullName"] = "New Learner", ["pwd"] = Utils.MD5("pw") };
             Assert.Equal(200, (int)(await Submit(client, "Register", "Registerze", form))["code"]);
             Assert.Equal(201, (int)(await Submit(client, "Register", "Registerze", form))["code"]);
+            var again = new FormUrlEncodedContent(new Dictionary<string, string>(posted) { ["email"] = $"reg-{Guid.NewGuid():N}@elvevo.test" });
+            Assert.Equal(209, (int)JObject.Parse(await (await client.PostAsync("/Register/Registerze", again)).Content.ReadAsStringAsync())["code"]);
 
             Assert.Equal(200, (int)(await Submit(client, "Account", "Verification", form))["code"]);
             Assert.Contains("UserName: New Learner", await client.GetStringAsync("/Home/Index"));
@@ -114,6 +132,7 @@ namespace Elvevo.Cloud.Console.Tests
                 Assert.Contains(shows, await client.GetStringAsync("/" + path));
                 Assert.Equal("/Account/Index", (await anonymous.GetAsync("/" + path)).Headers.Location.AbsolutePath);
             }
+            Assert.Equal("/Account/Index", (await anonymous.GetAsync("/")).Headers.Location.AbsolutePath);
         }
 
         [Fact]
@@ -138,6 +157,7 @@ namespace Elvevo.Cloud.Console.Tests
             Assert.StartsWith("/uploads/console/", url);
             Assert.Equal(png, File.ReadAllBytes("wwwroot" + url));
             Assert.Equal(211, (int)(await Upload("notes.txt"))["code"]);
+            Assert.Equal(211, (int)(await Upload("setup.exe"))["code"]);
         }
     }
 }

@@ -88,8 +88,8 @@ namespace Elvevo.Cloud.Console.Controllers
                     var list = JsonConvert.DeserializeObject<List<MC_Config>>($"{result.JsonValue}");
                     if (list != null)
                     {
-                        ViewBag.Area = list.Where(p => p.ConfigKey.Equals(GlobalVars.CommParamArea)).FirstOrDefault().ConfigValue;
-                        ViewBag.TermsFileName = list.Where(p => p.ConfigKey.Equals(GlobalVars.TermsFileName)).FirstOrDefault().ConfigValue;
+                        ViewBag.Area = list.Where(p => p.ConfigKey.Equals(GlobalVars.CommParamArea)).FirstOrDefault()?.ConfigValue;
+                        ViewBag.TermsFileName = list.Where(p => p.ConfigKey.Equals(GlobalVars.TermsFileName)).FirstOrDefault()?.ConfigValue;
                     }
                 }
             }

@@ -32,8 +32,8 @@ namespace Elvevo.Cloud.Console.Controllers
         public IActionResult Index()
         {
             this.Ismzdm().Wait();
-            var UserRegIsOpen = Cache_MC_Configs.Where(p => p.ConfigKey.Equals("UserRegIsOpen")).FirstOrDefault().ConfigValue;
-            if (!UserRegIsOpen.Equals("是"))
+            var UserRegIsOpen = Cache_MC_Configs?.Where(p => p.ConfigKey.Equals("UserRegIsOpen")).FirstOrDefault()?.ConfigValue;
+            if (!"是".Equals(UserRegIsOpen))
             {
                 return Redirect($"/Account/Index");
             }
@@ -55,7 +55,7 @@ namespace Elvevo.Cloud.Console.Controllers
                     List<MC_Config> configs = JsonConvert.DeserializeObject<List<MC_Config>>(_result.JsonValue.ToString());
                     if (configs != null)
                     {
-                        ViewBag.ApiServerUrl_Dashboard = configs.Where(p => p.ConfigKey.Equals("ApiServerUrl_Dashboard")).FirstOrDefault().ConfigValue;
+                        ViewBag.ApiServerUrl_Dashboard = configs.Where(p => p.ConfigKey.Equals("ApiServerUrl_Dashboard")).FirstOrDefault()?.ConfigValue;
                         Cache_MC_Configs = configs;
                     }
                 }
@@ -69,11 +69,11 @@ namespace Elvevo.Cloud.Console.Controllers
                 return new Result(209, "网站出现问题，请刷新重试!");
             }
             var source = "console";
-            var scheme = Cache_MC_Configs.Where(p => p.ConfigKey.Equals("mzdmServerScheme")).FirstOrDefault().ConfigValue;
-            var kvuds = Cache_MC_Configs.Where(p => p.ConfigKey.Equals("kvudsKey")).FirstOrDefault().ConfigValue;
-            var companyId = Cache_MC_Configs.Where(p => p.ConfigKey.Equals("RegisterCompanyId")).FirstOrDefault().ConfigValue;
-            var roleId = Cache_MC_Configs.Where(p => p.ConfigKey.Equals("RegisterRoleId")).FirstOrDefault().ConfigValue;
-            var organizaId = Cache_MC_Configs.Where(p => p.ConfigKey.Equals("RegisterOrganizaId")).FirstOrDefault().ConfigValue;
+            var scheme = Cache_MC_Configs.Where(p => p.ConfigKey.Equals("mzdmServerScheme")).FirstOrDefault()?.ConfigValue;
+            var kvuds = Cache_MC_Configs.Where(p => p.ConfigKey.Equals("kvudsKey")).FirstOrDefault()?.ConfigValue;
+            var companyId = Cache_MC_Configs.Where(p => p.ConfigKey.Equals("RegisterCompanyId")).FirstOrDefault()?.ConfigValue;
+            var roleId = Cache_MC_Configs.Where(p => p.ConfigKey.Equals("RegisterRoleId")).FirstOrDefault()?.ConfigValue;
+            var organizaId = Cache_MC_Configs.Where(p => p.ConfigKey.Equals("RegisterOrganizaId")).FirstOrDefault()?.ConfigValue;
             if (string.IsNullOrEmpty(email) || string.IsNullOrEmpty(fullName) || string.IsNullOrEmpty(pwd))
             {
                 return new Result(209, "参数错误");
@@ -85,6 +85,7 @@ namespace Elvevo.Cloud.Console.Controllers
             code = Utils.MD5(code.ToLower().ToString());
             string vCodeInCookies;
             this.HttpContext.Request.Cookies.TryGetValue("VerifyCode", out vCodeInCookies);
+            this.HttpContext.Response.Cookies.Delete("VerifyCode");
             if (string.IsNullOrEmpty(vCodeInCookies))
             {   
                 return new Result(209, "网站出现问题，请刷新重试!");

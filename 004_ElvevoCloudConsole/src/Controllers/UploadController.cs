@@ -70,8 +70,8 @@ namespace Elvevo.Cloud.Console.Controllers
                     var results = JsonConvert.DeserializeObject<List<MC_Config>>(content.JsonValue.ToString());
                     if (results != null)
                     {
-                        baseUrlPath = results.Where(p => p.ConfigKey.Equals(ConfigDefine.FileSave_ServerPath)).FirstOrDefault().ConfigValue;
-                        SaveResourceUrl = results.Where(p => p.ConfigKey.Equals(ConfigDefine.FileSave_Url)).FirstOrDefault().ConfigValue;
+                        baseUrlPath = results.Where(p => p.ConfigKey.Equals(ConfigDefine.FileSave_ServerPath)).FirstOrDefault()?.ConfigValue;
+                        SaveResourceUrl = results.Where(p => p.ConfigKey.Equals(ConfigDefine.FileSave_Url)).FirstOrDefault()?.ConfigValue;
                     }
                 }
             }
@@ -120,7 +120,7 @@ namespace Elvevo.Cloud.Console.Controllers
             saveUrlPath = saveUrlPath + "/" + guid_fileName;
 
             //文件格式
-            string files_except = ".gif|.jpg|.jpeg|.png|.bmp|.swf|.flv|.exe";
+            string files_except = ".gif|.jpg|.jpeg|.png|.bmp|.flv";
             if (!files_except.Split('|').Contains(extension))
             {
                 return new Result(211, "", null, "", false);
