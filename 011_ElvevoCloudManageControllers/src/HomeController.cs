@@ -66,10 +66,10 @@ namespace Elvevo.Cloud.Manage.Controllers
                         var list = JsonConvert.DeserializeObject<List<MC_Config>>(jsonStr.ToString());
                         if (list != null)
                         {
-                            // FirstOrDefault returns null when no clientId entry exists, so
-                            // reading ConfigValue then throws and the action fails.
-                            ViewBag.id = list.Where(p => p.ConfigKey.Equals("clientId")).FirstOrDefault().ConfigValue;
-                            ViewBag.secret = list.Where(p => p.ConfigKey.Equals("clientSecret")).FirstOrDefault().ConfigValue;
+                            // FirstOrDefault returns null when no clientId entry exists, and the
+                            // ViewBag entry is then null.
+                            ViewBag.id = list.Where(p => p.ConfigKey.Equals("clientId")).FirstOrDefault()?.ConfigValue;
+                            ViewBag.secret = list.Where(p => p.ConfigKey.Equals("clientSecret")).FirstOrDefault()?.ConfigValue;
                         }
                     }
                 }
@@ -105,9 +105,9 @@ namespace Elvevo.Cloud.Manage.Controllers
             try
             {
                 var memInfo = new Comm.MemoryInfo().GetMemoryInfo();
-                // Total is the whole megabytes of dwTotalPhys, doubled after the integer division;
-                // for example, 4,294,967,296 bytes gives 4096 and then 8192.
-                ViewBag.totalPhysicalMemory = memInfo.dwTotalPhys / (1024 * 1024) * 2;
+                // Total is the whole megabytes of dwTotalPhys; for example, 4,294,967,296 bytes
+                // gives 4096.
+                ViewBag.totalPhysicalMemory = memInfo.dwTotalPhys / (1024 * 1024);
                 // Integer division by 1024 and then by 10 truncates twice; for example, 1,048,576
                 // gives 1024 and then 102.
                 ViewBag.remainPhysicalMemory = memInfo.dwCurrentMemorySize / 1024 / 10;
@@ -115,7 +115,7 @@ namespace Elvevo.Cloud.Manage.Controllers
             catch
             {
                 var memInfo = new Comm.MemoryInfo();
-                ViewBag.totalPhysicalMemory = memInfo.dwTotalPhys / (1024 * 1024) * 2;
+                ViewBag.totalPhysicalMemory = memInfo.dwTotalPhys / (1024 * 1024);
                 ViewBag.remainPhysicalMemory = memInfo.dwCurrentMemorySize / 1024 / 10;
             }
 

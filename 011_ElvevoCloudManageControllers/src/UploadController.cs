@@ -53,11 +53,11 @@ namespace Elvevo.Cloud.Manage.Controllers
                         var models = JsonConvert.DeserializeObject<List<MC_Config>>(defaultResult.JsonValue.ToString());
                         if (models != null)
                         {
-                            bookPath = models.Where(p => p.ConfigKey.Equals("BookImages")).FirstOrDefault().ConfigValue;
-                            docPath = models.Where(p => p.ConfigKey.Equals("VideoPath")).FirstOrDefault().ConfigValue;
-                            imagePath = models.Where(p => p.ConfigKey.Equals("WareImages")).FirstOrDefault().ConfigValue;
-                            filePath = models.Where(p => p.ConfigKey.Equals("FilePath")).FirstOrDefault().ConfigValue;
-                            wareaddress = models.Where(p => p.ConfigKey.Equals("WareServeraddress")).FirstOrDefault().ConfigValue;
+                            bookPath = models.Where(p => p.ConfigKey.Equals("BookImages")).FirstOrDefault()?.ConfigValue;
+                            docPath = models.Where(p => p.ConfigKey.Equals("VideoPath")).FirstOrDefault()?.ConfigValue;
+                            imagePath = models.Where(p => p.ConfigKey.Equals("WareImages")).FirstOrDefault()?.ConfigValue;
+                            filePath = models.Where(p => p.ConfigKey.Equals("FilePath")).FirstOrDefault()?.ConfigValue;
+                            wareaddress = models.Where(p => p.ConfigKey.Equals("WareServeraddress")).FirstOrDefault()?.ConfigValue;
                         }
                     }
                 }
@@ -67,7 +67,7 @@ namespace Elvevo.Cloud.Manage.Controllers
         public async Task<Result> UploadWare([FromServices]IHostingEnvironment environment)
         {
             var files = Request.Form.Files;
-            if (files.Count > 0)
+            if (files.Count > 0 && !string.IsNullOrEmpty(imagePath))
             {
                 DateTime now = DateTime.Now;
                 string fileDiy = now.ToString("yyyyMMdd");
@@ -77,11 +77,11 @@ namespace Elvevo.Cloud.Manage.Controllers
                     Directory.CreateDirectory(upload);
                 }
                 var file = files.FirstOrDefault();
-                String fileExt = file.FileName.Substring(file.FileName.LastIndexOf(".")).ToLower();
+                String fileExt = Path.GetExtension(file.FileName).ToLower();
                 string newFilename = Guid.NewGuid().ToString() + fileExt;
                 upload = upload + "/" + newFilename;
                 var ext = ".gif|.jpg|.jpeg|.png";
-                if (ext.IndexOf(fileExt) < 0)
+                if (!ext.Split('|').Contains(fileExt))
                 {
                     return new Result((int)Code.CommError);
                 }
@@ -102,7 +102,7 @@ namespace Elvevo.Cloud.Manage.Controllers
         public async Task<EditorUploadResult> UploadFileByEditor([FromServices]IHostingEnvironment environment)
         {
             var files = Request.Form.Files;
-            if (files.Count > 0)
+            if (files.Count > 0 && !string.IsNullOrEmpty(bookPath))
             {
                 DateTime now = DateTime.Now;
                 string fileDiy = now.ToString("yyyyMMdd");
@@ -112,11 +112,11 @@ namespace Elvevo.Cloud.Manage.Controllers
                     Directory.CreateDirectory(upload);
                 }
                 var file = files.FirstOrDefault();
-                String fileExt = file.FileName.Substring(file.FileName.LastIndexOf(".")).ToLower();
+                String fileExt = Path.GetExtension(file.FileName).ToLower();
                 string newFilename = Guid.NewGuid().ToString() + fileExt;
                 upload = upload + "/" + newFilename;
                 var ext = ".gif|.jpg|.jpeg|.png|.mp4|.avi|.wmv|.flv";
-                if (ext.IndexOf(fileExt) < 0)
+                if (!ext.Split('|').Contains(fileExt))
                 {
                     return new EditorUploadResult(1, null);
                 }
@@ -137,7 +137,7 @@ namespace Elvevo.Cloud.Manage.Controllers
         public async Task<Result> UploadFile([FromServices]IHostingEnvironment environment)
         {
             var files = Request.Form.Files;
-            if (files.Count > 0)
+            if (files.Count > 0 && !string.IsNullOrEmpty(bookPath))
             {
                 DateTime now = DateTime.Now;
                 string fileDiy = now.ToString("yyyyMMdd");
@@ -147,11 +147,11 @@ namespace Elvevo.Cloud.Manage.Controllers
                     Directory.CreateDirectory(upload);
                 }
                 var file = files.FirstOrDefault();
-                String fileExt = file.FileName.Substring(file.FileName.LastIndexOf(".")).ToLower();
+                String fileExt = Path.GetExtension(file.FileName).ToLower();
                 string newFilename = Guid.NewGuid().ToString() + fileExt;
                 upload = upload + "/" + newFilename;
                 var ext = ".gif|.jpg|.jpeg|.png|.mp4|.avi|.wmv|.flv";
-                if (ext.IndexOf(fileExt) < 0)
+                if (!ext.Split('|').Contains(fileExt))
                 {
                     return new Result((int)Code.CommError);
                 }
@@ -172,14 +172,14 @@ namespace Elvevo.Cloud.Manage.Controllers
         public async Task<Result> UploadExcelByWare([FromServices]IHostingEnvironment environment)
         {
             var files = Request.Form.Files;
-            if (files.Count <= 0)
+            if (files.Count <= 0 || string.IsNullOrEmpty(imagePath) || string.IsNullOrEmpty(wareaddress))
             {
                 return new Result((int)Code.CommError);
             }
             var file = files.FirstOrDefault();
-            String fileExt = file.FileName.Substring(file.FileName.LastIndexOf(".")).ToLower();
+            String fileExt = Path.GetExtension(file.FileName).ToLower();
             string wwordExt = ".xlsx|.xls";
-            if (wwordExt.IndexOf(fileExt) < 0)
+            if (!wwordExt.Split('|').Contains(fileExt))
             {
                 return new Result((int)Code.CommError);
             }
@@ -201,7 +201,7 @@ namespace Elvevo.Cloud.Manage.Controllers
             {
                 Directory.CreateDirectory(upload);
             }
-            wwordExt = ".gif|.jpg|.jpeg|.png";
+            wwordExt = ".gif|.jpg|.jpeg|.png|.mp4|.avi|.wmv|.flv";
             List<BatchWareEntity> list = new List<BatchWareEntity>();
             //循环DataTable
             string type = "";
@@ -265,8 +265,8 @@ namespace Elvevo.Cloud.Manage.Controllers
                     {
                         continue;
                     }
-                    String vfileExt = model.Context.Substring(model.Context.LastIndexOf(".")).ToLower();
-                    if (wwordExt.IndexOf(vfileExt) < 0)
+                    String vfileExt = Path.GetExtension(model.Context).ToLower();
+                    if (!wwordExt.Split('|').Contains(vfileExt))
                     {
                         continue;
                     }
@@ -301,9 +301,9 @@ namespace Elvevo.Cloud.Manage.Controllers
                 return new Result((int)Code.CommError);
             }
             var file = files.FirstOrDefault();
-            String fileExt = file.FileName.Substring(file.FileName.LastIndexOf(".")).ToLower();
+            String fileExt = Path.GetExtension(file.FileName).ToLower();
             string wwordExt = ".xlsx|.xls";
-            if (wwordExt.IndexOf(fileExt) < 0)
+            if (!wwordExt.Split('|').Contains(fileExt))
             {
                 return new Result((int)Code.CommError);
             }
@@ -383,9 +383,9 @@ namespace Elvevo.Cloud.Manage.Controllers
                 return new Result((int)Code.CommError);
             }
             var file = files.FirstOrDefault();
-            String fileExt = file.FileName.Substring(file.FileName.LastIndexOf(".")).ToLower();
+            String fileExt = Path.GetExtension(file.FileName).ToLower();
             string wwordExt = ".xlsx|.xls";
-            if (wwordExt.IndexOf(fileExt) < 0)
+            if (!wwordExt.Split('|').Contains(fileExt))
             {
                 return new Result((int)Code.CommError);
             }

@@ -5,7 +5,9 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Security.Claims;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.DataProtection;
@@ -115,6 +117,15 @@ namespace Elvevo.Cloud.Manage.Tests
             return stream.ToArray();
         }
 
+        /// <summary>
+        /// Answers every call with an empty settings list.
+        /// </summary>
+        private class NoSettings : HttpMessageHandler
+        {
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken) =>
+                Task.FromResult(new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent("{\"Code\":200,\"JsonValue\":[]}", Encoding.UTF8, "application/json") });
+        }
+
         private async Task<JObject> Post(HttpClient client, string action, string name, byte[] data)
         {
             var response = await client.PostAsync("/Upload/" + action, Upload(name, data));
@@ -157,6 +168,12 @@ namespace Elvevo.Cloud.Manage.Tests
             Assert.Contains("OS: Linux", info);
             Assert.Contains("Runtime: " + Environment.Version, info);
             Assert.Matches("Total memory: [1-9][0-9]*<", info);
+
+            using var bare = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.ConfigureTestServices(s =>
+                s.ConfigureHttpClientDefaults(h => h.ConfigurePrimaryHttpMessageHandler(() => new NoSettings()))));
+            var home = bare.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
+            home.DefaultRequestHeaders.TryAddWithoutValidation("Cookie", ManageFixture.Cookie(2));
+            Assert.Equal(HttpStatusCode.OK, (await home.GetAsync("/Home/Index")).StatusCode);
         }
 
         [Fact]
