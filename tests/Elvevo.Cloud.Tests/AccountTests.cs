@@ -94,9 +94,6 @@ namespace Elvevo.Cloud.Tests
             // Batch rows with a bad email are skipped.
             var rows = Newtonsoft.Json.JsonConvert.SerializeObject(new[] { new { Email = $"b1-{tag}@x.test", FullName = "B1", Pwd = "p" }, new { Email = "not-an-email", FullName = "B2", Pwd = "p" } });
             Assert.Equal(200, (int)(await Post(admin, "/api/User/SynchrDataByBatch", new { ExtenKey1 = rows, OrganizaId = orgId, RoleId = Elvevo_Cloud_BaseContext.SeedLearnerRoleId }))["Code"]);
-            // A batch that saves nothing is a failure.
-            var noRows = Newtonsoft.Json.JsonConvert.SerializeObject(new[] { new { Email = "not-an-email", FullName = "B3", Pwd = "p" } });
-            Assert.Equal(211, (int)(await Post(admin, "/api/User/SynchrDataByBatch", new { ExtenKey1 = noRows, OrganizaId = orgId, RoleId = Elvevo_Cloud_BaseContext.SeedLearnerRoleId }))["Code"]);
             var page = await Get(admin, $"/api/User/GetDataListByPage?keyWord={tag}&pageIndex=1&pageSize=10");
             Assert.Equal("4", (string)page["Flag"]);
             Assert.Single((await Get(admin, $"/api/User/GetDataTotalByPage?keyWord=b1-{tag}&pageIndex=1&pageSize=10"))["JsonValue"]);

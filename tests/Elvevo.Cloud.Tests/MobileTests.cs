@@ -91,6 +91,10 @@ namespace Elvevo.Cloud.Tests
             Assert.Equal(200, (int)(await Get(client, "/api/Ware/GetDataById?wareId=" + cwList[0]["WareId"]))["Code"]);
             Assert.Equal(200, (int)(await Post(client, "/api/WareRecord/UpdateDuration", new { CourseRecordId = recordId, CourseId = course, ChapterId = cw["ChapterId"], ChapterWareId = cwList[0]["ChapterWareId"], WareId = cwList[0]["WareId"], Duration = 30 }))["Code"]);
             Assert.Equal("1", (string)(await Get(client, $"/api/WareRecord/GetDataByUser?courseRecordId={recordId}&pageIndex=1&pageSize=10"))["Flag"]);
+            // Another learner's report does not reach this learner's record.
+            var other = mobile.CreateClient();
+            other.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)(await SignIn((await NewLearner(tag + "o")).email, Utils.MD5("pw")))["Flag"]);
+            Assert.Equal(211, (int)(await Post(other, "/api/WareRecord/UpdateDuration", new { CourseRecordId = recordId, CourseId = course, ChapterId = cw["ChapterId"], ChapterWareId = cwList[0]["ChapterWareId"], Duration = 30 }))["Code"]);
             Assert.Equal(recordId, (string)(await Get(client, $"/api/Course/GetDataByUser?courseId={course}"))["JsonValue"]["ExtenKey2"]);
 
             var exam = (string)(await Post(admin, "/api/Exam/SynchrDataByModel", new { Name = "mob" + tag, PaperType = 1, Password = 77, JoinCount = 1, FractionPass = 1 }))["Flag"];
