@@ -22,11 +22,12 @@ namespace Elvevo.Cloud.Core
             using (var context = new Elvevo_Cloud_BaseContext())
             {
                 var key = context.Model.FindEntityType(typeof(T)).FindPrimaryKey().Properties[0].PropertyInfo;
+                var ownerKey = owner == null ? null : typeof(T).GetProperty(owner);
                 var now = DateTime.Now;
                 foreach (var item in list)
                 {
                     var exist = await context.Set<T>().FindAsync(key.GetValue(item));
-                    if (exist != null && owner != null && !Equals(typeof(T).GetProperty(owner).GetValue(exist), typeof(T).GetProperty(owner).GetValue(item)))
+                    if (exist != null && ownerKey != null && !Equals(ownerKey.GetValue(exist), ownerKey.GetValue(item)))
                         continue;
                     var entry = context.Entry(exist ?? item);
                     if (exist == null)
