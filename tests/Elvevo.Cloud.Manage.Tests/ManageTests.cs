@@ -183,12 +183,12 @@ namespace Elvevo.Cloud.Manage.Tests
             var ware = await Post(client, "UploadWare", "a.png", new byte[] { 1, 2, 3 });
             Assert.Equal(200, (int)ware["code"]);
             var name = ((string)ware["flag"]).Split('/').Last();
-            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Directory.GetFiles("../004_ElvevoCloudConsole/wwwroot/uploads/ware", name, SearchOption.AllDirectories).Single()));
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Directory.GetFiles("../Elvevo.Cloud.Console/wwwroot/uploads/ware", name, SearchOption.AllDirectories).Single()));
             var file = await Post(client, "UploadFile", "b.mp4", new byte[] { 4 });
-            Assert.Single(Directory.GetFiles("../004_ElvevoCloudConsole/wwwroot/uploads/book", ((string)file["flag"]).Split('/').Last(), SearchOption.AllDirectories));
+            Assert.Single(Directory.GetFiles("../Elvevo.Cloud.Console/wwwroot/uploads/book", ((string)file["flag"]).Split('/').Last(), SearchOption.AllDirectories));
             var editor = await Post(client, "UploadFileByEditor", "c.jpg", new byte[] { 5 });
             Assert.Equal(0, (int)editor["errno"]);
-            Assert.Single(Directory.GetFiles("../004_ElvevoCloudConsole/wwwroot/uploads/book", ((string)editor["data"][0]).Split('/').Last(), SearchOption.AllDirectories));
+            Assert.Single(Directory.GetFiles("../Elvevo.Cloud.Console/wwwroot/uploads/book", ((string)editor["data"][0]).Split('/').Last(), SearchOption.AllDirectories));
 
             Assert.Equal(211, (int)(await Post(client, "UploadWare", "a.mp4", new byte[] { 1 }))["code"]);
             Assert.Equal(211, (int)(await Post(client, "UploadFile", "a.exe", new byte[] { 1 }))["code"]);

@@ -54,8 +54,8 @@ namespace Elvevo.Cloud.Data.Context
                 { "2", "ApiServerUrl_Dashboard", "http://127.0.0.1:5300/Home/Index" }, { "2", "mzdmServerScheme", "http" }, { "2", "kvudsKey", "127.0.0.1" },
                 { "2", "homeUploadUrl", "http://127.0.0.1:5300/Upload/UploadFile" },
                 { "3", "FileSave_ServerPath", "wwwroot/uploads/console" }, { "3", "FileSave_Url", "/uploads/console" },
-                { "3", "BookImages", "../004_ElvevoCloudConsole/wwwroot/uploads/book" }, { "3", "VideoPath", "http://127.0.0.1:5300/uploads/book" },
-                { "3", "WareImages", "../004_ElvevoCloudConsole/wwwroot/uploads/ware" }, { "3", "FilePath", "http://127.0.0.1:5300/uploads/ware" }, { "3", "WareServeraddress", "../data/wares" },
+                { "3", "BookImages", "../Elvevo.Cloud.Console/wwwroot/uploads/book" }, { "3", "VideoPath", "http://127.0.0.1:5300/uploads/book" },
+                { "3", "WareImages", "../Elvevo.Cloud.Console/wwwroot/uploads/ware" }, { "3", "FilePath", "http://127.0.0.1:5300/uploads/ware" }, { "3", "WareServeraddress", "../data/wares" },
                 { "3", "clientId", "elvevo-manage" }, { "3", "clientSecret", "elvevo-manage-secret" },
                 { "2", "RegisterCompanyId", SeedCompanyId.ToString() }, { "2", "RegisterRoleId", SeedLearnerRoleId.ToString() }, { "2", "RegisterOrganizaId", SeedOrganizaId.ToString() } };
             for (int i = 0; i < configs.GetLength(0); i++)
