@@ -31,11 +31,11 @@ namespace Elvevo.Cloud.Data
             }
         }
 
-        public async Task<int> DeleteAsync(Expression<Func<T, bool>> exprsssion)
+        public async Task<int> DeleteAsync(Expression<Func<T, bool>> expression)
         {
             using (var context = new Elvevo_Cloud_BaseContext())
             {
-                return await context.Set<T>().Where(exprsssion).ExecuteDeleteAsync();
+                return await context.Set<T>().Where(expression).ExecuteDeleteAsync();
             }
         }
 

@@ -10,7 +10,7 @@ namespace Elvevo.Cloud.Data.Interface
 
         Task<int> DeleteAsync(T entity);
 
-        Task<int> DeleteAsync(Expression<Func<T, bool>> exprsssion);
+        Task<int> DeleteAsync(Expression<Func<T, bool>> expression);
 
         Task<int> UpdateAsync(T entity);
 
