@@ -161,8 +161,7 @@ namespace Elvevo.Cloud.Data
 
                     context.Set<MC_ExamEmpower>().Attach(empower);
                     context.Entry(empower).State = EntityState.Modified;
-                    var c_p = await context.SaveChangesAsync();
-                    return c_p;
+                    return await context.SaveChangesAsync();
                 }
             }
             catch (Exception ex)
