@@ -29,10 +29,10 @@ namespace Elvevo.Cloud.Comm
                 return;
 
             // Each day gets its own folder under the app base directory, named yyyyMMdd.
-            String logapth = AppDomain.CurrentDomain.BaseDirectory + "Log/" + DateTime.Now.ToString("yyyyMMdd");
-            if (!System.IO.Directory.Exists(logapth))
+            String logPath = AppDomain.CurrentDomain.BaseDirectory + "Log/" + DateTime.Now.ToString("yyyyMMdd");
+            if (!System.IO.Directory.Exists(logPath))
             {
-                System.IO.Directory.CreateDirectory(logapth);
+                System.IO.Directory.CreateDirectory(logPath);
             }
 
             if (string.IsNullOrEmpty(fileName))
@@ -41,7 +41,7 @@ namespace Elvevo.Cloud.Comm
             }
             //日志文件名+时间
             fileName += ".txt";
-            String logfileName = logapth + "/" + fileName;
+            String logfileName = logPath + "/" + fileName;
             try
             {
                 // The file is opened in append mode, so repeated calls on a day add to one file.
