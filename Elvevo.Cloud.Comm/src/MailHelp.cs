@@ -26,7 +26,6 @@ namespace Elvevo.Cloud.Comm
             if (string.IsNullOrEmpty(userName) || string.IsNullOrEmpty(pwd) || string.IsNullOrEmpty(server))
                 return false;
 
-            Random ran = new Random(DateTime.Now.Millisecond);
             //实例化一个Smtp客户端
             using System.Net.Mail.SmtpClient smtp = new System.Net.Mail.SmtpClient(server);
             //使用Ssl安全验证
