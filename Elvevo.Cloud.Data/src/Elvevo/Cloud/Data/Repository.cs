@@ -31,11 +31,11 @@ namespace Elvevo.Cloud.Data
             }
         }
 
-        public async Task<int> DeleteAsync(Expression<Func<T, bool>> exprsssion)
+        public async Task<int> DeleteAsync(Expression<Func<T, bool>> expression)
         {
             using (var context = new Elvevo_Cloud_BaseContext())
             {
-                return await context.Set<T>().Where(exprsssion).ExecuteDeleteAsync();
+                return await context.Set<T>().Where(expression).ExecuteDeleteAsync();
             }
         }
 
@@ -161,8 +161,7 @@ namespace Elvevo.Cloud.Data
 
                     context.Set<MC_ExamEmpower>().Attach(empower);
                     context.Entry(empower).State = EntityState.Modified;
-                    var c_p = await context.SaveChangesAsync();
-                    return c_p;
+                    return await context.SaveChangesAsync();
                 }
             }
             catch (Exception ex)
