@@ -53,16 +53,16 @@ namespace Elvevo.Cloud.Install.Comm
         /// <summary>
         /// 创建数据库文件
         /// </summary>
-        /// <param name="strSql"></param>
+        /// <param name="connectionString"></param>
         /// <param name="DataName"></param>
         /// <param name="strMdf"></param>
         /// <param name="strLdf"></param>
         /// <param name="path"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool CreateDataBase(string strSql, string DataName, string strMdf, string strLdf, string path)
+        public static bool CreateDataBase(string connectionString, string DataName, string strMdf, string strLdf, string path)
         {
-            SqlConnection myConn = new SqlConnection(strSql);
+            SqlConnection myConn = new SqlConnection(connectionString);
             string strCreate = null;
 
             try
@@ -93,24 +93,24 @@ namespace Elvevo.Cloud.Install.Comm
         /// <summary>
         /// 数据库是否存在
         /// </summary>
-        /// <param name="strSql"></param>
+        /// <param name="connectionString"></param>
         /// <param name="DataName"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool DataBaseIsExsit(string strSql, string DataName)
+        public static bool DataBaseIsExsit(string connectionString, string DataName)
         {
-            SqlConnection myConn = new SqlConnection(strSql);
-            string strCreate = null;
+            SqlConnection myConn = new SqlConnection(connectionString);
+            string strSelect = null;
             try
             {
                 myConn.Open();
-                strCreate = " SELECT COUNT(*) from master..sysdatabases WHERE name=@name";
-                SqlDataAdapter sqlcmd = new SqlDataAdapter(strCreate, myConn);
+                strSelect = " SELECT COUNT(*) from master..sysdatabases WHERE name=@name";
+                SqlDataAdapter adapter = new SqlDataAdapter(strSelect, myConn);
                 // A null name is sent as DBNull. No row matches name = NULL, so the count is 0 and
                 // the result is false.
-                sqlcmd.SelectCommand.Parameters.AddWithValue("@name", (object)DataName ?? DBNull.Value);
+                adapter.SelectCommand.Parameters.AddWithValue("@name", (object)DataName ?? DBNull.Value);
                 DataTable dt = new DataTable();
-                sqlcmd.Fill(dt);
+                adapter.Fill(dt);
                 int count = int.Parse(dt.Rows[0][0].ToString());
                 return (count > 0);
             }
