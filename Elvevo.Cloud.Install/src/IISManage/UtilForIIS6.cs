@@ -74,8 +74,7 @@ namespace Elvevo.Cloud.Install.IISManage
                     }
                     else
                     {
-                        int curId = 0;
-                        curId = 1;
+                        int curId = 1;
                         // Finds the smallest id from 1 upward that is not in use. For example,
                         // existing ids {1, 2, 4} give 3. If every id from 1 to 65535 is taken, the
                         // loop ends with 65536.
@@ -282,9 +281,9 @@ namespace Elvevo.Cloud.Install.IISManage
             {
                 // The site is located by ServerComment first. Its numeric id is then used to open
                 // the site's ROOT node, under which its directories are served.
-                var iisLogRoot = new DirectoryEntry("IIS://localhost/W3SVC");
+                var rootEntry = new DirectoryEntry("IIS://localhost/W3SVC");
                 DirectoryEntry siteEntry = null;
-                foreach (DirectoryEntry entry in iisLogRoot.Children)
+                foreach (DirectoryEntry entry in rootEntry.Children)
                 {
                     if (!entry.SchemaClassName.EqualsEx("IIsWebServer")) continue;
                     var str = Convert.ToString(entry.Properties["ServerComment"].Value);
@@ -322,7 +321,6 @@ namespace Elvevo.Cloud.Install.IISManage
                         customDir.Properties["AccessScript"][0] = true;
                         if (enableAllMimeTypes)
                         {
-                            new MimeMapClass();
                             // Mapping the extension "*" to text/plain lets this directory serve
                             // files of any extension.
                             var mimeMap = new IISOle.MimeMapClass
