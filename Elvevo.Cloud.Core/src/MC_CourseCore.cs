@@ -35,15 +35,15 @@ namespace Elvevo.Cloud.Core
             var keyWord = ParamString(param, "keyWord");
             if (keyWord != null)
                 query = query.Where(c => c.Name.Contains(keyWord));
-            var categoryId = ParamIds(param, "categoryId");
-            if (categoryId != null)
-                query = query.Where(c => categoryId.Contains(c.CategoryId));
+            var categoryIds = ParamIds(param, "categoryId");
+            if (categoryIds != null)
+                query = query.Where(c => categoryIds.Contains(c.CategoryId));
             var organizaIds = ParamIds(param, "organizaIds");
             if (organizaIds != null)
                 query = query.Where(c => organizaIds.Contains(c.OrganizaId));
-            var userId = ParamIds(param, "userId");
-            if (userId != null)
-                query = query.Where(c => userId.Contains(c.CreateUserId));
+            var createUserIds = ParamIds(param, "userId");
+            if (createUserIds != null)
+                query = query.Where(c => createUserIds.Contains(c.CreateUserId));
             return query.OrderByDescending(c => c.CreateTime);
         }
 

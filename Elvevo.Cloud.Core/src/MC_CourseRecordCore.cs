@@ -28,9 +28,9 @@ namespace Elvevo.Cloud.Core
                 var keyWord = ParamString(param, "keyWord");
                 if (keyWord != null)
                     query = query.Where(i => i.u.FullName.Contains(keyWord) || i.u.Email.Contains(keyWord));
-                var organizaId = ParamIds(param, "organizaId");
-                if (organizaId != null)
-                    query = query.Where(i => organizaId.Contains(i.u.OrganizaId));
+                var organizaIds = ParamIds(param, "organizaId");
+                if (organizaIds != null)
+                    query = query.Where(i => organizaIds.Contains(i.u.OrganizaId));
                 var (list, total) = await PageAsync(query.OrderByDescending(i => i.r.CreateTime), pageSize, pageIndex);
                 list.ForEach(i => { i.r.ExtenKey1 = i.u.FullName; i.r.ExtenKey2 = i.u.Email; });
                 return (list.Select(i => i.r).ToList(), total);

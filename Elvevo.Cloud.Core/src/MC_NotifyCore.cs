@@ -35,9 +35,9 @@ namespace Elvevo.Cloud.Core
                 var organizaIds = ParamIds(param, "@ORGANIZA_ID");
                 if (organizaIds != null)
                     query = query.Where(n => organizaIds.Contains(n.OrganizaId));
-                var userId = ParamIds(param, "@USER_ID");
-                if (userId != null)
-                    query = query.Where(n => userId.Contains(n.CreateUserId));
+                var createUserIds = ParamIds(param, "@USER_ID");
+                if (createUserIds != null)
+                    query = query.Where(n => createUserIds.Contains(n.CreateUserId));
                 return await PageAsync(query.OrderByDescending(n => n.CreateTime), pageSize, pageIndex);
             }
         }

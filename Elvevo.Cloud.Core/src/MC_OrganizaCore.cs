@@ -25,9 +25,9 @@ namespace Elvevo.Cloud.Core
             using (var context = new Elvevo_Cloud_BaseContext())
             {
                 var query = context.MC_Organiza.Where(o => o.CompanyId == companyId && !o.IsDelete);
-                var createUserId = ParamIds(param, "{insdelhrglkj_77063_sndnhjk90ksx}");
-                if (createUserId != null)
-                    query = query.Where(o => createUserId.Contains(o.CreateUserId));
+                var createUserIds = ParamIds(param, "{insdelhrglkj_77063_sndnhjk90ksx}");
+                if (createUserIds != null)
+                    query = query.Where(o => createUserIds.Contains(o.CreateUserId));
                 return await query.OrderBy(o => o.Sort).ThenBy(o => o.CreateTime).ToListAsync();
             }
         }

@@ -27,9 +27,9 @@ namespace Elvevo.Cloud.Core
                 string name = ParamString(param, "@Name");
                 if (name != null)
                     query = query.Where(r => r.Name.Contains(name));
-                var createUserId = ParamIds(param, "@CreateUserId");
-                if (createUserId != null)
-                    query = query.Where(r => createUserId.Contains(r.CreateUserId));
+                var createUserIds = ParamIds(param, "@CreateUserId");
+                if (createUserIds != null)
+                    query = query.Where(r => createUserIds.Contains(r.CreateUserId));
                 string isHide = ParamString(param, "@IsHide");
                 if (isHide != null)
                 {

@@ -24,12 +24,12 @@ namespace Elvevo.Cloud.Core
             using (var context = new Elvevo_Cloud_BaseContext())
             {
                 var query = context.MC_Role_Menu.Where(r => r.CompanyId == companyId && !r.IsDelete);
-                var roleId = ParamIds(param, "@RoleId");
-                if (roleId != null)
-                    query = query.Where(r => roleId.Contains(r.RoleId));
-                var createUserId = ParamIds(param, "@CreateUserId");
-                if (createUserId != null)
-                    query = query.Where(r => createUserId.Contains(r.CreateUserId));
+                var roleIds = ParamIds(param, "@RoleId");
+                if (roleIds != null)
+                    query = query.Where(r => roleIds.Contains(r.RoleId));
+                var createUserIds = ParamIds(param, "@CreateUserId");
+                if (createUserIds != null)
+                    query = query.Where(r => createUserIds.Contains(r.CreateUserId));
                 return await query.OrderByDescending(r => r.CreateTime).ToListAsync();
             }
         }

@@ -82,20 +82,20 @@ namespace Elvevo.Cloud.Core
                 string where = ParamString(param, "where");
                 if (where != null)
                     query = query.Where(u => u.Email.Contains(where) || u.FullName.Contains(where));
-                var organizaId = ParamIds(param, "organizaId");
-                if (organizaId != null)
-                    query = query.Where(u => organizaId.Contains(u.OrganizaId));
+                var organizaIds = ParamIds(param, "organizaId");
+                if (organizaIds != null)
+                    query = query.Where(u => organizaIds.Contains(u.OrganizaId));
                 var childIds = ParamIds(param, "childIds");
                 if (childIds != null)
                     query = query.Where(u => childIds.Contains(u.OrganizaId));
-                var salerId = ParamIds(param, "salerId");
-                if (salerId != null)
-                    query = query.Where(u => salerId.Contains(u.CreateUserId));
-                var page = await PageAsync(query.OrderByDescending(u => u.CreateTime), pageSize, pageIndex);
-                foreach (var user in page.Item1)
+                var salerIds = ParamIds(param, "salerId");
+                if (salerIds != null)
+                    query = query.Where(u => salerIds.Contains(u.CreateUserId));
+                var (users, total) = await PageAsync(query.OrderByDescending(u => u.CreateTime), pageSize, pageIndex);
+                foreach (var user in users)
                     user.Pwd = "";
-                await FillRoleTypeAsync(context, page.Item1);
-                return page;
+                await FillRoleTypeAsync(context, users);
+                return (users, total);
             }
         }
 

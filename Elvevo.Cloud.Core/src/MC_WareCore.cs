@@ -32,15 +32,15 @@ namespace Elvevo.Cloud.Core
                 var keyWord = ParamString(param, "Keyword");
                 if (keyWord != null)
                     query = query.Where(w => w.Name.Contains(keyWord));
-                var categoryId = ParamIds(param, "categoryId");
-                if (categoryId != null)
-                    query = query.Where(w => categoryId.Contains(w.CategoryId));
+                var categoryIds = ParamIds(param, "categoryId");
+                if (categoryIds != null)
+                    query = query.Where(w => categoryIds.Contains(w.CategoryId));
                 var organizaIds = ParamIds(param, "OList");
                 if (organizaIds != null)
                     query = query.Where(w => organizaIds.Contains(w.OrganizaId));
-                var userId = ParamIds(param, "UserId");
-                if (userId != null)
-                    query = query.Where(w => userId.Contains(w.CreateUserId));
+                var createUserIds = ParamIds(param, "UserId");
+                if (createUserIds != null)
+                    query = query.Where(w => createUserIds.Contains(w.CreateUserId));
                 return await PageAsync(query.OrderByDescending(w => w.CreateTime), pageSize, pageIndex);
             }
         }
