@@ -103,10 +103,10 @@ namespace Elvevo.Cloud.Entity
     /// </summary>
     public enum DocType
     {
-        BookPoint = 1,
-        BookPoint_PracticeTools = 2,
-        BookPoint_application = 3,
-        BookPoint_video = 4
+        Text = 1,
+        Document = 2,
+        Picture = 3,
+        Video = 4
     }
 
     /// <summary>
@@ -114,13 +114,13 @@ namespace Elvevo.Cloud.Entity
     /// </summary>
     public class TypeTool
     {
-        public const string BookPoint = "文本";
-        public const string BookPoint_PracticeTools = "文档";
-        public const string BookPoint_application = "图片";
-        public const string BookPoint_video = "视频";
-        public const string BookPoint_PracticeTools_word = "文档链接";
-        public const string BookPoint_PracticeTools_picture = "图片链接";
-        public const string BookPoint_PracticeTools_video = "视频链接";
+        public const string Text = "文本";
+        public const string Document = "文档";
+        public const string Picture = "图片";
+        public const string Video = "视频";
+        public const string DocumentLink = "文档链接";
+        public const string PictureLink = "图片链接";
+        public const string VideoLink = "视频链接";
     }
 
     public class CloudEnum

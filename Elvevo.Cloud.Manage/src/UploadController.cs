@@ -222,38 +222,38 @@ namespace Elvevo.Cloud.Manage.Controllers
                 model.Context = (rows[i])[3].ToString();
                 dvalue = 0;
                 type = (rows[i])[1].ToString();
-                if (type.Equals(TypeTool.BookPoint))
+                if (type.Equals(TypeTool.Text))
                 {
-                    model.Type = (int)DocType.BookPoint;
+                    model.Type = (int)DocType.Text;
                 }
-                else if (type.Equals(TypeTool.BookPoint_PracticeTools))
+                else if (type.Equals(TypeTool.Document))
                 {
-                    model.Type = (int)DocType.BookPoint_PracticeTools;
+                    model.Type = (int)DocType.Document;
                 }
-                else if (type.Equals(TypeTool.BookPoint_application))
+                else if (type.Equals(TypeTool.Picture))
                 {
-                    model.Type = (int)DocType.BookPoint_application;
+                    model.Type = (int)DocType.Picture;
                 }
-                else if (type.Equals(TypeTool.BookPoint_video))
+                else if (type.Equals(TypeTool.Video))
                 {
-                    model.Type = (int)DocType.BookPoint_video;
+                    model.Type = (int)DocType.Video;
                 }
-                else if (type.Equals(TypeTool.BookPoint_PracticeTools_word))
+                else if (type.Equals(TypeTool.DocumentLink))
                 {
-                    model.Type = (int)DocType.BookPoint_PracticeTools;
+                    model.Type = (int)DocType.Document;
                     dvalue = 2;
                 }
-                else if (type.Equals(TypeTool.BookPoint_PracticeTools_picture))
+                else if (type.Equals(TypeTool.PictureLink))
                 {
-                    model.Type = (int)DocType.BookPoint_application;
+                    model.Type = (int)DocType.Picture;
                     dvalue = 3;
                 }
-                else if (type.Equals(TypeTool.BookPoint_PracticeTools_video))
+                else if (type.Equals(TypeTool.VideoLink))
                 {
-                    model.Type = (int)DocType.BookPoint_video;
+                    model.Type = (int)DocType.Video;
                     dvalue = 4;
                 }
-                if (model.Type > (int)DocType.BookPoint && dvalue == 0)
+                if (model.Type > (int)DocType.Text && dvalue == 0)
                 {
                     //复制文件
                     var sourcePath = wareaddress + "/" + model.Context;

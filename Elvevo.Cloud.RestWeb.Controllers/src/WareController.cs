@@ -116,7 +116,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 conver.Duration = item.Duration;
                 conver.Name = item.Name;
                 conver.Type = item.Type;
-                if (item.Type > (int)DocType.BookPoint_application)
+                if (item.Type > (int)DocType.Picture)
                     conver.Url = item.Context;
                 else
                     conver.Context = item.Context;
