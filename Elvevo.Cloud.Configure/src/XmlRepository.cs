@@ -17,7 +17,6 @@ namespace Elvevo.Cloud.Configure
         [MethodImpl(MethodImplOptions.NoInlining)]
         public XmlRepository()
         {
-            filename = "";
             filename = Path.Combine(AppContext.BaseDirectory, "secure", "milk.config.key");
         }
 
@@ -25,8 +24,7 @@ namespace Elvevo.Cloud.Configure
         public IReadOnlyCollection<XElement> GetAllElements()
         {
             // Loads the file on every call, so a missing or malformed file throws here.
-            List<XElement> config = new List<XElement> { XElement.Load(filename) };
-            return config;
+            return new List<XElement> { XElement.Load(filename) };
         }
 
         /// <summary>
