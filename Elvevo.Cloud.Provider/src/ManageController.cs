@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.Extensions.Logging;
 
 using Elvevo.Cloud.Comm;
+using Elvevo.Cloud.Entity;
 
 namespace Elvevo.Cloud.Provider
 {
@@ -19,7 +20,7 @@ namespace Elvevo.Cloud.Provider
                 // CurrentUser parses every claim, so a missing or malformed claim throws here
                 // instead of redirecting.
                 int roletype = this.CurrentUser.RoleType;
-                if (roletype <= 0 || roletype == 4)
+                if (roletype <= 0 || roletype == (int)RoleType.General)
                     context.Result = new RedirectResult(Config.GetConfigString("WebUrl")+"Account/Index");
             }
             else context.Result = new RedirectResult(Config.GetConfigString("WebUrl")+"Account/Index");

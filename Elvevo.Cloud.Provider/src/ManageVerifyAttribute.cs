@@ -33,7 +33,7 @@ namespace Elvevo.Cloud.Provider
                int roletype = int.Parse(context.HttpContext.User.Claims.First(c => c.Type == "RoleType").Value);
                 // Allows only role types 1 to 3; unlike ManageController, values above 4 are also
                 // refused.
-                if (roletype <= 0 || roletype >= 4)
+                if (roletype <= 0 || roletype >= (int)RoleType.General)
                 {
                     context.Result = new JsonResult(new Result(214, "", null, "", false));
                 }
