@@ -11,7 +11,7 @@ namespace Elvevo.Cloud.Console
         {
           // Main blocks on Run until the host shuts down, so nothing placed after this line runs
           // while the console is serving.
-          Microsoft.AspNetCore.Hosting.WebHostExtensions.Run(CreateWebHostBuilder(args).Build());
+          CreateWebHostBuilder(args).Build().Run();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
