@@ -101,7 +101,7 @@ namespace Elvevo.Cloud.Console.Controllers
         /// <returns>Task<ActionResult></returns>
         public async Task<ActionResult> GetVerifyCode()
         {
-            return await Task.Run<FileContentResult>(new Func<FileContentResult>(() =>
+            return await Task.Run(() =>
             {
                 VerifyCode vc = new VerifyCode();
                 string code = vc.CreateVerifyCode();
@@ -112,9 +112,8 @@ namespace Elvevo.Cloud.Console.Controllers
                     VerifyCodeProtector.Protect(Utils.MD5(code.ToLower())),
                     new CookieOptions { HttpOnly = true });
 
-                VerifyCode vc1 = new VerifyCode();
-                return File(vc1.CreateImageOnPage(code), @"image/jpeg");
-            }));
+                return File(new VerifyCode().CreateImageOnPage(code), @"image/jpeg");
+            });
         }
 
         /// <summary>
