@@ -31,7 +31,7 @@ namespace Elvevo.Cloud.Console.Controllers
         }
         public IActionResult Index()
         {
-            this.Ismzdm().Wait();
+            this.GetConfigCodeList().Wait();
             var UserRegIsOpen = Cache_MC_Configs?.Where(p => p.ConfigKey.Equals("UserRegIsOpen")).FirstOrDefault()?.ConfigValue;
             if (!"是".Equals(UserRegIsOpen))
             {
@@ -39,7 +39,7 @@ namespace Elvevo.Cloud.Console.Controllers
             }
             return View();
         }
-        private async Task Ismzdm()
+        private async Task GetConfigCodeList()
         {
             string token = await Auths.GetAccessToken();
             string url = $"{Config.GetConfigString("ApiServerUrl")}api/Config/GetDataListByType?type=2&isCached=false";
@@ -82,7 +82,7 @@ namespace Elvevo.Cloud.Console.Controllers
             {
                 return new Result(209, "缺少参数");
             }
-            code = Utils.MD5(code.ToLower().ToString());
+            code = Utils.MD5(code.ToLower());
             string vCodeInCookies;
             this.HttpContext.Request.Cookies.TryGetValue("VerifyCode", out vCodeInCookies);
             this.HttpContext.Response.Cookies.Delete("VerifyCode");
@@ -134,9 +134,9 @@ namespace Elvevo.Cloud.Console.Controllers
         {
             return await Task.Run(() =>
             {
-                var file = new VerifyCode().CreateVerifyCode();
-                base.HttpContext.Response.Cookies.Append("VerifyCode", GetVerifyCodeProtector().Protect(Utils.MD5(file.ToLower())), new CookieOptions { HttpOnly = true });
-                return File(new VerifyCode().CreateImageOnPage(file), "image/png");
+                var code = new VerifyCode().CreateVerifyCode();
+                base.HttpContext.Response.Cookies.Append("VerifyCode", GetVerifyCodeProtector().Protect(Utils.MD5(code.ToLower())), new CookieOptions { HttpOnly = true });
+                return File(new VerifyCode().CreateImageOnPage(code), "image/png");
             }
             );
         }
