@@ -38,17 +38,17 @@ namespace Elvevo.Cloud.Console.Controllers
             ViewBag.RoleType = base.CurrentUser.RoleType;
             // Blocks the request thread until the remote settings call finishes, so
             // ViewBag.HomeUploadUrl is set before the view renders.
-            DateAsync().Wait();
+            GetConfigCodeList().Wait();
             return View();
         }
 
-        async Task DateAsync()
+        async Task GetConfigCodeList()
         {
             // The token is requested with the MALL auth type and is sent as a bearer token below.
-            string code = await Auths.GetAccessToken("", "", "", "", 0, (int)Elvevo.Cloud.Entity.CloudEnum.AuthType.MALL);
+            string token = await Auths.GetAccessToken("", "", "", "", 0, (int)Elvevo.Cloud.Entity.CloudEnum.AuthType.MALL);
             string apiAddress = Config.GetConfigString("ApiAddress") + "/api/Config/GetDataListByType?type=2&isCached=false";
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, apiAddress);
-            request.Headers.Add("Authorization", "Bearer " + code);
+            request.Headers.Add("Authorization", "Bearer " + token);
             HttpClient httpClient = _clientFactory.CreateClient();
             HttpResponseMessage resp = await httpClient.SendAsync(request);
             // On a non-success status or a result code other than 200, HomeUploadUrl stays unset
