@@ -49,8 +49,7 @@ namespace Elvevo.Cloud.Console.Controllers
         {
 
             //credential authentication
-            var rs = await Auths.GetAccessToken("", "", "", "", 0, 2);
-            string token = rs;
+            string token = await Auths.GetAccessToken("", "", "", "", 0, 2);
 
             var baseAddress = Config.GetConfigString(ConfigDefine.LS_BaseAddree) + "/api/Config/GetDataListByType?type=3&isCached=false";
             var request = new HttpRequestMessage(HttpMethod.Get, baseAddress);
@@ -120,8 +119,8 @@ namespace Elvevo.Cloud.Console.Controllers
             saveUrlPath = saveUrlPath + "/" + guid_fileName;
 
             //文件格式
-            string files_except = ".gif|.jpg|.jpeg|.png|.bmp|.flv";
-            if (!files_except.Split('|').Contains(extension))
+            string files_accept = ".gif|.jpg|.jpeg|.png|.bmp|.flv";
+            if (!files_accept.Split('|').Contains(extension))
             {
                 return new Result(211, "", null, "", false);
             }
