@@ -23,7 +23,7 @@ namespace Elvevo.Cloud.Manage.Controllers
             int RoleType = 0;
             // With no current user every id stays empty and RoleType stays 0, and a token is still
             // requested.
-            if (!(CurrentUser == null))
+            if (CurrentUser != null)
             {
                 UserId = CurrentUser.UserId.ToString();
                 CompanyId = CurrentUser.CompanyId.ToString();
@@ -33,9 +33,8 @@ namespace Elvevo.Cloud.Manage.Controllers
             }
             // The last argument 2 is passed through unchanged to the token request.
             string token = await Auths.GetAccessToken(UserId, CompanyId, RoleId, OrganizaId, RoleType, 2);
-            string obj = token;
             // The token goes back as the result's data with code 200 and an empty message.
-            return new Result(200, "", null, obj, false);
+            return new Result(200, "", null, token, false);
         }
     }
 }
