@@ -61,9 +61,7 @@ namespace Elvevo.Cloud.Manage.Controllers
 
                     if (model.Code == 200)
                     {
-                        var jsonStr = model.JsonValue;
-
-                        var list = JsonConvert.DeserializeObject<List<MC_Config>>(jsonStr.ToString());
+                        var list = JsonConvert.DeserializeObject<List<MC_Config>>(model.JsonValue.ToString());
                         if (list != null)
                         {
                             // FirstOrDefault returns null when no clientId entry exists, and the
