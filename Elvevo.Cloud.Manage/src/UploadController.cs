@@ -212,16 +212,16 @@ namespace Elvevo.Cloud.Manage.Controllers
                 {
                     break;
                 }
-                if (string.IsNullOrEmpty((rows[i])[0].ToString()) || string.IsNullOrEmpty((rows[i])[1].ToString()) || string.IsNullOrEmpty((rows[i])[2].ToString()) || string.IsNullOrEmpty((rows[i])[3].ToString()))
+                if (string.IsNullOrEmpty(rows[i][0].ToString()) || string.IsNullOrEmpty(rows[i][1].ToString()) || string.IsNullOrEmpty(rows[i][2].ToString()) || string.IsNullOrEmpty(rows[i][3].ToString()))
                 {
                     continue;
                 }
                 var model = new BatchWareEntity();
-                model.Name = (rows[i])[0].ToString();
-                model.Duration = Utils.StrToInt((rows[i])[2].ToString(), 0);
-                model.Context = (rows[i])[3].ToString();
+                model.Name = rows[i][0].ToString();
+                model.Duration = Utils.StrToInt(rows[i][2].ToString(), 0);
+                model.Context = rows[i][3].ToString();
                 dvalue = 0;
-                type = (rows[i])[1].ToString();
+                type = rows[i][1].ToString();
                 if (type.Equals(TypeTool.BookPoint))
                 {
                     model.Type = (int)DocType.BookPoint;
@@ -326,22 +326,22 @@ namespace Elvevo.Cloud.Manage.Controllers
                 {
                     break;
                 }
-                if (string.IsNullOrEmpty((rows[i])[0].ToString()) || string.IsNullOrEmpty((rows[i])[1].ToString()) || string.IsNullOrEmpty((rows[i])[4].ToString()) || string.IsNullOrEmpty((rows[i])[5].ToString()))
+                if (string.IsNullOrEmpty(rows[i][0].ToString()) || string.IsNullOrEmpty(rows[i][1].ToString()) || string.IsNullOrEmpty(rows[i][4].ToString()) || string.IsNullOrEmpty(rows[i][5].ToString()))
                 {
                     continue;
                 }
                 var model = new MC_Question();
-                model.Type = Utils.ConvertQuestionType((rows[i])[0].ToString());
+                model.Type = Utils.ConvertQuestionType(rows[i][0].ToString());
                 if (model.Type == (int)QuestionType.None)
                 {
                     continue;
                 }
-                model.Context = (rows[i])[1].ToString();
-                model.Items = (rows[i])[2].ToString();
-                model.SolutNum = Utils.StrToInt((rows[i])[3].ToString(), 0);
-                model.Solution = (rows[i])[4].ToString();
-                model.Grade = Utils.ConvertQuestionGradee((rows[i])[5].ToString());
-                model.Point = (rows[i])[6].ToString();
+                model.Context = rows[i][1].ToString();
+                model.Items = rows[i][2].ToString();
+                model.SolutNum = Utils.StrToInt(rows[i][3].ToString(), 0);
+                model.Solution = rows[i][4].ToString();
+                model.Grade = Utils.ConvertQuestionGradee(rows[i][5].ToString());
+                model.Point = rows[i][6].ToString();
                 if (string.IsNullOrEmpty(model.Context))
                 {
                     continue;
@@ -408,13 +408,13 @@ namespace Elvevo.Cloud.Manage.Controllers
                 {
                     break;
                 }
-                if (string.IsNullOrEmpty((rows[i])[0].ToString()) || string.IsNullOrEmpty((rows[i])[1].ToString()) || string.IsNullOrEmpty((rows[i])[2].ToString()))
+                if (string.IsNullOrEmpty(rows[i][0].ToString()) || string.IsNullOrEmpty(rows[i][1].ToString()) || string.IsNullOrEmpty(rows[i][2].ToString()))
                 {
                     continue;
                 }
                 MC_User model = new MC_User();
-                model.Email = (rows[i])[0].ToString();
-                model.FullName = (rows[i])[1].ToString();
+                model.Email = rows[i][0].ToString();
+                model.FullName = rows[i][1].ToString();
                 model.Pwd = Utils.MD5(rows[i][2].ToString());
                 list.Add(model);
             }
