@@ -37,17 +37,17 @@ namespace Elvevo.Cloud.Manage.Controllers
         private async Task LoadUploadconfig()
         {
             var token = await Auths.GetAccessToken("", "", "", "", 0, 2);
-            var wareserver = Config.GetConfigString("wareserver") + "api/Config/GetDataListByType?type=3&isCached=false";
-            var requestMessage = new HttpRequestMessage(HttpMethod.Get, wareserver);
+            var url = Config.GetConfigString("wareserver") + "api/Config/GetDataListByType?type=3&isCached=false";
+            var requestMessage = new HttpRequestMessage(HttpMethod.Get, url);
             requestMessage.Headers.Add("Authorization", "Bearer " + token);
             var client = this._clientFactory.CreateClient();
             var response = await client.SendAsync(requestMessage);
             if (response.IsSuccessStatusCode)
             {
-                var responseStrem = await response.Content.ReadAsStringAsync();
-                if (!string.IsNullOrEmpty(responseStrem))
+                var json = await response.Content.ReadAsStringAsync();
+                if (!string.IsNullOrEmpty(json))
                 {
-                    var defaultResult = JsonConvert.DeserializeObject<Result>(responseStrem);
+                    var defaultResult = JsonConvert.DeserializeObject<Result>(json);
                     if (defaultResult.Code == (int)Code.Success)
                     {
                         var models = JsonConvert.DeserializeObject<List<MC_Config>>(defaultResult.JsonValue.ToString());
@@ -178,8 +178,8 @@ namespace Elvevo.Cloud.Manage.Controllers
             }
             var file = files.FirstOrDefault();
             String fileExt = Path.GetExtension(file.FileName).ToLower();
-            string wwordExt = ".xlsx|.xls";
-            if (!wwordExt.Split('|').Contains(fileExt))
+            string ext = ".xlsx|.xls";
+            if (!ext.Split('|').Contains(fileExt))
             {
                 return new Result((int)Code.CommError);
             }
@@ -201,11 +201,11 @@ namespace Elvevo.Cloud.Manage.Controllers
             {
                 Directory.CreateDirectory(upload);
             }
-            wwordExt = ".gif|.jpg|.jpeg|.png|.mp4|.avi|.wmv|.flv";
+            ext = ".gif|.jpg|.jpeg|.png|.mp4|.avi|.wmv|.flv";
             List<BatchWareEntity> list = new List<BatchWareEntity>();
             //循环DataTable
             string type = "";
-            var dvalue = 0;
+            var linkType = 0;
             for (int i = 0; i < rows.Length; i++)
             {
                 if (i > 100)
@@ -220,7 +220,7 @@ namespace Elvevo.Cloud.Manage.Controllers
                 model.Name = rows[i][0].ToString();
                 model.Duration = Utils.StrToInt(rows[i][2].ToString(), 0);
                 model.Context = rows[i][3].ToString();
-                dvalue = 0;
+                linkType = 0;
                 type = rows[i][1].ToString();
                 if (type.Equals(TypeTool.BookPoint))
                 {
@@ -241,19 +241,19 @@ namespace Elvevo.Cloud.Manage.Controllers
                 else if (type.Equals(TypeTool.BookPoint_PracticeTools_word))
                 {
                     model.Type = (int)DocType.BookPoint_PracticeTools;
-                    dvalue = 2;
+                    linkType = (int)DocType.BookPoint_PracticeTools;
                 }
                 else if (type.Equals(TypeTool.BookPoint_PracticeTools_picture))
                 {
                     model.Type = (int)DocType.BookPoint_application;
-                    dvalue = 3;
+                    linkType = (int)DocType.BookPoint_application;
                 }
                 else if (type.Equals(TypeTool.BookPoint_PracticeTools_video))
                 {
                     model.Type = (int)DocType.BookPoint_video;
-                    dvalue = 4;
+                    linkType = (int)DocType.BookPoint_video;
                 }
-                if (model.Type > (int)DocType.BookPoint && dvalue == 0)
+                if (model.Type > (int)DocType.BookPoint && linkType == 0)
                 {
                     //复制文件
                     var sourcePath = wareaddress + "/" + model.Context;
@@ -266,14 +266,14 @@ namespace Elvevo.Cloud.Manage.Controllers
                         continue;
                     }
                     String vfileExt = Path.GetExtension(model.Context).ToLower();
-                    if (!wwordExt.Split('|').Contains(vfileExt))
+                    if (!ext.Split('|').Contains(vfileExt))
                     {
                         continue;
                     }
                     var newFileName = Guid.NewGuid().ToString() + vfileExt;
                     var newPath = upload + "/" + newFileName;
-                    bool dbo = await Task.Run(() => { return FileHelper.CopyFile(sourcePath, newPath); });
-                    if (!dbo)
+                    bool copied = await Task.Run(() => { return FileHelper.CopyFile(sourcePath, newPath); });
+                    if (!copied)
                     {
                         continue;
                     }
@@ -302,8 +302,8 @@ namespace Elvevo.Cloud.Manage.Controllers
             }
             var file = files.FirstOrDefault();
             String fileExt = Path.GetExtension(file.FileName).ToLower();
-            string wwordExt = ".xlsx|.xls";
-            if (!wwordExt.Split('|').Contains(fileExt))
+            string ext = ".xlsx|.xls";
+            if (!ext.Split('|').Contains(fileExt))
             {
                 return new Result((int)Code.CommError);
             }
@@ -384,8 +384,8 @@ namespace Elvevo.Cloud.Manage.Controllers
             }
             var file = files.FirstOrDefault();
             String fileExt = Path.GetExtension(file.FileName).ToLower();
-            string wwordExt = ".xlsx|.xls";
-            if (!wwordExt.Split('|').Contains(fileExt))
+            string ext = ".xlsx|.xls";
+            if (!ext.Split('|').Contains(fileExt))
             {
                 return new Result((int)Code.CommError);
             }
