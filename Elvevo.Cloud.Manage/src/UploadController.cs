@@ -70,8 +70,8 @@ namespace Elvevo.Cloud.Manage.Controllers
             if (files.Count > 0 && !string.IsNullOrEmpty(imagePath))
             {
                 DateTime now = DateTime.Now;
-                string fileDiy = now.ToString("yyyyMMdd");
-                var upload = imagePath + "/" + fileDiy;
+                string dateFolder = now.ToString("yyyyMMdd");
+                var upload = imagePath + "/" + dateFolder;
                 if (!Directory.Exists(upload))
                 {
                     Directory.CreateDirectory(upload);
@@ -90,7 +90,7 @@ namespace Elvevo.Cloud.Manage.Controllers
                     await file.CopyToAsync(stream);
                     stream.Flush();
                 }
-                var imageUrl = filePath + "/" + fileDiy + "/" + newFilename;
+                var imageUrl = filePath + "/" + dateFolder + "/" + newFilename;
                 return new Result((int)Code.Success, null, null, imageUrl);
             }
             else
@@ -105,8 +105,8 @@ namespace Elvevo.Cloud.Manage.Controllers
             if (files.Count > 0 && !string.IsNullOrEmpty(bookPath))
             {
                 DateTime now = DateTime.Now;
-                string fileDiy = now.ToString("yyyyMMdd");
-                var upload = bookPath + "/" + fileDiy;
+                string dateFolder = now.ToString("yyyyMMdd");
+                var upload = bookPath + "/" + dateFolder;
                 if (!Directory.Exists(upload))
                 {
                     Directory.CreateDirectory(upload);
@@ -125,7 +125,7 @@ namespace Elvevo.Cloud.Manage.Controllers
                     await file.CopyToAsync(stream);
                     stream.Flush();
                 }
-                var filepath = docPath + "/" + fileDiy + "/" + newFilename;
+                var filepath = docPath + "/" + dateFolder + "/" + newFilename;
                 return new EditorUploadResult(0, new string[] { filepath });
             }
             else
@@ -140,8 +140,8 @@ namespace Elvevo.Cloud.Manage.Controllers
             if (files.Count > 0 && !string.IsNullOrEmpty(bookPath))
             {
                 DateTime now = DateTime.Now;
-                string fileDiy = now.ToString("yyyyMMdd");
-                var upload = bookPath + "/" + fileDiy;
+                string dateFolder = now.ToString("yyyyMMdd");
+                var upload = bookPath + "/" + dateFolder;
                 if (!Directory.Exists(upload))
                 {
                     Directory.CreateDirectory(upload);
@@ -160,7 +160,7 @@ namespace Elvevo.Cloud.Manage.Controllers
                     await file.CopyToAsync(stream);
                     stream.Flush();
                 }
-                var imageUrl = docPath + "/" + fileDiy + "/" + newFilename;
+                var imageUrl = docPath + "/" + dateFolder + "/" + newFilename;
                 return new Result((int)Code.Success, null, null, imageUrl);
             }
             else
@@ -195,8 +195,8 @@ namespace Elvevo.Cloud.Manage.Controllers
                 return new Result((int)Code.CommError);
             }
             DateTime now = DateTime.Now;
-            string fileDiy = now.ToString("yyyyMMdd");
-            var upload = imagePath + "/" + fileDiy;
+            string dateFolder = now.ToString("yyyyMMdd");
+            var upload = imagePath + "/" + dateFolder;
             if (!Directory.Exists(upload))
             {
                 Directory.CreateDirectory(upload);
@@ -278,7 +278,7 @@ namespace Elvevo.Cloud.Manage.Controllers
                         continue;
                     }
                     //转储文件
-                    model.Context = filePath + "/" + fileDiy + "/" + newFileName;
+                    model.Context = filePath + "/" + dateFolder + "/" + newFileName;
                     newFileName = null;
                 }
                 list.Add(model);
