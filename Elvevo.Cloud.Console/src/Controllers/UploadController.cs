@@ -24,7 +24,7 @@ namespace Elvevo.Cloud.Console.Controllers
     {
         private readonly IHttpClientFactory _clientFactory;
         //配置服务器地址
-        private static string baseUrlPath = "";
+        private static string baseSavePath = "";
         //文件访问地址
         private static string SaveResourceUrl = "";
 
@@ -37,7 +37,7 @@ namespace Elvevo.Cloud.Console.Controllers
         {
             _clientFactory = __clientFactory;
 
-            if (String.IsNullOrEmpty(baseUrlPath))
+            if (String.IsNullOrEmpty(baseSavePath))
                 InitSave().Wait();
         }
 
@@ -69,7 +69,7 @@ namespace Elvevo.Cloud.Console.Controllers
                     var results = JsonConvert.DeserializeObject<List<MC_Config>>(content.JsonValue.ToString());
                     if (results != null)
                     {
-                        baseUrlPath = results.Where(p => p.ConfigKey.Equals(ConfigDefine.FileSave_ServerPath)).FirstOrDefault()?.ConfigValue;
+                        baseSavePath = results.Where(p => p.ConfigKey.Equals(ConfigDefine.FileSave_ServerPath)).FirstOrDefault()?.ConfigValue;
                         SaveResourceUrl = results.Where(p => p.ConfigKey.Equals(ConfigDefine.FileSave_Url)).FirstOrDefault()?.ConfigValue;
                     }
                 }
@@ -96,15 +96,15 @@ namespace Elvevo.Cloud.Console.Controllers
                 return new Result(211, "", null, "", false);
 
             //是否有存储服务器地址
-            if (String.IsNullOrEmpty(baseUrlPath))
+            if (String.IsNullOrEmpty(baseSavePath))
                 return new Result(211, "", null, "", false);
 
 
             //处理日期文件夹
             string today = DateTime.Now.ToString("yyyy-MM-dd");
-            string saveUrlPath = baseUrlPath + "/" + today;
-            if (!Directory.Exists(saveUrlPath))
-                Directory.CreateDirectory(saveUrlPath);
+            string savePath = baseSavePath + "/" + today;
+            if (!Directory.Exists(savePath))
+                Directory.CreateDirectory(savePath);
 
             var file = files.FirstOrDefault();
 
@@ -116,7 +116,7 @@ namespace Elvevo.Cloud.Console.Controllers
             extension = extension.ToLower();
 
             string guid_fileName = Guid.NewGuid().ToString() + extension;
-            saveUrlPath = saveUrlPath + "/" + guid_fileName;
+            savePath = savePath + "/" + guid_fileName;
 
             //文件格式
             string files_accept = ".gif|.jpg|.jpeg|.png|.bmp|.flv";
@@ -126,7 +126,7 @@ namespace Elvevo.Cloud.Console.Controllers
             }
 
             //创建存储并保存文件
-            using (FileStream fs = new FileStream(saveUrlPath, FileMode.CreateNew))
+            using (FileStream fs = new FileStream(savePath, FileMode.CreateNew))
             {
                 await file.CopyToAsync(fs);
                 fs.Flush();
