@@ -37,17 +37,17 @@ namespace Elvevo.Cloud.Manage.Controllers
         private async Task LoadUploadconfig()
         {
             var token = await Auths.GetAccessToken("", "", "", "", 0, 2);
-            var wareserver = Config.GetConfigString("wareserver") + "api/Config/GetDataListByType?type=3&isCached=false";
-            var requestMessage = new HttpRequestMessage(HttpMethod.Get, wareserver);
+            var url = Config.GetConfigString("wareserver") + "api/Config/GetDataListByType?type=3&isCached=false";
+            var requestMessage = new HttpRequestMessage(HttpMethod.Get, url);
             requestMessage.Headers.Add("Authorization", "Bearer " + token);
             var client = this._clientFactory.CreateClient();
             var response = await client.SendAsync(requestMessage);
             if (response.IsSuccessStatusCode)
             {
-                var responseStrem = await response.Content.ReadAsStringAsync();
-                if (!string.IsNullOrEmpty(responseStrem))
+                var json = await response.Content.ReadAsStringAsync();
+                if (!string.IsNullOrEmpty(json))
                 {
-                    var defaultResult = JsonConvert.DeserializeObject<Result>(responseStrem);
+                    var defaultResult = JsonConvert.DeserializeObject<Result>(json);
                     if (defaultResult.Code == (int)Code.Success)
                     {
                         var models = JsonConvert.DeserializeObject<List<MC_Config>>(defaultResult.JsonValue.ToString());
@@ -70,8 +70,8 @@ namespace Elvevo.Cloud.Manage.Controllers
             if (files.Count > 0 && !string.IsNullOrEmpty(imagePath))
             {
                 DateTime now = DateTime.Now;
-                string fileDiy = now.ToString("yyyyMMdd");
-                var upload = imagePath + "/" + fileDiy;
+                string dateFolder = now.ToString("yyyyMMdd");
+                var upload = imagePath + "/" + dateFolder;
                 if (!Directory.Exists(upload))
                 {
                     Directory.CreateDirectory(upload);
@@ -90,7 +90,7 @@ namespace Elvevo.Cloud.Manage.Controllers
                     await file.CopyToAsync(stream);
                     stream.Flush();
                 }
-                var imageUrl = filePath + "/" + fileDiy + "/" + newFilename;
+                var imageUrl = filePath + "/" + dateFolder + "/" + newFilename;
                 return new Result((int)Code.Success, null, null, imageUrl);
             }
             else
@@ -105,8 +105,8 @@ namespace Elvevo.Cloud.Manage.Controllers
             if (files.Count > 0 && !string.IsNullOrEmpty(bookPath))
             {
                 DateTime now = DateTime.Now;
-                string fileDiy = now.ToString("yyyyMMdd");
-                var upload = bookPath + "/" + fileDiy;
+                string dateFolder = now.ToString("yyyyMMdd");
+                var upload = bookPath + "/" + dateFolder;
                 if (!Directory.Exists(upload))
                 {
                     Directory.CreateDirectory(upload);
@@ -125,7 +125,7 @@ namespace Elvevo.Cloud.Manage.Controllers
                     await file.CopyToAsync(stream);
                     stream.Flush();
                 }
-                var filepath = docPath + "/" + fileDiy + "/" + newFilename;
+                var filepath = docPath + "/" + dateFolder + "/" + newFilename;
                 return new EditorUploadResult(0, new string[] { filepath });
             }
             else
@@ -140,8 +140,8 @@ namespace Elvevo.Cloud.Manage.Controllers
             if (files.Count > 0 && !string.IsNullOrEmpty(bookPath))
             {
                 DateTime now = DateTime.Now;
-                string fileDiy = now.ToString("yyyyMMdd");
-                var upload = bookPath + "/" + fileDiy;
+                string dateFolder = now.ToString("yyyyMMdd");
+                var upload = bookPath + "/" + dateFolder;
                 if (!Directory.Exists(upload))
                 {
                     Directory.CreateDirectory(upload);
@@ -160,7 +160,7 @@ namespace Elvevo.Cloud.Manage.Controllers
                     await file.CopyToAsync(stream);
                     stream.Flush();
                 }
-                var imageUrl = docPath + "/" + fileDiy + "/" + newFilename;
+                var imageUrl = docPath + "/" + dateFolder + "/" + newFilename;
                 return new Result((int)Code.Success, null, null, imageUrl);
             }
             else
@@ -178,8 +178,8 @@ namespace Elvevo.Cloud.Manage.Controllers
             }
             var file = files.FirstOrDefault();
             String fileExt = Path.GetExtension(file.FileName).ToLower();
-            string wwordExt = ".xlsx|.xls";
-            if (!wwordExt.Split('|').Contains(fileExt))
+            string ext = ".xlsx|.xls";
+            if (!ext.Split('|').Contains(fileExt))
             {
                 return new Result((int)Code.CommError);
             }
@@ -195,33 +195,33 @@ namespace Elvevo.Cloud.Manage.Controllers
                 return new Result((int)Code.CommError);
             }
             DateTime now = DateTime.Now;
-            string fileDiy = now.ToString("yyyyMMdd");
-            var upload = imagePath + "/" + fileDiy;
+            string dateFolder = now.ToString("yyyyMMdd");
+            var upload = imagePath + "/" + dateFolder;
             if (!Directory.Exists(upload))
             {
                 Directory.CreateDirectory(upload);
             }
-            wwordExt = ".gif|.jpg|.jpeg|.png|.mp4|.avi|.wmv|.flv";
+            ext = ".gif|.jpg|.jpeg|.png|.mp4|.avi|.wmv|.flv";
             List<BatchWareEntity> list = new List<BatchWareEntity>();
             //循环DataTable
             string type = "";
-            var dvalue = 0;
+            var linkType = 0;
             for (int i = 0; i < rows.Length; i++)
             {
                 if (i > 100)
                 {
                     break;
                 }
-                if (string.IsNullOrEmpty((rows[i])[0].ToString()) || string.IsNullOrEmpty((rows[i])[1].ToString()) || string.IsNullOrEmpty((rows[i])[2].ToString()) || string.IsNullOrEmpty((rows[i])[3].ToString()))
+                if (string.IsNullOrEmpty(rows[i][0].ToString()) || string.IsNullOrEmpty(rows[i][1].ToString()) || string.IsNullOrEmpty(rows[i][2].ToString()) || string.IsNullOrEmpty(rows[i][3].ToString()))
                 {
                     continue;
                 }
                 var model = new BatchWareEntity();
-                model.Name = (rows[i])[0].ToString();
-                model.Duration = Utils.StrToInt((rows[i])[2].ToString(), 0);
-                model.Context = (rows[i])[3].ToString();
-                dvalue = 0;
-                type = (rows[i])[1].ToString();
+                model.Name = rows[i][0].ToString();
+                model.Duration = Utils.StrToInt(rows[i][2].ToString(), 0);
+                model.Context = rows[i][3].ToString();
+                linkType = 0;
+                type = rows[i][1].ToString();
                 if (type.Equals(TypeTool.Text))
                 {
                     model.Type = (int)DocType.Text;
@@ -241,19 +241,19 @@ namespace Elvevo.Cloud.Manage.Controllers
                 else if (type.Equals(TypeTool.DocumentLink))
                 {
                     model.Type = (int)DocType.Document;
-                    dvalue = 2;
+                    linkType = (int)DocType.Document;
                 }
                 else if (type.Equals(TypeTool.PictureLink))
                 {
                     model.Type = (int)DocType.Picture;
-                    dvalue = 3;
+                    linkType = (int)DocType.Picture;
                 }
                 else if (type.Equals(TypeTool.VideoLink))
                 {
                     model.Type = (int)DocType.Video;
-                    dvalue = 4;
+                    linkType = (int)DocType.Video;
                 }
-                if (model.Type > (int)DocType.Text && dvalue == 0)
+                if (model.Type > (int)DocType.Text && linkType == 0)
                 {
                     //复制文件
                     var sourcePath = wareaddress + "/" + model.Context;
@@ -266,19 +266,19 @@ namespace Elvevo.Cloud.Manage.Controllers
                         continue;
                     }
                     String vfileExt = Path.GetExtension(model.Context).ToLower();
-                    if (!wwordExt.Split('|').Contains(vfileExt))
+                    if (!ext.Split('|').Contains(vfileExt))
                     {
                         continue;
                     }
                     var newFileName = Guid.NewGuid().ToString() + vfileExt;
                     var newPath = upload + "/" + newFileName;
-                    bool dbo = await Task.Run(() => { return FileHelper.CopyFile(sourcePath, newPath); });
-                    if (!dbo)
+                    bool copied = await Task.Run(() => { return FileHelper.CopyFile(sourcePath, newPath); });
+                    if (!copied)
                     {
                         continue;
                     }
                     //转储文件
-                    model.Context = filePath + "/" + fileDiy + "/" + newFileName;
+                    model.Context = filePath + "/" + dateFolder + "/" + newFileName;
                     newFileName = null;
                 }
                 list.Add(model);
@@ -302,8 +302,8 @@ namespace Elvevo.Cloud.Manage.Controllers
             }
             var file = files.FirstOrDefault();
             String fileExt = Path.GetExtension(file.FileName).ToLower();
-            string wwordExt = ".xlsx|.xls";
-            if (!wwordExt.Split('|').Contains(fileExt))
+            string ext = ".xlsx|.xls";
+            if (!ext.Split('|').Contains(fileExt))
             {
                 return new Result((int)Code.CommError);
             }
@@ -326,22 +326,22 @@ namespace Elvevo.Cloud.Manage.Controllers
                 {
                     break;
                 }
-                if (string.IsNullOrEmpty((rows[i])[0].ToString()) || string.IsNullOrEmpty((rows[i])[1].ToString()) || string.IsNullOrEmpty((rows[i])[4].ToString()) || string.IsNullOrEmpty((rows[i])[5].ToString()))
+                if (string.IsNullOrEmpty(rows[i][0].ToString()) || string.IsNullOrEmpty(rows[i][1].ToString()) || string.IsNullOrEmpty(rows[i][4].ToString()) || string.IsNullOrEmpty(rows[i][5].ToString()))
                 {
                     continue;
                 }
                 var model = new MC_Question();
-                model.Type = Utils.ConvertQuestionType((rows[i])[0].ToString());
+                model.Type = Utils.ConvertQuestionType(rows[i][0].ToString());
                 if (model.Type == (int)QuestionType.None)
                 {
                     continue;
                 }
-                model.Context = (rows[i])[1].ToString();
-                model.Items = (rows[i])[2].ToString();
-                model.SolutNum = Utils.StrToInt((rows[i])[3].ToString(), 0);
-                model.Solution = (rows[i])[4].ToString();
-                model.Grade = Utils.ConvertQuestionGradee((rows[i])[5].ToString());
-                model.Point = (rows[i])[6].ToString();
+                model.Context = rows[i][1].ToString();
+                model.Items = rows[i][2].ToString();
+                model.SolutNum = Utils.StrToInt(rows[i][3].ToString(), 0);
+                model.Solution = rows[i][4].ToString();
+                model.Grade = Utils.ConvertQuestionGradee(rows[i][5].ToString());
+                model.Point = rows[i][6].ToString();
                 if (string.IsNullOrEmpty(model.Context))
                 {
                     continue;
@@ -384,8 +384,8 @@ namespace Elvevo.Cloud.Manage.Controllers
             }
             var file = files.FirstOrDefault();
             String fileExt = Path.GetExtension(file.FileName).ToLower();
-            string wwordExt = ".xlsx|.xls";
-            if (!wwordExt.Split('|').Contains(fileExt))
+            string ext = ".xlsx|.xls";
+            if (!ext.Split('|').Contains(fileExt))
             {
                 return new Result((int)Code.CommError);
             }
@@ -408,13 +408,13 @@ namespace Elvevo.Cloud.Manage.Controllers
                 {
                     break;
                 }
-                if (string.IsNullOrEmpty((rows[i])[0].ToString()) || string.IsNullOrEmpty((rows[i])[1].ToString()) || string.IsNullOrEmpty((rows[i])[2].ToString()))
+                if (string.IsNullOrEmpty(rows[i][0].ToString()) || string.IsNullOrEmpty(rows[i][1].ToString()) || string.IsNullOrEmpty(rows[i][2].ToString()))
                 {
                     continue;
                 }
                 MC_User model = new MC_User();
-                model.Email = (rows[i])[0].ToString();
-                model.FullName = (rows[i])[1].ToString();
+                model.Email = rows[i][0].ToString();
+                model.FullName = rows[i][1].ToString();
                 model.Pwd = Utils.MD5(rows[i][2].ToString());
                 list.Add(model);
             }
