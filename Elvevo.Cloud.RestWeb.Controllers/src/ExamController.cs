@@ -92,13 +92,13 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 }
                 else
                 {
-                    bool boo = false;
+                    bool isPreview = false;
                     // The flag passed to GetDataByUserAsync is set only when prv is positive and
                     // the caller's RoleType is not 4. A RoleType 4 user therefore always gets the
                     // false path, whatever prv is.
-                    if (prv > 0 && CurrentUser.RoleType != 4)
-                        boo = true;
-                    MC_Exam exam = await _ExamCore.GetDataByUserAsync(examId, CurrentUser.CompanyId, CurrentUser.UserId, CurrentUser.OrganizaId, boo);
+                    if (prv > 0 && CurrentUser.RoleType != (int)RoleType.General)
+                        isPreview = true;
+                    MC_Exam exam = await _ExamCore.GetDataByUserAsync(examId, CurrentUser.CompanyId, CurrentUser.UserId, CurrentUser.OrganizaId, isPreview);
                     if (exam == null)
                     {
                         // A null exam, whether missing or outside the user's reach, is reported as
@@ -115,15 +115,15 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                         // string.
                         if (exam.PaperType == 1 || exam.PaperType == 3)
                         {
-                            List<MC_Question> list1 = await _Exam_QuestionCore.GetDataListByAllAsync(CurrentUser.CompanyId, examId, null);
-                            if (list1 != null && list1.Count > 0)
-                                list.AddRange(list1);
+                            List<MC_Question> storedQuestions = await _Exam_QuestionCore.GetDataListByAllAsync(CurrentUser.CompanyId, examId, null);
+                            if (storedQuestions != null && storedQuestions.Count > 0)
+                                list.AddRange(storedQuestions);
                         }
                         if (exam.PaperType == 2 || exam.PaperType == 3)
                         {
-                            List<MC_Question> list2 = await _QuestionCore.MakePaperDataBuExamAsync(CurrentUser.CompanyId, examId);
-                            if (list2 != null && list2.Count > 0)
-                                list.AddRange(list2);
+                            List<MC_Question> madeQuestions = await _QuestionCore.MakePaperDataBuExamAsync(CurrentUser.CompanyId, examId);
+                            if (madeQuestions != null && madeQuestions.Count > 0)
+                                list.AddRange(madeQuestions);
                         }
                         if (!(list.Count > 0))
                         {
@@ -151,8 +151,8 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                                 // Result argument, with the exam as the data object.
                                 _Question.Context = Comm.Utils.ClearPP(_Question.Context);
                             }
-                            string str = JsonConvert.SerializeObject(list);
-                            result = new Result(ResultCode.Success, null, exam, str);
+                            string questionsJson = JsonConvert.SerializeObject(list);
+                            result = new Result(ResultCode.Success, null, exam, questionsJson);
                         }
                     }
                 }
@@ -232,19 +232,15 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             {
                 Dictionary<string, object> dictionary = new Dictionary<string, object>();
                 if (!string.IsNullOrEmpty(keyWord))
-                    dictionary.Add("KeyWord", (object)keyWord);
+                    dictionary.Add("KeyWord", keyWord);
                 if (type > 0)
-                    dictionary.Add("Type", (object)type);
+                    dictionary.Add("Type", type);
                 if (state > 0)
-                    dictionary.Add("State", (object)state);
-                ValueTuple<List<MC_Exam>, int> valueTuple = await this._ExamCore.GetDataListByUserPageAsync(this.CurrentUser.CompanyId, this.CurrentUser.UserId, this.CurrentUser.OrganizaId, dictionary, pageSize, pageIndex);
-                ValueTuple<List<MC_Exam>, int> valueTuple1 = valueTuple;
-                // The original tuple is reset after it has been copied, and only valueTuple1 is
-                // read from here on.
-                valueTuple = new ValueTuple<List<MC_Exam>, int>();
+                    dictionary.Add("State", state);
+                (List<MC_Exam> list, int total) = await this._ExamCore.GetDataListByUserPageAsync(this.CurrentUser.CompanyId, this.CurrentUser.UserId, this.CurrentUser.OrganizaId, dictionary, pageSize, pageIndex);
                 // An empty or null page is reported as NoPermission rather than as Success with no
                 // rows. On success the total count goes back as a string in the last argument.
-                result = valueTuple1.Item1 == null || !(valueTuple1.Item1.Count > 0) ? new Result(ResultCode.NoPermission) : new Result(ResultCode.Success, (string)null, (object)valueTuple1.Item1, valueTuple1.Item2.ToString(), false);
+                result = list == null || !(list.Count > 0) ? new Result(ResultCode.NoPermission) : new Result(ResultCode.Success, null, list, total.ToString(), false);
             }
             catch (Exception e)
             {
@@ -262,13 +258,13 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             {
                 Dictionary<string, object> dictionary = new Dictionary<string, object>();
                 if (!string.IsNullOrEmpty(keyWord))
-                    dictionary.Add("KeyWord", (object)keyWord);
+                    dictionary.Add("KeyWord", keyWord);
                 if (categoryId != Guid.Empty)
-                    dictionary.Add("CategoryId", (object)categoryId);
+                    dictionary.Add("CategoryId", categoryId);
                 // RoleType 2 restricts results to the exams of the caller's organisation's child
                 // organisations. RoleType 3 restricts them to the exams the caller created. Any
                 // other role gets no extra filter.
-                if (this.CurrentUser.RoleType == 2)
+                if (this.CurrentUser.RoleType == (int)RoleType.Master)
                 {
                     List<MC_Organiza> organizaList = await this._OrganizaCore.GetChildDataListByAllAsync(this.CurrentUser.CompanyId, this.CurrentUser.OrganizaId);
                     if (organizaList != null && organizaList.Count > 0)
@@ -276,21 +272,19 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                         // The ids are joined as a quoted, comma-separated list, for example
                         // 'a','b'. The trailing comma is then cut off. When the child list is null
                         // or empty, no OrganizaIdList filter is added.
-                        string str = "";
+                        string organizaIds = "";
                         foreach (MC_Organiza _Organiza in organizaList)
-                            str = str + "'" + _Organiza.OrganizaId + "',";
-                        str = str.Substring(0, str.Length - 1);
-                        dictionary.Add("OrganizaIdList", (object)str);
+                            organizaIds = organizaIds + "'" + _Organiza.OrganizaId + "',";
+                        organizaIds = organizaIds.Substring(0, organizaIds.Length - 1);
+                        dictionary.Add("OrganizaIdList", organizaIds);
                     }
                 }
-                else if (this.CurrentUser.RoleType == 3)
-                    dictionary.Add("CreateUserId", (object)this.CurrentUser.UserId);
+                else if (this.CurrentUser.RoleType == (int)RoleType.Sales)
+                    dictionary.Add("CreateUserId", this.CurrentUser.UserId);
                 // The core is called as pageSize, pageIndex, which is the reverse of this action's
                 // parameter order.
-                ValueTuple<List<MC_Exam>, int> valueTuple = await this._ExamCore.GetDataTotalByPageAsync(this.CurrentUser.CompanyId, type, dictionary, pageSize, pageIndex);
-                ValueTuple<List<MC_Exam>, int> valueTuple1 = valueTuple;
-                valueTuple = new ValueTuple<List<MC_Exam>, int>();
-                result = valueTuple1.Item1 == null || !(valueTuple1.Item1.Count > 0) ? new Result(ResultCode.NoPermission) : new Result(ResultCode.Success, (string)null, (object)valueTuple1.Item1, valueTuple1.Item2.ToString(), false);
+                (List<MC_Exam> list, int total) = await this._ExamCore.GetDataTotalByPageAsync(this.CurrentUser.CompanyId, type, dictionary, pageSize, pageIndex);
+                result = list == null || !(list.Count > 0) ? new Result(ResultCode.NoPermission) : new Result(ResultCode.Success, null, list, total.ToString(), false);
             }
             catch (Exception e)
             {
@@ -419,29 +413,27 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             {
                 Dictionary<string, object> dictionary = new Dictionary<string, object>();
                 if (!string.IsNullOrEmpty(keyWord))
-                    dictionary.Add("KeyWord", (object)keyWord);
+                    dictionary.Add("KeyWord", keyWord);
                 if (categoryId != Guid.Empty)
-                    dictionary.Add("CategoryId", (object)categoryId);
+                    dictionary.Add("CategoryId", categoryId);
                 // This filter is the same per-role filter as in GetDataTotalByPage, but here it is
                 // applied to the paged list.
-                if (this.CurrentUser.RoleType == 2)
+                if (this.CurrentUser.RoleType == (int)RoleType.Master)
                 {
                     List<MC_Organiza> organizaList = await this._OrganizaCore.GetChildDataListByAllAsync(this.CurrentUser.CompanyId, this.CurrentUser.OrganizaId);
                     if (organizaList != null && organizaList.Count > 0)
                     {
-                        string str = "";
+                        string organizaIds = "";
                         foreach (MC_Organiza _Organiza in organizaList)
-                            str = str + "'" + _Organiza.OrganizaId + "',";
-                        str = str.Substring(0, str.Length - 1);
-                        dictionary.Add("OrganizaIdList", (object)str);
+                            organizaIds = organizaIds + "'" + _Organiza.OrganizaId + "',";
+                        organizaIds = organizaIds.Substring(0, organizaIds.Length - 1);
+                        dictionary.Add("OrganizaIdList", organizaIds);
                     }
                 }
-                else if (this.CurrentUser.RoleType == 3)
-                    dictionary.Add("CreateUserId", (object)this.CurrentUser.UserId);
-                ValueTuple<List<MC_Exam>, int> valueTuple = await this._ExamCore.GetDataListByPageAsync(this.CurrentUser.CompanyId, type, dictionary, pageSize, pageIndex);
-                ValueTuple<List<MC_Exam>, int> valueTuple1 = valueTuple;
-                valueTuple = new ValueTuple<List<MC_Exam>, int>();
-                result = valueTuple1.Item1 == null || !(valueTuple1.Item1.Count > 0) ? new Result(ResultCode.NoPermission) : new Result(ResultCode.Success, (string)null, (object)valueTuple1.Item1, valueTuple1.Item2.ToString(), false);
+                else if (this.CurrentUser.RoleType == (int)RoleType.Sales)
+                    dictionary.Add("CreateUserId", this.CurrentUser.UserId);
+                (List<MC_Exam> list, int total) = await this._ExamCore.GetDataListByPageAsync(this.CurrentUser.CompanyId, type, dictionary, pageSize, pageIndex);
+                result = list == null || !(list.Count > 0) ? new Result(ResultCode.NoPermission) : new Result(ResultCode.Success, null, list, total.ToString(), false);
             }
             catch (Exception e)
             {
