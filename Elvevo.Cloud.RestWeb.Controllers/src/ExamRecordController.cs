@@ -45,7 +45,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
         [Route("GetDataByUser")]
         public async Task<Result> GetDataByUser(Guid examRecordId)
         {
-            MC_ExamRecord k;
+            MC_ExamRecord examRecord;
             {
                 if (examRecordId == Guid.Empty)
                 {
@@ -60,22 +60,22 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                     return new Result(212, "", null);
                 }
 
-                k = mC_ExamRecord;
+                examRecord = mC_ExamRecord;
             }
 
-            var ad = await _questionRecordCore.GetDataListByAllAsync(examRecordId, k.ExamId, CurrentUser.UserId);
+            var questions = await _questionRecordCore.GetDataListByAllAsync(examRecordId, examRecord.ExamId, CurrentUser.UserId);
             Result result;
-            if (ad != null)
+            if (questions != null)
             {
-                if (ad.Count > 0)
+                if (questions.Count > 0)
                 {
                     // Only a paper whose ExtenKey3 reads "sj" (any case) keeps its solutions for
                     // the candidate. Every other paper has answers blanked below before
                     // serialization. A null ExtenKey3 counts as a non-"sj" paper.
-                    var xo = string.Equals(k.ExtenKey3, "sj", StringComparison.OrdinalIgnoreCase);
-                    foreach (var mC_Question in ad)
+                    var showSolutions = string.Equals(examRecord.ExtenKey3, "sj", StringComparison.OrdinalIgnoreCase);
+                    foreach (var mC_Question in questions)
                     {
-                        if (!xo)
+                        if (!showSolutions)
                         {
                             // Types 1 to 3 keep their Items so the candidate still sees the
                             // options, and only Solution is cleared. Types above 3 lose both,
@@ -108,8 +108,8 @@ namespace Elvevo.Cloud.RestWeb.Controllers
 
                     // The question list goes back as a JSON string next to the paper entity, not
                     // as a nested object. Clients must parse it a second time.
-                    var em = JsonConvert.SerializeObject(ad);
-                    return new Result(200, null, k, em);
+                    var questionsJson = JsonConvert.SerializeObject(questions);
+                    return new Result(200, null, examRecord, questionsJson);
                 }
             }
 
@@ -200,7 +200,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
         [ManageVerify]
         public async Task<Result> GetDataByMark(Guid examRecordId)
         {
-            MC_ExamRecord k;
+            MC_ExamRecord examRecord;
             {
                 if (examRecordId == Guid.Empty)
                 {
@@ -213,19 +213,18 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                     return new Result(212, "", null);
                 }
 
-                k = mC_ExamRecord;
+                examRecord = mC_ExamRecord;
             }
 
             // The manager variant is not filtered by user ID. Access rests on ManageVerify and the
             // record lookup.
-            var ad = await _questionRecordCore.GetDataListByAll_ManageAsync(examRecordId, k.ExamId);
+            var questions = await _questionRecordCore.GetDataListByAll_ManageAsync(examRecordId, examRecord.ExamId);
             Result result;
-            if (ad != null)
+            if (questions != null)
             {
-                if (ad.Count > 0)
+                if (questions.Count > 0)
                 {
-                    var xo = string.Equals(k.ExtenKey3, "sj", StringComparison.OrdinalIgnoreCase);
-                    foreach (var mC_Question in ad)
+                    foreach (var mC_Question in questions)
                     {
                         // Managers always see solutions. Unlike the candidate path, nothing is
                         // blanked here, whatever the paper type.
@@ -237,8 +236,8 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                         mC_Question.Context = Utils.ClearPP(mC_Question.Context);
                     }
 
-                    var em = JsonConvert.SerializeObject(ad);
-                    return new Result(200, null, k, em);
+                    var questionsJson = JsonConvert.SerializeObject(questions);
+                    return new Result(200, null, examRecord, questionsJson);
                 }
             }
 
