@@ -133,11 +133,11 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                         {
                             foreach (MC_Question _Question in list)
                             {
-                                if (_Question.Type <= 3)
+                                if (_Question.Type <= (int)QuestionType.SelectFor)
                                 {
                                     _Question.Solution = "";
                                 }
-                                else if (_Question.Type > 3)
+                                else if (_Question.Type > (int)QuestionType.SelectFor)
                                 {
                                     // Types above 3 have their Items cleared as well as their
                                     // Solution, so only types 1 to 3 keep their Items in the

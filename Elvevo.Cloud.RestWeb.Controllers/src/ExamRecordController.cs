@@ -80,11 +80,11 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                             // Types 1 to 3 keep their Items so the candidate still sees the
                             // options, and only Solution is cleared. Types above 3 lose both,
                             // since Items would reveal the answer.
-                            if (mC_Question.Type <= 3)
+                            if (mC_Question.Type <= (int)QuestionType.SelectFor)
                             {
                                 mC_Question.Solution = "";
                             }
-                            else if (mC_Question.Type > 3)
+                            else if (mC_Question.Type > (int)QuestionType.SelectFor)
                             {
                                 mC_Question.Items = "";
                                 mC_Question.Solution = "";
@@ -92,7 +92,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                         }
                         else
                         {
-                            if (mC_Question.Type > 3 && mC_Question.Type != (int)QuestionType.UsedEssays)
+                            if (mC_Question.Type > (int)QuestionType.SelectFor && mC_Question.Type != (int)QuestionType.UsedEssays)
                             {
                                 // On "sj" papers, fill-in questions (type 4) get their Solution
                                 // filled from the cleaned Items. So for them Items is the field
@@ -228,7 +228,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                     {
                         // Managers always see solutions. Unlike the candidate path, nothing is
                         // blanked here, whatever the paper type.
-                        if (mC_Question.Type > 3 && mC_Question.Type != (int)QuestionType.UsedEssays)
+                        if (mC_Question.Type > (int)QuestionType.SelectFor && mC_Question.Type != (int)QuestionType.UsedEssays)
                         {
                             mC_Question.Solution = Utils.ClearPP(mC_Question.Items);
                         }

@@ -76,7 +76,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             if (batchList == null || batchList.Count <= 0) { return new Result(212); }
             foreach (var item in batchList)
             {
-                if (item.Type > 3 && item.Type != (int)QuestionType.UsedEssays) { item.Solution = Utils.ClearPP(item.Items); }
+                if (item.Type > (int)QuestionType.SelectFor && item.Type != (int)QuestionType.UsedEssays) { item.Solution = Utils.ClearPP(item.Items); }
                 item.Context = Utils.ClearPP(item.Context);
             }
             return new Result(200, null, batchList, totalCounts.ToString());
