@@ -51,7 +51,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             bool isRelease = false;
             // Preview mode needs a positive prv and a caller whose RoleType is not 4. Otherwise
             // the course is loaded for normal study and may get a study record below.
-            if (prv > 0 && CurrentUser.RoleType != 4)
+            if (prv > 0 && CurrentUser.RoleType != (int)RoleType.General)
                 isRelease = true;
             var courseModel = await _CourseCore.GetDataByUserAsync(courseId, CurrentUser.CompanyId, CurrentUser.UserId, CurrentUser.OrganizaId, isRelease);
             if (courseModel == null)
@@ -215,7 +215,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 filterDic.Add("categoryId", categoryId);
             // RoleType 2 is limited to the child organisations of its own organisation, and
             // RoleType 3 to its own user id. Any other role gets only the company filter.
-            if (CurrentUser.RoleType == 2)
+            if (CurrentUser.RoleType == (int)RoleType.Master)
             {
                 var organizaList = await _OrganizaCore.GetChildDataListByAllAsync(CurrentUser.CompanyId, CurrentUser.OrganizaId);
                 if (organizaList != null && organizaList.Count > 0)
@@ -232,7 +232,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                     filterDic.Add("organizaIds", organizaIds);
                 }
             }
-            else if (CurrentUser.RoleType == 3)
+            else if (CurrentUser.RoleType == (int)RoleType.Sales)
             {
                 filterDic.Add("userId", CurrentUser.UserId);
             }
@@ -324,7 +324,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 filterDic.Add("keyWord", keyWord);
             if (categoryId != Guid.Empty)
                 filterDic.Add("categoryId", categoryId);
-            if (CurrentUser.RoleType == 2)
+            if (CurrentUser.RoleType == (int)RoleType.Master)
             {
                 var organizaList = await _OrganizaCore.GetChildDataListByAllAsync(CurrentUser.CompanyId, CurrentUser.OrganizaId);
                 if (organizaList != null && organizaList.Count > 0)
@@ -336,7 +336,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                     filterDic.Add("organizaIds", organizaIds);
                 }
             }
-            else if (CurrentUser.RoleType == 3)
+            else if (CurrentUser.RoleType == (int)RoleType.Sales)
             {
                 filterDic.Add("userId", CurrentUser.UserId);
             }

@@ -71,7 +71,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             #region 参数构造
             var constraints = new Dictionary<string, object>();
             if (!string.IsNullOrEmpty(keyWord)) constraints.Add("@KEYWORD", keyWord);
-            if (CurrentUser.RoleType == 2)
+            if (CurrentUser.RoleType == (int)RoleType.Master)
             {
                 var childList = await _OrganizaCore.GetChildDataListByAllAsync(CurrentUser.CompanyId, CurrentUser.OrganizaId);
                 if (childList != null && childList.Count > 0)
@@ -86,7 +86,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             }
             else
             {
-                if (CurrentUser.RoleType == 3) 
+                if (CurrentUser.RoleType == (int)RoleType.Sales) 
                 {
                     constraints.Add("@USER_ID", CurrentUser.UserId);
                 }

@@ -76,7 +76,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
         public async Task<Result> GetDataList()
         {
             var pData = new Dictionary<string, object>(); 
-            if (CurrentUser.RoleType == 3)
+            if (CurrentUser.RoleType == (int)RoleType.Sales)
             {
                 pData.Add("{insdelhrglkj_77063_sndnhjk90ksx}", CurrentUser.UserId);  
             }

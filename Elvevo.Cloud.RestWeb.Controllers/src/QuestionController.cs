@@ -173,7 +173,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             Dictionary<string, object> dic = new Dictionary<string, object>();
             if (!string.IsNullOrEmpty(keyWord)) dic.Add("Context", keyWord);
             if (categoryId != Guid.Empty) dic.Add("CategoryId", categoryId);
-            if (CurrentUser.RoleType == 2)
+            if (CurrentUser.RoleType == (int)RoleType.Master)
             {
                 List<MC_Organiza> organizas = await _organizaCore.GetChildDataListByAllAsync(CurrentUser.CompanyId, CurrentUser.OrganizaId);
                 if (organizas != null && organizas.Count > 0)
@@ -189,7 +189,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 }
                 organizas = null;
             }
-            else if (CurrentUser.RoleType == 3)
+            else if (CurrentUser.RoleType == (int)RoleType.Sales)
             {
                 dic.Add("CreateUserId", CurrentUser.UserId);
             }

@@ -150,7 +150,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             var dic = new Dictionary<string, object>();
             if (!string.IsNullOrEmpty(keyWord)) dic.Add("@Name", keyWord);
 
-            if (CurrentUser.RoleType == 3)
+            if (CurrentUser.RoleType == (int)RoleType.Sales)
             {
                 dic.Add("@CreateUserId", CurrentUser.UserId);
             }
@@ -172,7 +172,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
         public async Task<Result> GetDataListByTypeAll()
         {
             var dic = new Dictionary<string, object>();
-            dic.Add("@IsHide", 4 );
+            dic.Add("@IsHide", (int)RoleType.General );
             var datas = await _RoleCore.GetDataListByAllAsync(CurrentUser.CompanyId, dic);
             if (datas == null || datas.Count <= 0)
             {

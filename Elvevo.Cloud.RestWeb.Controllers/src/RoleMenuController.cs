@@ -51,7 +51,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             }
             dic.Add("@RoleId", roleId );
 
-            if (CurrentUser.RoleType == 3)
+            if (CurrentUser.RoleType == (int)RoleType.Sales)
             {
                 dic.Add("@CreateUserId", CurrentUser.UserId);
             }
