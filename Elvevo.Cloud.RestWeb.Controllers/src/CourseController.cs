@@ -48,12 +48,12 @@ namespace Elvevo.Cloud.RestWeb.Controllers
         {
             if (courseId == Guid.Empty)
                 return new Result(ResultCode.Err_DataID_Not_Exist);
-            bool isRelease = false;
+            bool isPreview = false;
             // Preview mode needs a positive prv and a caller whose RoleType is not 4. Otherwise
             // the course is loaded for normal study and may get a study record below.
             if (prv > 0 && CurrentUser.RoleType != (int)RoleType.General)
-                isRelease = true;
-            var courseModel = await _CourseCore.GetDataByUserAsync(courseId, CurrentUser.CompanyId, CurrentUser.UserId, CurrentUser.OrganizaId, isRelease);
+                isPreview = true;
+            var courseModel = await _CourseCore.GetDataByUserAsync(courseId, CurrentUser.CompanyId, CurrentUser.UserId, CurrentUser.OrganizaId, isPreview);
             if (courseModel == null)
                 return new Result(ResultCode.Err_Data_Not_Exist);   //课程不存在
             List<MC_Chapter> chapterList = await _ChapterCore.GetDataListByAllToStudyAsync(CurrentUser.CompanyId, courseId, CurrentUser.UserId);
@@ -64,7 +64,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             // A study record is created only for a normal (non-preview) open, and only when
             // ExtenKey2 on the loaded course is empty. Every such call makes a new record with a
             // fresh id.
-            if (!isRelease && string.IsNullOrEmpty(courseModel.ExtenKey2))
+            if (!isPreview && string.IsNullOrEmpty(courseModel.ExtenKey2))
             {
                 var tempGuid = Guid.NewGuid();
                 var courseRecord = new MC_CourseRecord()
