@@ -19,13 +19,13 @@ namespace Elvevo.Cloud.RestWeb.Controllers
     {
         #region 构造函数和依赖注入参数
 
-        private readonly IMC_NotifyCore _NotefyCore;
+        private readonly IMC_NotifyCore _NotifyCore;
         private readonly IMC_OrganizaCore _OrganizaCore;
-        public NotifyController(IMC_NotifyCore __NotefyCore,
+        public NotifyController(IMC_NotifyCore __NotifyCore,
                                IMC_OrganizaCore __OrganizaCore
                                )
         {
-            _NotefyCore = __NotefyCore;
+            _NotifyCore = __NotifyCore;
             _OrganizaCore = __OrganizaCore;
         }
         #endregion
@@ -48,7 +48,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             #endregion
 
             #region 逻辑处理
-            var model = await _NotefyCore.GetDataAsync(notifyId);
+            var model = await _NotifyCore.GetDataAsync(notifyId);
             if (model == null || model.CompanyId != CurrentUser.CompanyId)
             {
                 return new Result(ResultCode.Failure);
@@ -94,7 +94,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             #endregion
 
             #region 逻辑处理
-            var res = await _NotefyCore.GetDataListByPageAsync(CurrentUser.CompanyId, constraints, pageSize, pageIndex);
+            var res = await _NotifyCore.GetDataListByPageAsync(CurrentUser.CompanyId, constraints, pageSize, pageIndex);
             if (res.Result == null || res.Result.Count <= 0)
             {
                 return new Result(ResultCode.NotExistData);
@@ -131,7 +131,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             #endregion
 
             #region 逻辑处理
-            var res = await _NotefyCore.SynchrDataAsync(new List<MC_Notify>() { model });
+            var res = await _NotifyCore.SynchrDataAsync(new List<MC_Notify>() { model });
             if (res <= 0)
             {
                 return new Result(ResultCode.Failure);
@@ -160,7 +160,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 return new Result(ResultCode.ParameterException);
             }
 
-            var res = await _NotefyCore.DeleteDataAsync(CurrentUser.CompanyId, guids);
+            var res = await _NotifyCore.DeleteDataAsync(CurrentUser.CompanyId, guids);
             if (res <= 0)
             {
                 return new Result(ResultCode.Failure);
