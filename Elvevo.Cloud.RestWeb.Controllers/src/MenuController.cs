@@ -16,10 +16,10 @@ namespace Elvevo.Cloud.RestWeb.Controllers
     [Route("api/[controller]")]
     public class MenuController : RestApiController
     {
-        private readonly IMC_MenuCore MenuCor;
-        public MenuController(IMC_MenuCore __MenuCor)
+        private readonly IMC_MenuCore MenuCore;
+        public MenuController(IMC_MenuCore __MenuCore)
         {
-            this.MenuCor = __MenuCor;
+            this.MenuCore = __MenuCore;
         }
 
         /// <summary>
@@ -31,7 +31,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
         {
            
                 // The summary is scoped to the signed-in user's company.
-                var Total = await MenuCor.GetTotalDataByHomeAsync(CurrentUser.CompanyId);
+                var Total = await MenuCore.GetTotalDataByHomeAsync(CurrentUser.CompanyId);
                 // A null summary maps to 212; otherwise 200 carries the summary as payload.
                 if (Total == null)
                     return new Result(212);
@@ -48,7 +48,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
          
                 // Not filtered by company or user, so every caller receives the same full menu
                 // set.
-                var Menus = await MenuCor.GetDataListByAllAsync();
+                var Menus = await MenuCore.GetDataListByAllAsync();
                 // Null and empty lists are both reported as 212, so callers never get 200 with no
                 // menus.
                 if (Menus == null || Menus.Count <= 0)
