@@ -38,8 +38,8 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 model.ChapterId = Guid.NewGuid();
             }
             model.CompanyId =CurrentUser.CompanyId;
-            int rdm = await _IChapterCore.SynchrDataAsync(new List<MC_Chapter> { model });
-            if (rdm <= 0) return new Result(ResultCode.OperateDataFailHave, "");
+            int count = await _IChapterCore.SynchrDataAsync(new List<MC_Chapter> { model });
+            if (count <= 0) return new Result(ResultCode.OperateDataFailHave, "");
 
             return new Result(ResultCode.Success, "");
         }
@@ -55,8 +55,8 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             Guid[] ids = Utils.ConvertToGuids(strIds.Split(','));
             if (ids == null || ids.Length == 0) return new Result(ResultCode.Frequently, "");
 
-            int rdm = await _IChapterCore.DeleteDataAsync(CurrentUser.CompanyId, ids);
-            if (rdm <= 0) return new Result(ResultCode.OperateDataFailHave, "");
+            int count = await _IChapterCore.DeleteDataAsync(CurrentUser.CompanyId, ids);
+            if (count <= 0) return new Result(ResultCode.OperateDataFailHave, "");
             return new Result(ResultCode.Success, "");
         }
 

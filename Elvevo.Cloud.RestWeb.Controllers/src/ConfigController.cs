@@ -70,8 +70,8 @@ namespace Elvevo.Cloud.RestWeb.Controllers
         {
             // Clears the entire shared cache, not only configuration entries, so every later read
             // falls through to the store until it is refilled.
-            var rz = await MemCached.FlushAllCache();
-            if (rz)
+            var flushed = await MemCached.FlushAllCache();
+            if (flushed)
                 return new Result(ResultType.Success);
             return new Result(ResultType.ApiRuntimeError);
         }

@@ -43,8 +43,8 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 model.CompanyId = CurrentUser.CompanyId;
                 model.CreateUserId = CurrentUser.UserId;
             }
-            var t = await OrganizaCore.SynchrDataAsync(new List<MC_Organiza> { model });
-            if (t <= 0) { result = new Result(211); return result; }
+            var count = await OrganizaCore.SynchrDataAsync(new List<MC_Organiza> { model });
+            if (count <= 0) { result = new Result(211); return result; }
             result = new Result(200, "");
             return result;
         }
@@ -60,8 +60,8 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             if (string.IsNullOrEmpty(strIds)) { rst = new Result(209); return rst; }
             Guid[] ids = Utils.ConvertToGuids(strIds.Split(','));
             if (ids == null || ids.Length == 0) { rst = new Result(209); return rst; }
-            var t = await OrganizaCore.DeleteDataAsync(ids);
-            if (t <= 0) { rst = new Result(211); return rst; }
+            var count = await OrganizaCore.DeleteDataAsync(ids);
+            if (count <= 0) { rst = new Result(211); return rst; }
             rst = new Result(200, "");
             return rst;
         }

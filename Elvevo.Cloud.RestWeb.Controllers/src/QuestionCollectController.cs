@@ -42,8 +42,8 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 model.CompanyId = CurrentUser.CompanyId;
                 model.UserId = CurrentUser.UserId;
             }
-            var t = await QuestionCollectCore.SynchrDataAsync(new List<MC_QuestionCollect> { model });
-            if (t <= 0) { result = new Result(211); return result; }
+            var count = await QuestionCollectCore.SynchrDataAsync(new List<MC_QuestionCollect> { model });
+            if (count <= 0) { result = new Result(211); return result; }
             result = new Result(200, "");
             return result;
         }
@@ -58,8 +58,8 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             if (string.IsNullOrEmpty(strIds)) { rst = new Result(209); return rst; }
             Guid[] ids = Utils.ConvertToGuids(strIds.Split(','));
             if (ids == null || ids.Length == 0) { rst = new Result(209); return rst; }
-            var t = await QuestionCollectCore.DeleteDataAsync(ids);
-            if (t <= 0) { rst = new Result(211); return rst; }
+            var count = await QuestionCollectCore.DeleteDataAsync(ids);
+            if (count <= 0) { rst = new Result(211); return rst; }
             rst = new Result(200, "");
             return rst;
         } 

@@ -41,12 +41,12 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             var conditions = new Dictionary<string, object>();
             if (!string.IsNullOrEmpty(keyWord)) conditions.Add("key", keyWord);
             //查询数据
-            var getDatasByModelAsync = await _waRecordCore.GetDataByUserPageAsync(courseRecordId, CurrentUser.CompanyId, CurrentUser.UserId, conditions, pageSize, pageIndex);
+            var pageData = await _waRecordCore.GetDataByUserPageAsync(courseRecordId, CurrentUser.CompanyId, CurrentUser.UserId, conditions, pageSize, pageIndex);
             //判断结果
-            if (getDatasByModelAsync.Item1 == null || getDatasByModelAsync.Item1.Count <= 0)
+            if (pageData.Item1 == null || pageData.Item1.Count <= 0)
                 return new Result(212, "", null);
             //返回数据
-            return new Result(200, null, getDatasByModelAsync.Item1, getDatasByModelAsync.Item2.ToString());
+            return new Result(200, null, pageData.Item1, pageData.Item2.ToString());
         }
         #endregion
 
