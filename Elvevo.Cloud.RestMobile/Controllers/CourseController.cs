@@ -53,19 +53,19 @@ namespace Elvevo.Cloud.RestMobile.Controllers
             if (courseId == new Guid())
                 return new Result(209, "缺少课程Id", null, "", false);
             
-            bool select = false;
-            if (prv > 0 && this.CurrentUser.RoleType != 4)
-                select = true;
+            bool isPreview = false;
+            if (prv > 0 && this.CurrentUser.RoleType != (int)RoleType.General)
+                isPreview = true;
 
-            MC_Course __Data = await this.CourseCore.GetDataByUserAsync(courseId, CurrentUser.CompanyId, this.CurrentUser.UserId, this.CurrentUser.OrganizaId, select);
-            if (__Data == null)
+            MC_Course course = await this.CourseCore.GetDataByUserAsync(courseId, CurrentUser.CompanyId, this.CurrentUser.UserId, this.CurrentUser.OrganizaId, isPreview);
+            if (course == null)
                 return new Result(212, "", null, "", false);
 
             List<MC_Chapter> Chapters = await this.ChapterCore.GetDataListByAllToStudyAsync(this.CurrentUser.CompanyId, courseId, this.CurrentUser.UserId);
             if (Chapters == null || Chapters.Count <= 0)
-                return new Result(200, null, __Data, "", false);
+                return new Result(200, null, course, "", false);
 
-            if (!select && string.IsNullOrEmpty(__Data.ExtenKey2))//创建学习中的课程记录
+            if (!isPreview && string.IsNullOrEmpty(course.ExtenKey2))//创建学习中的课程记录
             {
                 Guid courseRecordId = Guid.NewGuid();
                 MC_CourseRecord courseRecord = new MC_CourseRecord();
@@ -79,12 +79,12 @@ namespace Elvevo.Cloud.RestMobile.Controllers
                 courseRecord.UserId = this.CurrentUser.UserId;
                 await this.CourseRecordCore.SynchrDataAsync(new List<MC_CourseRecord>() { courseRecord });
 
-                __Data.ExtenKey1 = courseRecordId.ToString();
-                __Data.ExtenKey5 = CommHelper.SecondToDate(900);
+                course.ExtenKey1 = courseRecordId.ToString();
+                course.ExtenKey5 = CommHelper.SecondToDate(900);
             }
 
-            string strTotal = JsonConvert.SerializeObject(Chapters);
-            return new Result(200, null, __Data, strTotal, false);
+            string chaptersJson = JsonConvert.SerializeObject(Chapters);
+            return new Result(200, null, course, chaptersJson, false);
         }
 
 
@@ -100,10 +100,10 @@ namespace Elvevo.Cloud.RestMobile.Controllers
             if (courseId == new Guid())
                 return new Result(209, "", null, "", false);
 
-            MC_Course __Data = await this.CourseCore.GetDataAsync(this.CurrentUser.CompanyId, courseId);
-            if (__Data == null)
+            MC_Course course = await this.CourseCore.GetDataAsync(this.CurrentUser.CompanyId, courseId);
+            if (course == null)
                 return new Result(201, "", null, "", false);
-            if (__Data.Password != password)
+            if (course.Password != password)
                 return new Result(202, "", null, "", false);
 
             List<MC_CourseEmpower> CourseEmpowers = new List<MC_CourseEmpower>();
