@@ -51,10 +51,10 @@ namespace Elvevo.Cloud.RestMobile.Controllers
         {
             if (list == null || list.Count <= 0)
                 return new Result(209, "");
-            var futmodel = list.FirstOrDefault();
+            var firstQuestion = list.FirstOrDefault();
             // Only the first entry is checked; it must carry a QuestionId and an ExtenKey2, and
             // the rest of the list is passed on unchecked.
-            if (futmodel.QuestionId == Guid.Empty || string.IsNullOrEmpty(futmodel.ExtenKey2))
+            if (firstQuestion.QuestionId == Guid.Empty || string.IsNullOrEmpty(firstQuestion.ExtenKey2))
                 return new Result(209, "");
             var res = await _IMC_ExamCore.SubmitExamByUserAsync(CurrentUser.CompanyId, CurrentUser.UserId, list);
             // A count of zero or less means nothing was stored, which is reported as 211 rather
@@ -73,42 +73,42 @@ namespace Elvevo.Cloud.RestMobile.Controllers
         {
             if (examId == Guid.Empty)
                 return new Result(209, "");
-            bool _prv = false; // 添加预览参数后，考生是无权限看考试
+            bool isPreview = false; // 添加预览参数后，考生是无权限看考试
             // Preview is honoured only for users whose RoleType is not 4; for RoleType 4 the prv
             // value is ignored and the exam is loaded as a normal sitting.
-            if (prv > 0 && CurrentUser.RoleType != 4)
-                _prv = true;
-            var md = await _IMC_ExamCore.GetDataByUserAsync(examId, CurrentUser.CompanyId, CurrentUser.UserId, CurrentUser.OrganizaId, _prv);
-            if (md == null)
+            if (prv > 0 && CurrentUser.RoleType != (int)RoleType.General)
+                isPreview = true;
+            var exam = await _IMC_ExamCore.GetDataByUserAsync(examId, CurrentUser.CompanyId, CurrentUser.UserId, CurrentUser.OrganizaId, isPreview);
+            if (exam == null)
                 return new Result(212, "");
-            List<MC_Question> li = new List<MC_Question>();
+            List<MC_Question> questions = new List<MC_Question>();
             // PaperType 3 loads both the fixed question list and the generated paper, so the two
             // branches are deliberately not exclusive.
-            if (md.PaperType == 1 || md.PaperType == 3)
+            if (exam.PaperType == 1 || exam.PaperType == 3)
             {
                 var tmpli = await _IMC_Exam_QuestionCore.GetDataListByAllAsync(CurrentUser.CompanyId, examId, null);
                 if (tmpli != null && tmpli.Count > 0)
-                    li.AddRange(tmpli);
+                    questions.AddRange(tmpli);
                 tmpli = null;
             }
-            if (md.PaperType == 2 || md.PaperType == 3)
+            if (exam.PaperType == 2 || exam.PaperType == 3)
             {
                 var tmpli2 = await _IMC_QuestionCore.MakePaperDataBuExamAsync(CurrentUser.CompanyId, examId);
                 if (tmpli2 != null && tmpli2.Count > 0)
-                    li.AddRange(tmpli2);
+                    questions.AddRange(tmpli2);
                 tmpli2 = null;
             }
             // 再处理
-            if (li.Count <= 0)
-                return new Result(200, null, md);
+            if (questions.Count <= 0)
+                return new Result(200, null, exam);
             // Answers never leave the server: Solution is blanked for every question, and for Type
             // above 3 the Items are blanked as well, so those questions go out with neither
             // options nor answer.
-            foreach (var f in li)
+            foreach (var f in questions)
             {
-                if (f.Type <= 3)
+                if (f.Type <= (int)QuestionType.SelectFor)
                     f.Solution = "";
-                else if (f.Type > 3)
+                else if (f.Type > (int)QuestionType.SelectFor)
                 {
                     f.Items = "";
                     f.Solution = "";
@@ -117,8 +117,8 @@ namespace Elvevo.Cloud.RestMobile.Controllers
             }
             // The question list is sent as a JSON string beside the exam model rather than as a
             // nested object.
-            string tagvs = JsonConvert.SerializeObject(li);
-            return new Result(200, null, md, tagvs);
+            string questionsJson = JsonConvert.SerializeObject(questions);
+            return new Result(200, null, exam, questionsJson);
         }
 
         /// <summary>
@@ -130,12 +130,12 @@ namespace Elvevo.Cloud.RestMobile.Controllers
         {
             if (examId == Guid.Empty)
                 return new Result(209, "");
-            var md = await _IMC_ExamCore.GetDataAsync(CurrentUser.CompanyId, examId);
-            if (md == null)
+            var exam = await _IMC_ExamCore.GetDataAsync(CurrentUser.CompanyId, examId);
+            if (exam == null)
                 return new Result(201, "");
             // The password is compared as an integer, so a missing or non-numeric query value
             // binds to 0.
-            if (md.Password != password)
+            if (exam.Password != password)
                 return new Result(202, "");
             // On a match, an empowerment record of Type 1 and State 1 is written for the current
             // user on this exam, with a new id on every call.
@@ -176,13 +176,13 @@ namespace Elvevo.Cloud.RestMobile.Controllers
                 dict.Add("state", state);
             // The page size is passed before the page index. Item1 holds the page rows and Item2
             // is returned as text in the last slot of the result.
-            var (Item1, Item2) = await _IMC_ExamCore.GetDataListByUserPageAsync(CurrentUser.CompanyId, CurrentUser.UserId,
+            var (list, total) = await _IMC_ExamCore.GetDataListByUserPageAsync(CurrentUser.CompanyId, CurrentUser.UserId,
                 CurrentUser.OrganizaId, dict,
                 pageSize, pageIndex);
             // An empty page returns 212 instead of an empty list.
-            if (Item1 == null || Item1.Count <= 0)
+            if (list == null || list.Count <= 0)
                 return new Result(212, "");
-            return new Result(200, null, Item1, Item2.ToString());
+            return new Result(200, null, list, total.ToString());
         }
     }
 }
