@@ -52,11 +52,11 @@ namespace Elvevo.Cloud.RestMobile
             var tpParams = Configuration.GetSection("Users");
             // Users:Secret must be present; a null value makes GetBytes throw at startup.
             var secretByte = System.Text.Encoding.ASCII.GetBytes(tpParams["Secret"]);
-            var secretKeyByte = new SymmetricSecurityKey(secretByte);
+            var signingKey = new SymmetricSecurityKey(secretByte);
             var tokenValidationParameters = new TokenValidationParameters
             {
                 ValidateIssuerSigningKey = true,
-                IssuerSigningKey = secretKeyByte,
+                IssuerSigningKey = signingKey,
                 ValidateIssuer = true,
                 ValidIssuer = "Elvevo",
                 ValidateAudience = true,
