@@ -44,10 +44,10 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             if (objList == null || objList.Count <= 0) return new Result(ResultType.DataNull);
 
             //肉眼模式
-            var naketMode = obj.ExtenKey3.ToLower().Equals("true");
+            var nakedMode = obj.ExtenKey3.ToLower().Equals("true");
             foreach (var q in objList)
             {
-                if (!naketMode)
+                if (!nakedMode)
                 {
                     //非肉眼模式
                     if (q.Type <= (int)QuestionType.SelectFor)
