@@ -85,10 +85,10 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                 }
                 _List.Add(_obj);
             }
-            var _Re = await _courseEmpowerCore.SynchrDataAsync(_List);
+            var count = await _courseEmpowerCore.SynchrDataAsync(_List);
             // If every entry was skipped, an empty list is passed on. A zero result then returns
             // 211.
-            if (_Re <= 0) return new Result(211, "", null, "", false);
+            if (count <= 0) return new Result(211, "", null, "", false);
 
             return new Result(200, "", null, "", false);
         }

@@ -65,8 +65,8 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                     else
                     {
                         // A count of zero or less from the core is reported as Fail.
-                        int num = await _ExamCore.SubmitExamByUserAsync(CurrentUser.CompanyId, CurrentUser.UserId, list);
-                        if (num > 0)
+                        int count = await _ExamCore.SubmitExamByUserAsync(CurrentUser.CompanyId, CurrentUser.UserId, list);
+                        if (count > 0)
                             result = new Result(ResultCode.Success);
                         else
                             result = new Result(ResultCode.Fail);
@@ -194,7 +194,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                         }
                         else
                         {
-                            int num = await _ExamEmpowerCore.SynchrDataAsync(new List<MC_ExamEmpower>()
+                            int count = await _ExamEmpowerCore.SynchrDataAsync(new List<MC_ExamEmpower>()
                             {
                                 new MC_ExamEmpower()
                                 {
@@ -209,7 +209,7 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                                 }
 
                             });
-                            if (num <= 0)
+                            if (count <= 0)
                                 result = new Result(ResultCode.Fail);
                             else
                                 result = new Result(ResultCode.Success);
@@ -334,8 +334,8 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                     }
                     else
                     {
-                        int num = await _ExamCore.SynchrDataAsync(new List<MC_Exam>() { model });
-                        if (num <= 0)
+                        int count = await _ExamCore.SynchrDataAsync(new List<MC_Exam>() { model });
+                        if (count <= 0)
                             result = new Result(ResultCode.Fail);
                         else
                             result = new Result(ResultCode.Success, null, null, model.ExamId.ToString());
@@ -388,8 +388,8 @@ namespace Elvevo.Cloud.RestWeb.Controllers
                         }
                         else
                         {
-                            int num = await _ExamCore.DeleteDataAsync(companyIds.ToArray());
-                            if (num <= 0)
+                            int count = await _ExamCore.DeleteDataAsync(companyIds.ToArray());
+                            if (count <= 0)
                                 result = new Result(ResultCode.Fail);
                             else
                                 result = new Result(ResultCode.Success);
