@@ -372,22 +372,22 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             {
                 return new Result((int)ResultCode.ParameterException, "");
             }
-            List<Guid> model = new List<Guid>();
+            List<Guid> deleteIds = new List<Guid>();
             for (int i = 0; i < deIds.Length; i++)
             {
                 if (deIds[i] == Guid.Parse("cb8ec608-833e-47f1-8d8b-2710fd7e1008"))
                     continue;
                 if (deIds[i] == Guid.Parse("23c5e553-e840-48de-9ba7-16435cd5648c"))
                     continue;
-                model.Add(deIds[i]);
+                deleteIds.Add(deIds[i]);
             }
 
-            if (model == null || model.Count <= 0)
+            if (deleteIds == null || deleteIds.Count <= 0)
             {
                 return new Result((int)ResultCode.SussessExeAction, "");
             }
 
-            var result = await _userCore.DeleteDataAsync(CurrentUser.CompanyId, model.ToArray());
+            var result = await _userCore.DeleteDataAsync(CurrentUser.CompanyId, deleteIds.ToArray());
             if (result <= 0)
             {
                 return new Result((int)ResultCode.SynchrDataFailed, "");
