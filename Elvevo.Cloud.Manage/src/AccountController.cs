@@ -16,8 +16,9 @@ namespace Elvevo.Cloud.Manage.Controllers
             {
                 return Redirect(Config.GetConfigString(@"AccountUrl") + @"/User/Pwd");
             }
+            string login_url_full = Config.GetConfigString(@"AccountUrl");
             // A missing AccountUrl setting yields the relative path "/Account/Index".
-            return Redirect(Config.GetConfigString(@"AccountUrl") + @"/Account/Index");
+            return Redirect(login_url_full + @"/Account/Index");
         }
     }
 }
