@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.DataProtection.Repositories;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Xml.Linq;
 
 namespace Elvevo.Cloud.Configure
@@ -14,13 +13,11 @@ namespace Elvevo.Cloud.Configure
     public class XmlRepository : IXmlRepository
     {
         private readonly string filename;
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public XmlRepository()
         {
             filename = Path.Combine(AppContext.BaseDirectory, "secure", "milk.config.key");
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public IReadOnlyCollection<XElement> GetAllElements()
         {
             // Loads the file on every call, so a missing or malformed file throws here.
@@ -30,7 +27,6 @@ namespace Elvevo.Cloud.Configure
         /// <summary>
         /// Intentionally empty: generated keys are discarded.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void StoreElement(XElement element, string friendlyName)
         {
         }
