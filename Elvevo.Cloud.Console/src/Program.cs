@@ -6,7 +6,6 @@ namespace Elvevo.Cloud.Console
 {
     public class Program
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void Main(string[] args)
         {
           // Main blocks on Run until the host shuts down, so nothing placed after this line runs
@@ -14,7 +13,6 @@ namespace Elvevo.Cloud.Console
           CreateWebHostBuilder(args).Build().Run();
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static IWebHostBuilder CreateWebHostBuilder(string[] args) =>
           Microsoft.AspNetCore.WebHost.CreateDefaultBuilder(args)
             .UseStartup<Startup>()

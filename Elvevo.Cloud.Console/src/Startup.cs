@@ -12,7 +12,6 @@ namespace Elvevo.Cloud.Console
 {
     public class Startup
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public Startup(IConfiguration configuration)
         {
             // Settings come only from appsettings.Development.json beside the binaries. The file
@@ -23,10 +22,9 @@ namespace Elvevo.Cloud.Console
              .Build();
         }
 
-        public IConfiguration Configuration { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get; }
+        public IConfiguration Configuration { get; }
 
         // This method gets called by the runtime. Use this method to add services to the container.
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void ConfigureServices(IServiceCollection services)
         {
             services.AddAuthentication(
@@ -71,7 +69,6 @@ namespace Elvevo.Cloud.Console
         }
 
         // This method gets called by the runtime. Use this method to configure the HTTP request pipeline.
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Configure(Microsoft.AspNetCore.Builder.IApplicationBuilder app, Microsoft.AspNetCore.Hosting.IHostingEnvironment env)
         {
             if (env.IsDevelopment())
