@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.ComponentModel.DataAnnotations;
-using System.Runtime.CompilerServices;
 namespace Elvevo.Cloud.Entity.Models
 {
 	/// <summary>
@@ -56,11 +55,7 @@ namespace Elvevo.Cloud.Entity.Models
 		/// </summary>		
 		public Guid NoteId
         {
-            // NoInlining keeps every accessor a real method call that the JIT will not fold into
-            // its caller. It does not change which value is stored or returned.
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get{ return _noteId; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set {  _noteId=value; }
         }
         /// <summary>
@@ -68,9 +63,7 @@ namespace Elvevo.Cloud.Entity.Models
         /// </summary>
         public Guid CompanyId
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _companyId; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _companyId = value; }
         }
         /// <summary>
@@ -78,9 +71,7 @@ namespace Elvevo.Cloud.Entity.Models
         /// </summary>
         public Guid CourseId
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _courseId; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _courseId = value; }
         }
 		/// <summary>
@@ -88,9 +79,7 @@ namespace Elvevo.Cloud.Entity.Models
 		/// </summary>		
 		public Guid ChapterId
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _chapterId; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _chapterId = value; }
         }
 		/// <summary>
@@ -98,9 +87,7 @@ namespace Elvevo.Cloud.Entity.Models
 		/// </summary>		
 		public Guid ChapterWareId
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _chapterWareId; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _chapterWareId = value; }
         }
 		/// <summary>
@@ -108,9 +95,7 @@ namespace Elvevo.Cloud.Entity.Models
 		/// </summary>		
 		public Guid UserId
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _userId; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _userId = value; }
         }
 		/// <summary>
@@ -119,9 +104,7 @@ namespace Elvevo.Cloud.Entity.Models
 		public string Context
         {
             // Note text is kept as given. No length limit and no null check is applied here.
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _context; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _context = value; }
         }
         /// <summary>
@@ -131,9 +114,7 @@ namespace Elvevo.Cloud.Entity.Models
         {
             // Deletion is a flag on the row. A note with IsDelete true still exists, so queries
             // must filter on it themselves.
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _isdelete; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _isdelete = value; }
         }
         /// <summary>
@@ -141,9 +122,7 @@ namespace Elvevo.Cloud.Entity.Models
         /// </summary>
         public DateTime CreateTime
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _createTime; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _createTime = value; }
         }
         /// <summary>
@@ -153,9 +132,7 @@ namespace Elvevo.Cloud.Entity.Models
         {
             // UpdateTime is a plain property with no link to CreateTime, so nothing stops it from
             // being earlier.
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _updateTime; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _updateTime = value; }
         }
 
@@ -166,9 +143,7 @@ namespace Elvevo.Cloud.Entity.Models
         [NotMapped]
         public string ExtenKey1
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _ExtenKey1; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _ExtenKey1 = value; }
         }
         /// <summary>
@@ -177,9 +152,7 @@ namespace Elvevo.Cloud.Entity.Models
         [NotMapped]
         public string ExtenKey2
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _ExtenKey2; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _ExtenKey2 = value; }
         }
         /// <summary>
@@ -188,9 +161,7 @@ namespace Elvevo.Cloud.Entity.Models
         [NotMapped]
         public string ExtenKey3
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _ExtenKey3; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _ExtenKey3 = value; }
         }
         /// <summary>
@@ -199,9 +170,7 @@ namespace Elvevo.Cloud.Entity.Models
         [NotMapped]
         public string ExtenKey4
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _ExtenKey4; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _ExtenKey4 = value; }
         }
         /// <summary>
@@ -210,9 +179,7 @@ namespace Elvevo.Cloud.Entity.Models
         [NotMapped]
         public string ExtenKey5
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _ExtenKey5; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _ExtenKey5 = value; }
         }
         /// <summary>
@@ -221,9 +188,7 @@ namespace Elvevo.Cloud.Entity.Models
         [NotMapped]
         public string ExtenKey6
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _ExtenKey6; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _ExtenKey6 = value; }
         }
         /// <summary>
@@ -232,9 +197,7 @@ namespace Elvevo.Cloud.Entity.Models
         [NotMapped]
         public string ExtenKey7
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _ExtenKey7; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _ExtenKey7 = value; }
         }
         /// <summary>
@@ -243,9 +206,7 @@ namespace Elvevo.Cloud.Entity.Models
         [NotMapped]
         public string ExtenKey8
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _ExtenKey8; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _ExtenKey8 = value; }
         }
         /// <summary>
@@ -254,9 +215,7 @@ namespace Elvevo.Cloud.Entity.Models
         [NotMapped]
         public string ExtenKey9
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _ExtenKey9; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _ExtenKey9 = value; }
         }
         /// <summary>
@@ -265,9 +224,7 @@ namespace Elvevo.Cloud.Entity.Models
         [NotMapped]
         public string ExtenKey10
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _ExtenKey10; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _ExtenKey10 = value; }
         }
         #endregion Model

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.ComponentModel.DataAnnotations;
-using System.Runtime.CompilerServices;
 namespace Elvevo.Cloud.Entity.Models
 {
 	/// <summary>
@@ -54,11 +53,7 @@ namespace Elvevo.Cloud.Entity.Models
 		/// </summary>		
 		public Guid NotifyId
         {
-            // Each accessor carries NoInlining, so the JIT keeps it as its own call. Reads and
-            // writes still go straight to the backing field.
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get{ return _notifyId; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set {  _notifyId=value; }
         }
         /// <summary>
@@ -66,9 +61,7 @@ namespace Elvevo.Cloud.Entity.Models
         /// </summary>
         public Guid CompanyId
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _companyId; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _companyId = value; }
         }
 		/// <summary>
@@ -76,9 +69,7 @@ namespace Elvevo.Cloud.Entity.Models
 		/// </summary>		
 		public Guid OrganizaId
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _organizaId; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _organizaId = value; }
         }
         /// <summary>
@@ -86,9 +77,7 @@ namespace Elvevo.Cloud.Entity.Models
         /// </summary>
         public Guid CreateUserId
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _createuserId; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _createuserId = value; }
         }
 		/// <summary>
@@ -96,9 +85,7 @@ namespace Elvevo.Cloud.Entity.Models
 		/// </summary>		
 		public string Title
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _title; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _title = value; }
         }
 		/// <summary>
@@ -106,9 +93,7 @@ namespace Elvevo.Cloud.Entity.Models
 		/// </summary>		
 		public string Context
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _context; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _context = value; }
         }
         /// <summary>
@@ -118,9 +103,7 @@ namespace Elvevo.Cloud.Entity.Models
         {
             // A notice is marked deleted rather than removed. Readers must skip rows where
             // IsDelete is true.
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _isdelete; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _isdelete = value; }
         }
         /// <summary>
@@ -128,9 +111,7 @@ namespace Elvevo.Cloud.Entity.Models
         /// </summary>
         public DateTime CreateTime
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _createTime; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _createTime = value; }
         }
         /// <summary>
@@ -138,9 +119,7 @@ namespace Elvevo.Cloud.Entity.Models
         /// </summary>
         public DateTime UpdateTime
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _updateTime; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _updateTime = value; }
         }
 
@@ -151,9 +130,7 @@ namespace Elvevo.Cloud.Entity.Models
         [NotMapped]
         public string ExtenKey1
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _ExtenKey1; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _ExtenKey1 = value; }
         }
         /// <summary>
@@ -162,9 +139,7 @@ namespace Elvevo.Cloud.Entity.Models
         [NotMapped]
         public string ExtenKey2
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _ExtenKey2; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _ExtenKey2 = value; }
         }
         /// <summary>
@@ -173,9 +148,7 @@ namespace Elvevo.Cloud.Entity.Models
         [NotMapped]
         public string ExtenKey3
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _ExtenKey3; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _ExtenKey3 = value; }
         }
         /// <summary>
@@ -184,9 +157,7 @@ namespace Elvevo.Cloud.Entity.Models
         [NotMapped]
         public string ExtenKey4
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _ExtenKey4; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _ExtenKey4 = value; }
         }
         /// <summary>
@@ -195,9 +166,7 @@ namespace Elvevo.Cloud.Entity.Models
         [NotMapped]
         public string ExtenKey5
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _ExtenKey5; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _ExtenKey5 = value; }
         }
         /// <summary>
@@ -206,9 +175,7 @@ namespace Elvevo.Cloud.Entity.Models
         [NotMapped]
         public string ExtenKey6
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _ExtenKey6; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _ExtenKey6 = value; }
         }
         /// <summary>
@@ -217,9 +184,7 @@ namespace Elvevo.Cloud.Entity.Models
         [NotMapped]
         public string ExtenKey7
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _ExtenKey7; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _ExtenKey7 = value; }
         }
         /// <summary>
@@ -228,9 +193,7 @@ namespace Elvevo.Cloud.Entity.Models
         [NotMapped]
         public string ExtenKey8
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _ExtenKey8; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _ExtenKey8 = value; }
         }
         /// <summary>
@@ -239,9 +202,7 @@ namespace Elvevo.Cloud.Entity.Models
         [NotMapped]
         public string ExtenKey9
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _ExtenKey9; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _ExtenKey9 = value; }
         }
         /// <summary>
@@ -250,9 +211,7 @@ namespace Elvevo.Cloud.Entity.Models
         [NotMapped]
         public string ExtenKey10
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _ExtenKey10; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _ExtenKey10 = value; }
         }
         #endregion Model
