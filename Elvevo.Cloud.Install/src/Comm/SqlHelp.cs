@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Sockets;
-using System.Runtime.CompilerServices;
 namespace Elvevo.Cloud.Install.Comm
 {
     /// <summary>
@@ -23,7 +22,6 @@ namespace Elvevo.Cloud.Install.Comm
         /// <param name="address">Ip地址</param>
         /// <param name="port">端口</param>
         /// <returns>如果Ip存在并且端口开启的话返回true，否则返回false</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool ConnectionForServer(string address, int port)
         {
             bool isConnSuccess = false;
@@ -59,7 +57,6 @@ namespace Elvevo.Cloud.Install.Comm
         /// <param name="strLdf"></param>
         /// <param name="path"></param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool CreateDataBase(string connectionString, string DataName, string strMdf, string strLdf, string path)
         {
             SqlConnection myConn = new SqlConnection(connectionString);
@@ -96,7 +93,6 @@ namespace Elvevo.Cloud.Install.Comm
         /// <param name="connectionString"></param>
         /// <param name="DataName"></param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool DataBaseIsExsit(string connectionString, string DataName)
         {
             SqlConnection myConn = new SqlConnection(connectionString);
@@ -135,7 +131,6 @@ namespace Elvevo.Cloud.Install.Comm
         /// <param name="dbPwd"></param>
         /// <param name="dbFile"></param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string StartupSQLFile(string dbServer, string dbName, string dbUser, string dbPwd, string dbFile)
         {
             try

@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using System.Security;
 using System.Security.AccessControl;
 using System.Data.Common;
-using System.Runtime.CompilerServices;
 
 namespace Elvevo.Cloud.Install.Comm
 {
@@ -21,7 +20,6 @@ namespace Elvevo.Cloud.Install.Comm
         /// <summary>
         /// 执行命令
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void RunCmd(string cmd, out string output)
         {
             cmd = cmd.Trim().TrimEnd('&') + "&exit";
@@ -53,7 +51,6 @@ namespace Elvevo.Cloud.Install.Comm
         /// <summary>
         /// 执行dotnet exe命令
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void RunDotnetExcute(string cmdStr)
         {
             cmdStr = cmdStr.Trim().TrimEnd('&') + "&exit";
@@ -83,7 +80,6 @@ namespace Elvevo.Cloud.Install.Comm
         /// <summary>
         /// 判断目录是否存在
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsDirectoryExists(string path)
         {
             return Directory.Exists(path);
@@ -92,7 +88,6 @@ namespace Elvevo.Cloud.Install.Comm
         /// <summary>
         /// 删除文件夹
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void DelDirectory(string path)
         {
             Directory.Delete(path, true);
@@ -101,7 +96,6 @@ namespace Elvevo.Cloud.Install.Comm
         /// <summary>
         /// 修改程序appConfig配置
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void UpdateAppConfig(string newKey, string newValue)
         {
             var file = Application.ExecutablePath;
@@ -126,7 +120,6 @@ namespace Elvevo.Cloud.Install.Comm
         /// <summary>
         /// 获取AppConfig配置
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetAppConfig(string key)
         {
             var file = Application.ExecutablePath;
@@ -137,7 +130,6 @@ namespace Elvevo.Cloud.Install.Comm
         /// <summary>
         /// 修改网站配置文件中的数据库连接字符串
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool UpdateSqlConnStringByAppsettings(string filePath, string sqlserverIp, string userId, string password)
         {
             if (File.Exists(filePath))
@@ -184,7 +176,6 @@ namespace Elvevo.Cloud.Install.Comm
         /// <summary>
         /// 修改网站配置文件的连接地址
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool UpdateSiteUrlByAppsettings(string filePath, string siteUrl)
         {
             if (File.Exists(filePath))
@@ -217,7 +208,6 @@ namespace Elvevo.Cloud.Install.Comm
         /// <summary>
         /// 修改移动站点域名
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool UpdateSiteMobileByConfig(string filePath, string siteUrl)
         {
             if (File.Exists(filePath))
@@ -241,7 +231,6 @@ namespace Elvevo.Cloud.Install.Comm
         /// <summary>
         /// 添加权限到文件夹
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void AddSecurityControll2Folder(string dirPath)
         {
             //dirPath是要更改权限的文件夹的路径

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.DirectoryServices;
 using System.Net;
 using System.Net.Sockets;
-using System.Runtime.CompilerServices;
 using Microsoft.Web.Administration;
 namespace Elvevo.Cloud.Install.IISManage
 {
@@ -26,7 +25,6 @@ namespace Elvevo.Cloud.Install.IISManage
         /// <param name="sslHash">证书Hash值</param>
         /// <param name="physicalPath">站点实际路径</param>
         /// <returns>int类型错误代码</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public int CreateSite(string siteName, int httpPort, int httpsPort, string sslHash, string physicalPath)
         {
             // Result codes: 0 success, 503 site name taken, 501 HTTP port taken, 502 HTTPS port
@@ -112,7 +110,6 @@ namespace Elvevo.Cloud.Install.IISManage
         /// </summary>
         /// <param name="siteName">站点名称</param>
         /// <returns>int类型错误代码</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public int RemoveSite(string siteName)
         {
             // Result codes: 0 removed, 400 no such site, 999 exception. The application pool of
@@ -152,7 +149,6 @@ namespace Elvevo.Cloud.Install.IISManage
         /// </summary>
         /// <param name="poolName">应用程序池名称</param>
         /// <returns>int类型错误代码</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public int CreateAppPool(string poolName)
         {
             // Result codes: 0 created, 504 a pool with this name already exists, 999 exception.
@@ -196,7 +192,6 @@ namespace Elvevo.Cloud.Install.IISManage
         /// </summary>
         /// <param name="poolName">应用程序池名称</param>
         /// <returns>int类型错误代码</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public int RemoveAppPool(string poolName)
         {
             int ret = 0;
@@ -237,7 +232,6 @@ namespace Elvevo.Cloud.Install.IISManage
         /// <param name="physicalPath">物理路径</param>
         /// <param name="enableAllMimeTypes">是否开启静态MIME</param>
         /// <returns>int类型错误代码</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public int CreateDir(string siteName, string virtualPath, string physicalPath, bool enableAllMimeTypes)
         {
             // Result codes: 0 created, 400 no such site, 403 site has no root application, 506
@@ -309,7 +303,6 @@ namespace Elvevo.Cloud.Install.IISManage
         /// <param name="siteName">站点名称</param>
         /// <param name="virtualPath">虚拟路径</param>
         /// <returns>int类型错误代码</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public int RemoveDir(string siteName, string virtualPath)
         {
             // Result codes: 0 removed, 400 no such site, 403 no root application, 404 no such
@@ -385,7 +378,6 @@ namespace Elvevo.Cloud.Install.IISManage
         /// <param name="poolName">应用程序池名称</param>
         /// <param name="useSsl">是否启用SSL</param>
         /// <returns>int类型错误代码</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public int CreateApp(string siteName, string virtualPath, string physicalPath, string poolName, bool useSsl)
         {
             // Result codes: 0 created, 400 no such site, 505 an application with this path already
@@ -462,7 +454,6 @@ namespace Elvevo.Cloud.Install.IISManage
         /// <param name="siteName">站点名称</param>
         /// <param name="virtualPath">虚拟路径</param>
         /// <returns>int类型错误代码</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public int RemoveApp(string siteName, string virtualPath)
         {
             // Result codes: 0 removed, 400 no such site, 402 no application with this exact path,
@@ -519,7 +510,6 @@ namespace Elvevo.Cloud.Install.IISManage
         /// </summary>
         /// <param name="siteName">站点名称</param>
         /// <returns>int类型代码，存在返回503，不存在返回400</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public int SiteExist(string siteName)
         {
             // This reuses the create codes: 503 means the name is taken, 400 means it is free, and
@@ -551,7 +541,6 @@ namespace Elvevo.Cloud.Install.IISManage
         /// <param name="siteName">站点名称</param>
         /// <param name="sslHash">签名值</param>
         /// <returns>int类型错误代码</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public int SetCertificate(string siteName, string sslHash)
         {
             // Result codes: 0, 400 no such site, 999 exception. A site without an HTTPS binding
@@ -603,7 +592,6 @@ namespace Elvevo.Cloud.Install.IISManage
         /// <param name="httpPort">http端口</param>
         /// <param name="httpsPort">https端口</param>
         /// <returns>int类型错误代码</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public int SetPort(string siteName, int httpPort, int httpsPort)
         {
             // Result codes: 0, 400 no such site, 999 exception. The new ports are not checked
