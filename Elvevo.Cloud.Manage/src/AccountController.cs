@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using Microsoft.AspNetCore.Mvc;
 using Elvevo.Cloud.Comm;
 using Elvevo.Cloud.Provider;
@@ -7,7 +6,6 @@ namespace Elvevo.Cloud.Manage.Controllers
 {
     public class AccountController : ManageController
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public IActionResult Index()
         {
             // Signed-in users go to their password page and everyone else to the sign-in page, both

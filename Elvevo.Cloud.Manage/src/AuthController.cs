@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Elvevo.Cloud.Entity;
 using Microsoft.AspNetCore.Authorization;
@@ -13,7 +12,6 @@ namespace Elvevo.Cloud.Manage.Controllers
     [Authorize]
     public class AuthController : ConsoleController
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public async Task<Result> GetToken()
         {
             string UserId = @"";

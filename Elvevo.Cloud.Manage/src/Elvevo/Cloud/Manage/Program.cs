@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore;
 
@@ -6,13 +5,11 @@ namespace Elvevo.Cloud.Manage
 {
     public class Program
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Main(string[] args)
         {
             CreateWebHostBuilder(args).Build().Run();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static IWebHostBuilder CreateWebHostBuilder(string[] args)
         {
             // The default builder also reads appsettings, environment variables and command-line

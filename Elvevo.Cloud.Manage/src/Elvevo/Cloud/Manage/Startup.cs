@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using Elvevo.Cloud.Configure;
 using Microsoft.AspNetCore.Builder;
@@ -21,7 +20,6 @@ namespace Elvevo.Cloud.Manage
 {
     public class Startup
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public Startup(IConfiguration configuration)
         {
             // The injected configuration is ignored, so only appsettings.json beside the binary is
@@ -32,11 +30,9 @@ namespace Elvevo.Cloud.Manage
         private readonly IConfiguration _configuration = null;
         public IConfiguration Configuration
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _configuration; }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void ConfigureServices(IServiceCollection services)
         {
             services.AddAuthentication(options =>
@@ -67,7 +63,6 @@ namespace Elvevo.Cloud.Manage
             services.AddMvc().SetCompatibilityVersion(Microsoft.AspNetCore.Mvc.CompatibilityVersion.Version_3_0);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void Configure(IApplicationBuilder app, IWebHostEnvironment env)
         {
             if (env.IsDevelopment())
@@ -117,7 +112,6 @@ namespace Elvevo.Cloud.Manage
             Elvevo.Cloud.Comm.Config.SetConfigString(@"Secret",Configuration.GetSection("Users:Secret").Value);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void ConfigureCookie(CookieAuthenticationOptions options)
         {
             options.Cookie.Name = @".Elvevo.Auth";
