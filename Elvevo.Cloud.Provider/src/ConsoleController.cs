@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 using System.Security.Claims;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
@@ -17,7 +16,6 @@ namespace Elvevo.Cloud.Provider
     {
         protected MC_User CurrentUser
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 if (HttpContext.User.Identity.IsAuthenticated)

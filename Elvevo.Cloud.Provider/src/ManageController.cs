@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.Extensions.Logging;
@@ -10,7 +9,6 @@ namespace Elvevo.Cloud.Provider
 {
     public class ManageController : ConsoleController
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override void OnActionExecuting(ActionExecutingContext context)
         {
             // Anonymous users and users with role type zero, negative or exactly 4 are all sent to

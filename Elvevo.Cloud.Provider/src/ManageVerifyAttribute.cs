@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Security.Claims;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
@@ -17,13 +16,11 @@ namespace Elvevo.Cloud.Provider
     /// </summary>
     public class ManageVerifyAttribute : Attribute, IActionFilter
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void OnActionExecuted(ActionExecutedContext context)
         {
            
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void OnActionExecuting(ActionExecutingContext context)
         {
             if (context.HttpContext.User.Identity.IsAuthenticated)

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Security.Claims;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
@@ -18,7 +17,6 @@ namespace Elvevo.Cloud.Provider
         /// </summary>
         protected MC_User CurrentUser
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 if (HttpContext.User.Identity.IsAuthenticated)
