@@ -10,7 +10,6 @@ using Elvevo.Cloud.Entity.Models;
 using Elvevo.Cloud.Provider;
 using Newtonsoft.Json;
 using Microsoft.AspNetCore.Authorization;
-using System.Runtime.CompilerServices;
 using System.ComponentModel.DataAnnotations;
 
 namespace Elvevo.Cloud.RestWeb.Controllers
@@ -31,7 +30,6 @@ namespace Elvevo.Cloud.RestWeb.Controllers
         private readonly IMC_Exam_QuestionCore _Exam_QuestionCore = null;
         private readonly IMC_QuestionCore _QuestionCore = null;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public ExamController(IMC_ExamCore __ExamCore, IMC_OrganizaCore __OrganizaCore, IMC_ExamEmpowerCore __ExamEmpowerCore, IMC_Exam_QuestionCore __Exam_QuestionCore, IMC_QuestionCore __QuestionCore)
         {
             _ExamCore = __ExamCore;
@@ -41,7 +39,6 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             _QuestionCore = __QuestionCore;
         }
         #region Api
-        [MethodImpl(MethodImplOptions.NoInlining)]
         [Route("SubmitExamByUser")]
         [HttpPost]
         public async Task<Result> SubmitExamByUser(List<MC_Question> list)
@@ -80,7 +77,6 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             return result;
         }
         [Route("GetDataByUser")]
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public async Task<Result> GetDataByUser(Guid examId, int prv)
         {
             Result result;
@@ -164,7 +160,6 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             return result;
         }
         [Route("VerifiEmpowerByUser")]
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public async Task<Result> VerifiEmpowerByUser(Guid examId, int password)
         {
             Result result;
@@ -224,7 +219,6 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             return result;
         }
         [Route("GetDataListByUserPage")]
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public async Task<Result> GetDataListByUserPage(string keyWord, int type, int state, int pageIndex, int pageSize)
         {
             Result result;
@@ -249,7 +243,6 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             return result;
         }
         [Route("GetDataTotalByPage")]
-        [MethodImpl(MethodImplOptions.NoInlining)]
         [ManageVerify]
         public async Task<Result> GetDataTotalByPage(string keyWord, Guid categoryId, int type, int pageIndex, int pageSize)
         {
@@ -293,7 +286,6 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             return result;
         }
         [Route("SynchrDataByModel")]
-        [MethodImpl(MethodImplOptions.NoInlining)]
         [ManageVerify]
         [HttpPost]
         public async Task<Result> SynchrDataByModel(MC_Exam model)
@@ -349,7 +341,6 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             return result;
         }
         [Route("DeleteDataById")]
-        [MethodImpl(MethodImplOptions.NoInlining)]
         [ManageVerify]
         public async Task<Result> DeleteDataById(string strIds)
         {
@@ -404,7 +395,6 @@ namespace Elvevo.Cloud.RestWeb.Controllers
             return result;
         }
         [Route("GetDataListByPage")]
-        [MethodImpl(MethodImplOptions.NoInlining)]
         [ManageVerify]
         public async Task<Result> GetDataListByPage(string keyWord, Guid categoryId, int type, int pageIndex, int pageSize)
         {

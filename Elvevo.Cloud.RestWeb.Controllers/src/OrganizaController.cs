@@ -22,7 +22,6 @@ namespace Elvevo.Cloud.RestWeb.Controllers
 
         readonly IMC_OrganizaCore OrganizaCore;
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public OrganizaController(IMC_OrganizaCore __OrganizaCore)
         {
             OrganizaCore = __OrganizaCore;

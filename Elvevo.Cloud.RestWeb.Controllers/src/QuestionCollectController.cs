@@ -21,7 +21,6 @@ namespace Elvevo.Cloud.RestWeb.Controllers
     {
         readonly IMC_QuestionCollectCore QuestionCollectCore;
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public QuestionCollectController(IMC_QuestionCollectCore __QuestionCollectCore)
         {
             QuestionCollectCore = __QuestionCollectCore;

@@ -9,7 +9,6 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 
 namespace Elvevo.Cloud.RestWeb.Controllers
@@ -28,7 +27,6 @@ namespace Elvevo.Cloud.RestWeb.Controllers
         /// <summary>
         /// 构造器
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public WareController(IMC_WareCore __WareCore, IMC_OrganizaCore __OrganizaCore)
         {
             this.__WareCore = __WareCore;
@@ -42,7 +40,6 @@ namespace Elvevo.Cloud.RestWeb.Controllers
         /// </summary>
         /// <param name="wareId">素材标识</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         [Route("GetDataById")]
         public async Task<Result> GetDataById(Guid wareId)
         {
